@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class SkillEffectSkin : MonoBehaviour
+{
+	public SkillEffect skillEffect = new SkillEffect();
+}

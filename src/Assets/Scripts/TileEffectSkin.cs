@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class TileEffectSkin : MonoBehaviour
+{
+	public TileEffect tileEffect = new TileEffect();
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class EquipEffectSkin : MonoBehaviour
+{
+    public EquipEffect equipEffect = new EquipEffect();
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class PosionEffectSkin : MonoBehaviour
+{
+    public PosionEffect posionEffect = new PosionEffect();
+}
