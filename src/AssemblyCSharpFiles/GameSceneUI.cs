@@ -32,7 +32,7 @@ public class GameSceneUI : MonoBehaviour {
     {
         if (consumeHeart)
         {
-            if (Singleton<ModeManager>.instance.CurrentMode == ModeManager.GameMode.Arcade && !Singleton<GameManager>.instance.IsFeverTimeItem)
+            if (Singleton<ModeManager>.instance.CurrentMode == ModeManager.PlayMode.General && !Singleton<GameManager>.instance.IsFeverTimeItem)
             {
                 Singleton<GameManager>.instance.ConsumeHeart();
             }
@@ -122,7 +122,7 @@ public class GameSceneUI : MonoBehaviour {
             yield return null;
         }
 
-        if (result == GameResultPanel.ResultType.Clear)
+        if (result == GameResultPanel.ResultType.Win)
         {
             int stageIndex = StageInfoSender.SP.GetStageNumber();
             if (Singleton<CutSceneManager>.instance.ExistEndCutScene(stageIndex))
@@ -156,9 +156,9 @@ public class GameSceneUI : MonoBehaviour {
         resultPanel.gameObject.SetActive(true);
         resultPanel.Show(result);
 
-        if (Singleton<ModeManager>.instance.CurrentMode == ModeManager.GameMode.Arcade)
+        if (Singleton<ModeManager>.instance.CurrentMode == ModeManager.PlayMode.General)
         {
-            if (result == GameResultPanel.ResultType.Clear)
+            if (result == GameResultPanel.ResultType.Win)
             {
                 Singleton<ServerManager>.instance.CompleteGameStage(GameScorePanel.SP.GetScore(),
                                                                     GameTimer.SP.GetPlayTime());

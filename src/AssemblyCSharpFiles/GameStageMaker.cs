@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 public class GameStageMaker : MonoBehaviour {
 	
-	StageInfoBundle stageInfoBundle = null;
+	StageInfoBundle stageInfoBundle;
 	GameObject heroSet = null;
     public List<MonsterStatePanel> monsterStatePanelList;
     public GameStartPanel gameStartPanel = null;
@@ -47,7 +47,7 @@ public class GameStageMaker : MonoBehaviour {
 
             int star = 0;
             // 아케이드 모드는 별 갯수 보여주기
-            if (Singleton<ModeManager>.instance.CurrentMode == ModeManager.GameMode.Arcade)
+            if (Singleton<ModeManager>.instance.CurrentMode == ModeManager.PlayMode.General)
             {
                 StageData data = DataBank.GetSatageData(stageInfoBundle.stageNumber - 1);
                 int bestscore = (int)data.cBestScore;

@@ -147,7 +147,7 @@ public class GameStartPanel : MonoBehaviour
         {
             if (monsterInfo.cPosionInfo.usableClass != Item.UsableClass.Monster)
             {
-                if (monsterInfo.newSkill)
+                if (monsterInfo.newPosion)
                 {
                     monsterItemNewButtonList[lineIndex].SetActive(true);
                 }

@@ -371,7 +371,7 @@ public class PopupStore : PopupNormal
 		}
 		tabButtonController_.SelectTabButton(1);
 
-		var localizeTexts = storeGem_.GetComponentsInChildren<LocalizeText>();
+		var localizeTexts = storePackage_.GetComponentsInChildren<LocalizeText>();
 		for (int i = 0; i < localizeTexts.Length; i++)
 			localizeTexts[i].ReserOutlineMaterial();
 

@@ -55,7 +55,7 @@ public static class CharacterManager
 
         cCharInfo.stetFactorVit = (int)(cHeroInfo.stetFactor.incVit);
         cCharInfo.stetFactorStr = (int)(cHeroInfo.stetFactor.incStr);
-        cCharInfo.stetFactorDex = (int)(cHeroInfo.stetFactor.incVit);
+        cCharInfo.stetFactorDex = (int)(cHeroInfo.stetFactor.incDex);
         cCharInfo.stetFactorInt = (int)(cHeroInfo.stetFactor.incInt);
 
         if (cCharInfo.level != 0)
@@ -137,7 +137,7 @@ public static class CharacterManager
         cCharInfo.level = DataBank.stageDatas.Count;
         cCharInfo.stetFactorVit = (int)(cMonsterInfo.stetFactor.incVit);
         cCharInfo.stetFactorStr = (int)(cMonsterInfo.stetFactor.incStr);
-        cCharInfo.stetFactorDex = (int)(cMonsterInfo.stetFactor.incVit);
+        cCharInfo.stetFactorDex = (int)(cMonsterInfo.stetFactor.incDex);
         cCharInfo.stetFactorInt = (int)(cMonsterInfo.stetFactor.incInt);
 
         if (cCharInfo.level != 0)

@@ -119,7 +119,7 @@ public class CutSceneManager : Singleton<CutSceneManager>
 
     public static void ShowCutScene(EnumClass.EnumCutScene cutScene, Action finishAction)
     {
-        if(Singleton<ModeManager>.instance.CurrentMode == ModeManager.Mode.Play)
+        if(Singleton<ModeManager>.instance.CurrentMode == ModeManager.PlayMode.General)
         {
             SetCutScenePlayed(cutScene);
         }

@@ -10,7 +10,7 @@ public class PopupHeroInfo : PopupNormal
     /// 캐릭터 회전 컴포넌트.
     /// </summary>
     [SerializeField]
-    protected CharacterRotate characterRotate_;
+    protected RotateYAxis characterRotate_;
     /// <summary>
     /// 이름 텍스트.
     /// </summary>
@@ -483,7 +483,7 @@ public class PopupHeroInfo : PopupNormal
         model_.transform.localPosition = Vector3.zero;
         model_.transform.localScale = Vector3.one;
 
-        characterRotate_.characterTransform_ = model_.transform;
+        characterRotate_.monTransform_ = model_.transform;
 
         WeaponSlot weaponSlot = model_.GetComponent<WeaponSlot>();
         if (weaponSlot != null)

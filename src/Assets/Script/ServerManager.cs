@@ -571,7 +571,7 @@ public class ServerManager : Singleton<ServerManager> {
 					return obj.type == clientHero.classType.ToString();
 				});
 				if(null == serverHero) {
-					serverHero = new Server.Character();
+					serverHero = new Server.Character { type = clientHero.classType.ToString() };
 					this.fetchCheck.characters.Add(serverHero);
 				}
 				serverHero.level = clientHero.cLevelR;
@@ -1018,7 +1018,7 @@ public class ServerManager : Singleton<ServerManager> {
 		if(null == respMail.mails) {
 			return;
 		}
-		Singleton<GameManager>.instance.ReceivedMail(EnumClass.EnumMailType.heart, respMail.mails.Count);
+		Singleton<GameManager>.instance.ReceivedMail(EnumClass.EnumMailType.heart, respMail.mails.Count, null);
 		Singleton<UIManager>.instance.UpdateNewIcon();
 	}
 	
@@ -1068,7 +1068,7 @@ public class ServerManager : Singleton<ServerManager> {
 		if(null == respReward.rewards) {
 			return;
 		}
-		Singleton<GameManager>.instance.ReceivedMail(EnumClass.EnumMailType.reward, respReward.rewards.Count);
+		Singleton<GameManager>.instance.ReceivedMail(EnumClass.EnumMailType.reward, respReward.rewards.Count, null);
 		Singleton<UIManager>.instance.UpdateNewIcon();
 	}
 	
@@ -1202,7 +1202,7 @@ public class ServerManager : Singleton<ServerManager> {
 		this.waitingServer = false;
 	}
 	
-	public void EndWaitingServer(string text, string subText, string btnText, Action buttonAction = null) {
+	public void EndWaitingServer(string text, string subText = "", string btnText = null, Action buttonAction = null) {
 		if (this.waitingServer) {
 			this.ShowMessagePopup(text, subText, btnText, buttonAction);
 		}

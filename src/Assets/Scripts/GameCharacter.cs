@@ -599,7 +599,7 @@ public abstract class GameCharacter : GameMovement
             {
                 adjustDamage = CalculatePhysDamage(attacker.cModel);
 
-                if (attacker.cModel.cAttackType == Character.AttackType.Near)
+                if (attacker.cModel.cAttackType == Character.AttackType.Short)
                 {
                     Singleton<ParticleManager>.instance.ShowParticle(this, Particle.ParticleType.ef_damage_melee);
                 }
@@ -698,7 +698,7 @@ public abstract class GameCharacter : GameMovement
             {
                 Hero.ClassType ct = ((Hero)attacker.cModel).cClassType;
                 EnumClass.EffectSound effectSound = EnumClass.EffectSound.None;
-                if (ct == Hero.ClassType.Knight)
+                if (ct == Hero.ClassType.Warrior)
                 {
                     effectSound = EnumClass.EffectSound.pc_001_atk;
                 }
@@ -1106,7 +1106,7 @@ public abstract class GameCharacter : GameMovement
 
                             if (currState == State.Attack)
                             {
-                                if (model.cAttackType == Character.AttackType.Near)
+                                if (model.cAttackType == Character.AttackType.Short)
                                 {
                                     if (target != null)
                                     {
@@ -1171,7 +1171,7 @@ public abstract class GameCharacter : GameMovement
             {
                 yield return null;
             }
-            if (model.cAttackType == Character.AttackType.Near)
+            if (model.cAttackType == Character.AttackType.Short)
             {
                 if (target != null)
                 {

@@ -70,10 +70,10 @@ public class NotificationManager : MonoBehaviour
         UTNotifications.Manager.Instance.ScheduleNotification((int)intervalSpan.TotalSeconds, title, bodyMessage, Id_ContectLong, dic, "demo_notification_profile");
 
         // 하트가 다 찼다는 것은 1시간 배송 아이템이 없다는 뜻이므로 체크가 필요하지 않다.
-        if (Singleton<GameManager>.instance.FixedTerm > TimeSpan.TicksPerDay)
+        if (Singleton<GameManager>.instance.FixedTerm - DateTime.Now.Ticks > TimeSpan.TicksPerDay)
         {
             bodyMessage = Singleton<DataManager>.instance.GetVaule("push_msg_001");
-            intervalSpan = new TimeSpan(TimeSpan.FromTicks(Singleton<GameManager>.instance.FixedTerm - new TimeSpan(0, 1, 0, 0).Ticks).Ticks);
+            intervalSpan = new TimeSpan(TimeSpan.FromTicks(Singleton<GameManager>.instance.FixedTerm - DateTime.Now.Ticks - new TimeSpan(0, 1, 0, 0).Ticks).Ticks);
             UTNotifications.Manager.Instance.ScheduleNotification((int)intervalSpan.TotalSeconds, title, bodyMessage, Id_Heart, dic, "demo_notification_profile");
         }
     }

@@ -276,7 +276,7 @@ public class PopupManager : Singleton<PopupManager> {
     }
 
     // 상점 팝업 오픈
-    public GameObject OpenStore(PopupStore.EnumInitTabButton initTabButton = PopupStore.EnumInitTabButton.Item, Action exitAction = null, bool useLongTab = false)
+    public GameObject OpenStore(PopupStore.EnumInitTabButton initTabButton = PopupStore.EnumInitTabButton.item, Action exitAction = null, bool useLongTab = false)
     {
         GameObject popup = null;
 
@@ -305,7 +305,7 @@ public class PopupManager : Singleton<PopupManager> {
         }
         else
         {
-            if(item.cItemType == Item.ItemType.HamBurg)
+            if(item.cItemType == Item.ItemType.Skill)
                 titleUIString = Singleton<DataManager>.instance.GetVaule("ingame_title2");
             else
                 titleUIString = Singleton<DataManager>.instance.GetVaule("ingame_title1");
@@ -335,14 +335,14 @@ public class PopupManager : Singleton<PopupManager> {
         }
         else
         {
-            if(itemInfo.itemType == Item.ItemType.HamBurg)
+            if(itemInfo.itemType == Item.ItemType.Skill)
                 titleUIString = Singleton<DataManager>.instance.GetVaule("ingame_title2");
             else
                 titleUIString = Singleton<DataManager>.instance.GetVaule("ingame_title1");
         }
 
         string itemTypeString = string.Empty;
-        if(itemInfo.itemType == Item.ItemType.HamBurg)
+        if(itemInfo.itemType == Item.ItemType.Skill)
         {
             itemTypeString = Singleton<DataManager>.instance.GetVaule("ingame_label1");    
         }
@@ -676,7 +676,7 @@ public class PopupManager : Singleton<PopupManager> {
 
     public void OpenCutScene(EnumClass.EnumCutScene cutScene, Action finishAction)
     {
-        if(Singleton<UIManager>.instance.FadeType == UIManager.EnumFadeType.Alpha)
+        if(Singleton<UIManager>.instance.FadeType == UIManager.EnumFadeType.none)
         {
             Singleton<UIManager>.instance.FadeOutIn(() => {
                 OpenPopup(POPUP_PATH + "PopupCutScene",
@@ -696,7 +696,7 @@ public class PopupManager : Singleton<PopupManager> {
 
     public void OpenCredit(Action finishAction)
     {
-        if(Singleton<UIManager>.instance.FadeType == UIManager.EnumFadeType.Alpha)
+        if(Singleton<UIManager>.instance.FadeType == UIManager.EnumFadeType.none)
         {
             Singleton<UIManager>.instance.FadeOutIn(() => {
                 OpenPopup(POPUP_PATH + "PopupCredit",

@@ -502,7 +502,7 @@ public struct StageInfoBundle
         int retVal = 0;
 
         // Stage모드일 경우에만 별 계산
-        if (Singleton<ModeManager>.instance.CurrentMode == GameSceneMode.Stage)
+        if (Singleton<ModeManager>.instance.CurrentMode == ModeManager.PlayMode.General)
         {
             if (star1Value <= score)
             {

@@ -173,7 +173,7 @@ namespace Server {
                     
                 System.inst.broadcast(Event.onScoreSync, new object[] { new Response.SyncScore(t.Result) });
             });
-            var sysChar = new ParseQuery<Character>().WhereEqualTo("player", player);
+            var sysChar = new ParseQuery<Character>().WhereEqualTo("owner", player);
             sysChar.FindAsync().ContinueWith(t => {
                 if(t.IsFaulted || t.IsCanceled) {
                     System.inst.broadcast(Event.errorProgressSync, new object[] { "Unknown" });
@@ -312,7 +312,7 @@ namespace Server {
 
             var player = System.inst.currentUser;
             ParseQuery<Reward> query = new ParseQuery<Reward>()
-                .WhereEqualTo("owner", player)
+                .WhereEqualTo("owner", player.player)
                 .WhereEqualTo("status", (int)MailStatus.Unclaimed)
                 .Include("sender");
 

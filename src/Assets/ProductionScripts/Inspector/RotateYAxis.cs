@@ -4,7 +4,7 @@ using UnityEngine.EventSystems;
 public class RotateYAxis : MonoBehaviour, IDragHandler
 {
     [SerializeField]
-    private Transform monTransform_;
+    public Transform monTransform_;
 
 	// Update is called once per frame
 	void Update ()

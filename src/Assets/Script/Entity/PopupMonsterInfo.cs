@@ -6,7 +6,7 @@ using TMPro;
 
 public class PopupMonsterInfo : PopupNormal {
 	[SerializeField]
-	protected CharacterRotate		characterRotate_;
+	protected RotateYAxis			characterRotate_;
 	[SerializeField]
 	protected TextMeshProUGUI		name_;					// 몬스터 이름
 	[SerializeField]
@@ -176,7 +176,7 @@ public class PopupMonsterInfo : PopupNormal {
 				CharacterInfoItem itemScript = item.GetComponent<CharacterInfoItem>() as CharacterInfoItem;
 
 				itemScript.CharacterType = CharacterInfoItem.EnumCharacterType.monster;
-				itemScript.Index = i;
+				itemScript.Index = monsterIndex;
 				itemScript.UpdateNewIcon();
 				itemScript.IsAppearance = monsterInfoList[i].usable;
 				itemScript.SelectAction = SelectItem;
@@ -207,7 +207,7 @@ public class PopupMonsterInfo : PopupNormal {
 
 		int monsterIndex = indexMapping_[selectItemIndex_];
 		if(!isLobby_)
-			monsterIndex = SkinManager.SP.GetMonsterIndex(StageInfoSender.SP.GetStageInfoBundle().GetStageMonsterInfoList()[selectItemIndex_].cMonsterInfo.keyword);
+			monsterIndex = SkinManager.SP.GetMonsterIndex(StageInfoSender.SP.GetStageInfoBundle().GetStageMonsterInfoList().FindAll(m => m.usable)[selectItemIndex_].cMonsterInfo.keyword);
 		// Character 외형 교체
 		if (model_ != null)
 			Destroy(model_);
@@ -215,7 +215,7 @@ public class PopupMonsterInfo : PopupNormal {
 		model_ = Instantiate(Resources.Load<GameObject>(modelParent_ + (EnumClass.MonsterList)monsterIndex));
 		model_.transform.localPosition = Vector3.zero;
 		model_.transform.localScale = Vector3.one;
-		characterRotate_.characterTransform_ = model_.transform;
+		characterRotate_.monTransform_ = model_.transform;
 
 		if (item.IsAppearance == false) {
 			var renderers = model_.GetComponentsInChildren<Renderer>();

@@ -996,7 +996,7 @@ public class GameManager : Singleton<GameManager>
 					if ( popupObject.name.Equals("PopupCutScene") )
 					{
 						EnumClass.EnumCutScene cutSceneIndex = (EnumClass.EnumCutScene)(popupObject.GetComponentInChildren<PopupCutScene>().CutSceneIndex);
-						if ( cutSceneIndex == EnumClass.EnumCutScene.gameOver )
+						if ( cutSceneIndex == EnumClass.EnumCutScene.ending )
 						{
 							appQuitPopup_ = Singleton<PopupManager>.instance.OpenApplicationQuit(delegate { Application.Quit(); } );
 						}

@@ -172,7 +172,7 @@ public class SoundManager : Singleton<SoundManager> {
         audioSourceBGM.Stop();
     }
 
-    public bool PlaySound(EnumClass.EffectSound sound, float volum, EnumClass.SoundChannel channel) {
+    public bool PlaySound(EnumClass.EffectSound sound, float volum = 1f, EnumClass.SoundChannel channel = EnumClass.SoundChannel.Nomal) {
         if (!Singleton<GameManager>.instance.IsSFX) {
             return false;
         }

@@ -42,7 +42,7 @@ public class TutorialManager : Singleton<TutorialManager> {
         SettingTutorialOnOff();
     }
 
-    public static bool ShowTutorial(TutorialKind bundle, int orderIndex, Vector3 position, Transform highlightUi = null) {
+    public static bool ShowTutorial(TutorialKind bundle, int orderIndex = 0, Vector3 position = default(Vector3), Transform highlightUi = null) {
         if (GameTutorial.SP == null) {
             return false;
         }

@@ -136,7 +136,7 @@ public class UIManager : Singleton<UIManager> {
     #endregion
 
     #region Fading
-    public void FadeStart(EnumFadeType type, Action fadeFinishAction) {
+    public void FadeStart(EnumFadeType type, Action fadeFinishAction = null) {
         fadeType_ = type;
         StartCoroutine(FadeStartCoroutine(type, fadeFinishAction));
     }

@@ -1,5 +1,6 @@
 using UnityEngine;
 
+[System.Serializable]
 public class CharacterInfo {
 	public string keyword							= string.Empty;
 	public Sprite profileSprite;

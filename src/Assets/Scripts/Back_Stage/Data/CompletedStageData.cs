@@ -7,15 +7,15 @@ public class CompletedStageData {
     public int stageNumber;
     public int bestScore;
     public int time;
-    public List<Character> characterList;
+    public List<Server.Character> characterList;
 
     public CompletedStageData(string key_, int stageNumber_, int bestScore_, int time_,
-        List<Character> characterList_) {
+        List<Server.Character> characterList_) {
 
         key = key_;
         stageNumber = stageNumber_;
         bestScore = bestScore_;
         time = time_;
-        characterList = new List<Character>(characterList_);
+        characterList = new List<Server.Character>(characterList_);
     }
 }

@@ -8,7 +8,7 @@ public class FetchCheck {
     private bool canceled;
 
     public List<Score> scores = new List<Score>();
-    public List<Character> characters = new List<Character>();
+    public List<Server.Character> characters = new List<Server.Character>();
 
     public FetchCheck() {
         stageComplete = false;

@@ -108,7 +108,7 @@ public sealed class EffectTimer
             return;
         }
 
-        if (se.periodType == SkillEffect.PeriodType.Once)
+        if (se.periodType == SkillEffect.PeriodType.OnceImmediately)
         {
             // 毎回スイッチは切っておく
             each = 0.0f;
@@ -166,7 +166,7 @@ public sealed class EffectTimer
     public EffectTimer(TileEffect te, EffectType et, bool isCancelable = false)
     {
         effectType = et;
-        effect = new TileEffect(te);
+        effect = te;
         cancelable = isCancelable;
 
         if (te == null)
@@ -178,7 +178,7 @@ public sealed class EffectTimer
         endTime = GameTimer.cTime + 300.0f;
 
         // 個別設定
-        if (te.effectType == TileEffect.EffectType.Recovery)
+        if (te.effectType == TileEffect.EffectType.RecoverHP)
         {
             each = te.periodSeconds;
             eachNext = GameTimer.cTime + each;

@@ -770,14 +770,14 @@ public class Effector : MonoBehaviour
             }
         }
 
-        if (timer.effect.targetParticle != EnumClass.ParticleType.NONE)
+        if (timer.effect.targetParticle != Particle.ParticleType.None)
         {
-            LIB_SINGLETON.Singleton<ParticleManager>.instance.ShowParticle(owner, timer.effect.targetParticle, timer.each);
+            Singleton<ParticleManager>.instance.ShowParticle(owner, timer.effect.targetParticle, timer.each);
         }
 
-        if (timer.effect.targetEffectSound != EnumClass.SoundEffect.NONE)
+        if (timer.effect.targetEffectSound != EnumClass.EffectSound.None)
         {
-            LIB_SINGLETON.Singleton<SoundManager>.instance.PlaySound(timer.effect.targetEffectSound, 1.0f);
+            Singleton<SoundManager>.instance.PlaySound(timer.effect.targetEffectSound, 1.0f);
         }
     }
 
@@ -1009,7 +1009,7 @@ public class Effector : MonoBehaviour
             return false;
         }
 
-        if (SE.periodType == SkillEffect.PeriodType.Once)
+        if (SE.periodType == SkillEffect.PeriodType.OnceImmediately)
         {
             // 即時実行
             CastingTimer(et);
@@ -1046,7 +1046,7 @@ public class Effector : MonoBehaviour
         }
 
         EffectTimer et = null;
-        if (TE.effectType == TileEffect.EffectType.Recovery)
+        if (TE.effectType == TileEffect.EffectType.RecoverHP)
         {
             et = new EffectTimer(TE, EffectTimer.EffectType.TileRecoverHp);
         }
@@ -1109,7 +1109,7 @@ public class Effector : MonoBehaviour
         }
 
         EffectTimer et = null;
-        if (PE.effectType == PosionEffect.EffectType.Recovery)
+        if (PE.effectType == PosionEffect.EffectType.RecoverHP)
         {
             et = new EffectTimer(PE, EffectTimer.EffectType.RecoverHP);
         }

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using EnumClass;
+using static EnumClass;
 
 public class PlayManager : MonoBehaviour {
 	public static PlayManager SP = null;
@@ -83,7 +83,7 @@ public class PlayManager : MonoBehaviour {
 
     public GameCharacter cConcentratingMonster
     {
-        set { concentratingMonster = null; }
+        set { concentratingMonster = value; }
         get { return concentratingMonster; }
     }
 
@@ -91,7 +91,7 @@ public class PlayManager : MonoBehaviour {
 
     public GameCharacter cConcentratingHero
     {
-        set { concentratingHero = null; }
+        set { concentratingHero = value; }
         get { return concentratingHero; }
     }
 
@@ -186,7 +186,7 @@ public class PlayManager : MonoBehaviour {
             TutorialManager.ShowTutorial(TutorialManager.TutorialKind.Boss, 0, pos);
         }
 
-		if (Singleton<ModeManager>.instance.CurrentMode == GameMode.Story)
+		if (Singleton<ModeManager>.instance.CurrentMode == ModeManager.PlayMode.General)
 		{
 			//서버에 Stage 시작 알림.
 			Singleton<ServerManager>.instance.GameStageStart(StageInfoSender.SP.GetStageNumber());
@@ -590,7 +590,7 @@ public class PlayManager : MonoBehaviour {
             //영웅 경험치 보상..
             Invoke("OfferClearExp", 1f);
 
-			if (Singleton<ModeManager>.instance.CurrentMode == GameMode.Story)
+			if (Singleton<ModeManager>.instance.CurrentMode == ModeManager.PlayMode.General)
 			{
                 CheckAchievementForClear();
             }
@@ -600,7 +600,7 @@ public class PlayManager : MonoBehaviour {
         SetAllCharactersMoveable(false, true);
         SetAllCharactersAnimatorSpeed(1f);
 
-		if (Singleton<ModeManager>.instance.CurrentMode == GameMode.Story)
+		if (Singleton<ModeManager>.instance.CurrentMode == ModeManager.PlayMode.General)
 		{
             Singleton<AchievementManger>.instance.AddMultiTypeCount(achievementSender.container);
 		}
@@ -929,7 +929,7 @@ public class PlayManager : MonoBehaviour {
         bool isTenthStage = (currentNum % 10 == 9) ? true : false;
         if (isTenthStage) {
             int chapterNum = currentNum / 10;
-            AchievementType type = (AchievementType)((int)AchievementType.progressStageOfChapter1 + chapterNum);
+            AchievementType type = (AchievementType)((int)AchievementType.clearChapter01 + chapterNum);
             if (!DataBank.IsStageClear(currentNum)) {
                 AddAchievementCount(type);
             }

@@ -75,7 +75,7 @@ public class AchievementManger : Singleton<AchievementManger>
         string json = JsonManager.JsonSerialize(AchievementSaveDataContainer);
         PlayerPrefs.SetString(KEY_ACHIEVEMENT, json);
     }
-    public void AddCountAndSaveData(EnumClass.AchievementType achievementType, int count)
+    public void AddCountAndSaveData(EnumClass.AchievementType achievementType, int count = 1)
     {
         AddCount(achievementType, count, true);
     }
@@ -157,7 +157,7 @@ public class AchievementManger : Singleton<AchievementManger>
 
     }
     //노드에서 완료여부 알때
-    public bool IsStepComplete(EnumClass.AchievementType achievementType, int step)
+    public bool IsStepComplete(EnumClass.AchievementType achievementType, int step = 0)
     {
         AchievementSaveData sd = AchievementSaveDataContainer[achievementType.ToString()];
         return sd.rewarded_[step];

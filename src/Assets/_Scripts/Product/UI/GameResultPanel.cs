@@ -601,7 +601,7 @@ public class GameResultPanel : MonoBehaviour
         if (reviveTutorialMode)
         {
             SetInteractiveButtons(false);
-            PlayManager.SP.StartReviveRetry();
+            PlayManager.SP.StartReviveRetry(0.5f);
             GameTutorial.SP.HideTutorial();
             reviveTutorialMode = false;
         }
@@ -614,7 +614,7 @@ public class GameResultPanel : MonoBehaviour
                 {
                     SetInteractiveButtons(false);
                     PopupManager.instance.CloseLastPopup();
-                    PlayManager.SP.StartReviveRetry();
+                    PlayManager.SP.StartReviveRetry(0.5f);
                 };
 
                 Action NoEvent = () =>
@@ -834,7 +834,7 @@ public class GameResultPanel : MonoBehaviour
         GetStageInfo();
     }
 
-    public void FailGameStage(int time)
+    public void onStageFail()
     {
         GetStageInfo();
     }

@@ -354,11 +354,13 @@ public class PopupMailbox : PopupNormal
 
     #region Mail
 
-    public void onMailGet(Response.MailGet respMail)
+    public void onMailGet(Server.Response.MailGet respMail)
     {
         mailList = respMail.mails;
 
         if (mailList == null) return;
+        mailHeartList_.ForEach(obj => Destroy(obj.gameObject));
+        mailHeartList_.Clear();
 
         List<Mail> request = new List<Mail>();
         List<Mail> send = new List<Mail>();
@@ -470,12 +472,14 @@ public class PopupMailbox : PopupNormal
 
     #region Reward Mail
 
-    public void onRewardGet(Response.RewardGet respReward)
+    public void onRewardGet(Server.Response.RewardGet respReward)
     {
         rewardList = respReward.rewards;
 
         if (rewardList == null)
             return;
+        mailRewardList_.ForEach(obj => Destroy(obj.gameObject));
+        mailRewardList_.Clear();
 
         for (int i = 0; i < rewardList.Count; i++)
         {
@@ -528,12 +532,14 @@ public class PopupMailbox : PopupNormal
     
     #region Notice
 
-    public void onNoticeGet(Response.NoticeGet respNotice)
+    public void onNoticeGet(Server.Response.NoticeGet respNotice)
     {
         noticeList = respNotice.notices;
 
         if (mailNoticeList_ == null || noticeList == null)
             return;
+        mailNoticeList_.ForEach(obj => Destroy(obj.gameObject));
+        mailNoticeList_.Clear();
 
         for (int i = 0; i < noticeList.Count; i++)
         {

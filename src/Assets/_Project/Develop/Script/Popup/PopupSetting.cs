@@ -375,10 +375,9 @@ public class PopupSetting : PopupNormal
 
             string desc = Singleton<DataManager>.instance.GetVaule("setting_facebook4");
             string yesButtonName = Singleton<DataManager>.instance.GetVaule("setting_facebook2");
-            EnumClass.ConfirmNoticePosition position = EnumClass.ConfirmNoticePosition.Center;
             EnumClass.ConfirmButtonType buttonType = EnumClass.ConfirmButtonType.None;
 
-            Singleton<PopupManager>.instance.OpenFunctionConfirm(yesAction, noAction, desc, yesButtonName, position, buttonType);
+            Singleton<PopupManager>.instance.OpenFunctionConfirm(yesAction, noAction, desc, yesButtonName, 0, buttonType);
         }
     }
 

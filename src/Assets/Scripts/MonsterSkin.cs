@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class MonsterSkin : MonoBehaviour
+{
+	public MonsterInfo monsterInfo;
+}

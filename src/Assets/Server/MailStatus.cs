@@ -1,0 +1,9 @@
+namespace Server
+{
+	public enum MailStatus
+	{
+		Unclaimed,
+		Claimed,
+		Delivered,
+	}
+}

@@ -1,0 +1,9 @@
+using Parse;
+
+namespace Server
+{
+	[ParseClassName("DataItem")]
+	public class DataItem : ParseObject
+	{
+	}
+}

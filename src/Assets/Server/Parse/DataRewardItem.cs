@@ -1,0 +1,9 @@
+using Parse;
+
+namespace Server
+{
+	[ParseClassName("DataRewardItem")]
+	public class DataRewardItem : ParseObject
+	{
+	}
+}

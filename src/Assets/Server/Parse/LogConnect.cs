@@ -1,0 +1,9 @@
+using Parse;
+
+namespace Server
+{
+	[ParseClassName("LogConnect")]
+	public class LogConnect : ParseObject
+	{
+	}
+}

@@ -1,0 +1,9 @@
+using Parse;
+
+namespace Server
+{
+	[ParseClassName("LogGameMoney")]
+	public class LogGameMoney : ParseObject
+	{
+	}
+}

@@ -1,0 +1,9 @@
+using Parse;
+
+namespace Server
+{
+	[ParseClassName("LogItem")]
+	public class LogItem : ParseObject
+	{
+	}
+}

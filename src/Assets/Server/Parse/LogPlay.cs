@@ -1,0 +1,9 @@
+using Parse;
+
+namespace Server
+{
+	[ParseClassName("LogPlay")]
+	public class LogPlay : ParseObject
+	{
+	}
+}

@@ -1,0 +1,8 @@
+namespace Server
+{
+	public enum Store
+	{
+		Apple,
+		Google,
+	}
+}

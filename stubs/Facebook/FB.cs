@@ -1,0 +1,109 @@
+// Stands in for the Facebook SDK for Unity (Facebook.Unity): init, log in/out, Graph API queries and app requests,
+// answered from the account the host or a test puts in FacebookAccount (no account = login cancelled).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Newtonsoft.Json;
+
+namespace Facebook.Unity
+{
+	public delegate void InitDelegate();
+	public delegate void HideUnityDelegate(bool isUnityShown);
+	public delegate void FacebookDelegate<T>(T result) where T : IResult;
+
+	public enum HttpMethod { GET, POST, DELETE }
+
+	public interface IResult
+	{
+		string Error { get; }
+		IDictionary<string, object> ResultDictionary { get; }
+		string RawResult { get; }
+		bool Cancelled { get; }
+	}
+	public interface ILoginResult : IResult { AccessToken AccessToken { get; } }
+	public interface IGraphResult : IResult { }
+	public interface IAppRequestResult : IResult
+	{
+		string RequestID { get; }
+		IEnumerable<string> To { get; }
+	}
+
+	class Result : ILoginResult, IGraphResult, IAppRequestResult
+	{
+		public string Error { get; set; }
+		public IDictionary<string, object> ResultDictionary { get; set; } = new Dictionary<string, object>();
+		public string RawResult { get { return JsonConvert.SerializeObject(ResultDictionary); } }
+		public bool Cancelled { get; set; }
+		public AccessToken AccessToken { get; set; }
+		public string RequestID { get; set; }
+		public IEnumerable<string> To { get; set; } = new List<string>();
+	}
+
+	public class AccessToken
+	{
+		public static AccessToken CurrentAccessToken { get; internal set; }
+		public string UserId { get; internal set; }
+		public string TokenString { get; internal set; }
+	}
+
+	// the Facebook account of the device: the host or a test sets it (null User = the player cancels the login)
+	public static class FacebookAccount
+	{
+		public static (string id, string name)? User;
+		public static List<(string id, string name)> Friends = new List<(string id, string name)>();
+		public static List<(string id, string name)> InvitableFriends = new List<(string id, string name)>();
+	}
+
+	public static class FB
+	{
+		static int requests;
+		public static bool IsInitialized { get; private set; }
+		public static bool IsLoggedIn { get { return AccessToken.CurrentAccessToken != null; } }
+
+		public static void Init(InitDelegate onInitComplete = null, HideUnityDelegate onHideUnity = null, string authResponse = null)
+		{
+			IsInitialized = true;
+			onInitComplete?.Invoke();
+		}
+
+		public static void ActivateApp() { }
+
+		public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
+		{
+			var user = FacebookAccount.User;
+			if (user != null) AccessToken.CurrentAccessToken = new AccessToken { UserId = user.Value.id, TokenString = "token-" + user.Value.id };
+			callback?.Invoke(new Result { Cancelled = user == null, AccessToken = AccessToken.CurrentAccessToken,
+				ResultDictionary = user == null ? new Dictionary<string, object> { { "cancelled", true } } : new Dictionary<string, object> { { "user_id", user.Value.id }, { "access_token", "token-" + user.Value.id } } });
+		}
+
+		public static void LogOut() { AccessToken.CurrentAccessToken = null; }
+
+		public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null, IDictionary<string, string> formData = null)
+		{
+			var result = new Result();
+			var path = query.TrimStart('/').Split('?')[0];
+			if (!IsLoggedIn) result.Error = "An active access token must be used to query information about the current user.";
+			else if (path == "me") result.ResultDictionary = new Dictionary<string, object> { { "id", FacebookAccount.User.Value.id }, { "name", FacebookAccount.User.Value.name } };
+			else if (path == "me/friends" || path == "me/invitable_friends")
+				result.ResultDictionary = new Dictionary<string, object> { { "data", (path == "me/friends" ? FacebookAccount.Friends : FacebookAccount.InvitableFriends).Select(f => (object)new Dictionary<string, object> {
+					{ "id", f.id }, { "name", f.name },
+					{ "picture", new Dictionary<string, object> { { "data", new Dictionary<string, object> { { "url", "https://graph.facebook.com/" + f.id + "/picture" } } } } } }).ToList() } };
+			else result.Error = "Unknown path components: /" + path;
+			callback?.Invoke(result);
+		}
+
+		public static void AppRequest(string message, IEnumerable<string> to = null, IEnumerable<object> filters = null, IEnumerable<string> excludeIds = null,
+			int? maxRecipients = null, string data = "", string title = "", FacebookDelegate<IAppRequestResult> callback = null)
+		{
+			var result = new Result();
+			if (!IsLoggedIn) result.Error = "LoginRequired";
+			else
+			{
+				result.RequestID = "request" + ++requests;
+				result.To = to?.ToList() ?? new List<string>();
+				result.ResultDictionary = new Dictionary<string, object> { { "request", result.RequestID }, { "to", string.Join(",", result.To) } };
+			}
+			callback?.Invoke(result);
+		}
+	}
+}

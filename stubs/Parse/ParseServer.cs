@@ -1,0 +1,157 @@
+// Stands in for the game's Parse server, storage side: rows by class kept in memory, one live client object per
+// objectId, pointers between rows. Host and tests seed and inspect rows here (Reset, Add, Set, Find).
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Threading.Tasks;
+
+namespace Parse
+{
+	public static class ParseServer
+	{
+		public sealed record Pointer(string ClassName, string ObjectId);
+
+		public static int MinClientVersion;
+		public static int AdsPerDay = 10;
+
+		internal static readonly object Gate = new object();
+		static readonly Dictionary<string, List<Dictionary<string, object>>> classes = new Dictionary<string, List<Dictionary<string, object>>>();
+		static readonly Dictionary<string, Dictionary<string, object>> byId = new Dictionary<string, Dictionary<string, object>>();
+		static readonly Dictionary<string, ParseObject> live = new Dictionary<string, ParseObject>();
+		static int seq;
+
+		public static void Reset()
+		{
+			lock (Gate) { classes.Clear(); byId.Clear(); live.Clear(); seq = 0; ParseUser.CurrentUser = null; }
+		}
+
+		// a row of className; values may be ParseObjects or Pointers (stored as Pointers); returns its objectId
+		public static string Add(string className, IDictionary<string, object> fields)
+		{
+			lock (Gate)
+			{
+				var now = DateTime.UtcNow;
+				var id = "obj" + ++seq;
+				var row = new Dictionary<string, object> { { "objectId", id }, { "createdAt", now }, { "updatedAt", now } };
+				if (!classes.TryGetValue(className, out var list)) classes[className] = list = new List<Dictionary<string, object>>();
+				list.Add(row);
+				byId[id] = row;
+				Set(id, fields);
+				return id;
+			}
+		}
+
+		public static void Set(string objectId, IDictionary<string, object> fields)
+		{
+			lock (Gate)
+			{
+				var row = byId[objectId];
+				foreach (var kv in fields) row[kv.Key] = Encode(kv.Value);
+				row["updatedAt"] = DateTime.UtcNow;
+			}
+		}
+
+		// copies of the rows of className (with objectId, createdAt; pointers as Pointer)
+		public static List<Dictionary<string, object>> Find(string className, Func<IDictionary<string, object>, bool> where = null)
+		{
+			lock (Gate) return Rows(className).Where(r => where == null || where(r)).Select(r => new Dictionary<string, object>(r)).ToList();
+		}
+
+		internal static List<Dictionary<string, object>> Rows(string className)
+		{
+			return classes.TryGetValue(className, out var list) ? list : new List<Dictionary<string, object>>();
+		}
+
+		internal static Dictionary<string, object> Row(string objectId) { return objectId != null ? byId.GetValueOrDefault(objectId) : null; }
+
+		internal static Dictionary<string, object> FirstRow(string className, Func<Dictionary<string, object>, bool> where)
+		{
+			return Rows(className).FirstOrDefault(where);
+		}
+
+		internal static Task<T> Run<T>(Func<T> work)
+		{
+			lock (Gate)
+			{
+				try { return Task.FromResult(work()); }
+				catch (Exception e) { return Task.FromException<T>(e); }
+			}
+		}
+
+		internal static ParseObject Live(string objectId, string className)
+		{
+			if (live.TryGetValue(objectId, out var obj)) return obj;
+			obj = ParseObject.Make(className);
+			obj.ObjectId = objectId;
+			live[objectId] = obj;
+			if (byId.ContainsKey(objectId)) Load(obj);
+			return obj;
+		}
+
+		internal static void Load(ParseObject obj)
+		{
+			var row = Row(obj.ObjectId) ?? throw new Exception("Object not found.");
+			obj.data.Clear();
+			foreach (var kv in row)
+				if (kv.Key != "objectId" && kv.Key != "createdAt" && kv.Key != "updatedAt" && kv.Key != "password") obj.data[kv.Key] = kv.Value;
+			obj.CreatedAt = Convert.ToDateTime(row["createdAt"], CultureInfo.InvariantCulture);
+			obj.dirty.Clear();
+			obj.increments.Clear();
+		}
+
+		internal static void Save(ParseObject obj)
+		{
+			IEnumerable<string> keys = obj.dirty;
+			if (obj.ObjectId == null)
+			{
+				obj.ObjectId = Add(obj.ClassName, new Dictionary<string, object>());
+				obj.CreatedAt = (DateTime)byId[obj.ObjectId]["createdAt"];
+				live[obj.ObjectId] = obj;
+				keys = obj.data.Keys;
+			}
+			var row = Row(obj.ObjectId) ?? throw new Exception("Object not found.");
+			foreach (var key in keys.ToList())
+			{
+				if (obj.increments.TryGetValue(key, out var inc))
+					obj.data[key] = row[key] = (row.TryGetValue(key, out var v) && v != null ? Convert.ToInt64(v) : 0) + inc;
+				else
+					row[key] = Encode(obj.data[key]);
+			}
+			row["updatedAt"] = DateTime.UtcNow;
+			obj.dirty.Clear();
+			obj.increments.Clear();
+		}
+
+		static object Encode(object value)
+		{
+			if (value is Enum) return Convert.ToInt32(value);
+			if (!(value is ParseObject po)) return value;
+			if (po.ObjectId == null) Save(po);
+			return new Pointer(po.ClassName, po.ObjectId);
+		}
+
+		internal static object Decode(object value, Type type)
+		{
+			if (value is Pointer p) value = Live(p.ObjectId, p.ClassName);
+			if (type.IsInstanceOfType(value)) return value;
+			var t = Nullable.GetUnderlyingType(type) ?? type;
+			if (t.IsEnum) return value is string s ? Enum.Parse(t, s) : Enum.ToObject(t, Convert.ToInt64(value));
+			return Convert.ChangeType(value, t, CultureInfo.InvariantCulture);
+		}
+
+		internal static bool Same(object stored, object wanted)
+		{
+			if (wanted is ParseObject po) wanted = po.ObjectId == null ? null : new Pointer(po.ClassName, po.ObjectId);
+			if (IsNumber(stored) && IsNumber(wanted)) return Convert.ToDouble(stored) == Convert.ToDouble(wanted);
+			return Equals(stored, wanted);
+		}
+
+		static bool IsNumber(object x) { return x is int || x is long || x is double || x is float || x is short || x is byte || x is decimal; }
+
+		internal static readonly IComparer<object> ValueOrder = Comparer<object>.Create((x, y) =>
+			x == null ? (y == null ? 0 : -1) : y == null ? 1
+			: IsNumber(x) && IsNumber(y) ? Convert.ToDouble(x).CompareTo(Convert.ToDouble(y))
+			: Comparer<object>.Default.Compare(x, y));
+	}
+}

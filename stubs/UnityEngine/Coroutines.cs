@@ -1,0 +1,155 @@
+// Stand-in for Unity's coroutines and timers: headless StartCoroutine/StopCoroutine, yield instructions (null, a number,
+// WaitForSeconds, WaitForSecondsRealtime, WaitForEndOfFrame, nested IEnumerator/Coroutine, AsyncOperation, WWW) and Invoke timers.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+	public partial class YieldInstruction { }
+	public sealed partial class WaitForSeconds : YieldInstruction { internal float seconds; public WaitForSeconds(float seconds) { this.seconds = seconds; } }
+	public partial class WaitForSecondsRealtime : YieldInstruction { internal float seconds; public WaitForSecondsRealtime(float time) { seconds = time; } }
+	public sealed partial class WaitForEndOfFrame : YieldInstruction { }
+	public sealed partial class WaitForFixedUpdate : YieldInstruction { }
+
+	public sealed partial class Coroutine : YieldInstruction
+	{
+		internal MonoBehaviour owner;
+		internal string method;
+		internal IEnumerator root;
+		internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
+		internal bool done, endOfFrame;
+		internal int frame;
+		internal Func<bool> waitUntil;
+		internal Coroutine waiter;
+	}
+
+	// A scene load in progress: progress rises over frames to 0.9, the scene activates (when allowed) and isDone turns true.
+	public partial class AsyncOperation : YieldInstruction
+	{
+		internal string scene;
+		public bool isDone { get; internal set; }
+		public float progress { get; internal set; }
+		public bool allowSceneActivation { get; set; } = true;
+		public int priority { get; set; }
+		internal void Tick()
+		{
+			progress = Mathf.Min(0.9f, progress + 0.3f);
+			if (progress < 0.9f || !allowSceneActivation) return;
+			Headless.asyncOps.Remove(this);
+			Headless.pendingScene = scene;
+			Headless.LoadNow();
+			progress = 1; isDone = true;
+		}
+	}
+
+	public partial class MonoBehaviour
+	{
+		public Coroutine StartCoroutine(IEnumerator routine) { return Headless.Start(this, routine, null); }
+		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
+		public Coroutine StartCoroutine(string methodName, object value)
+		{
+			var m = Messages.Find(GetType(), methodName);
+			if (m == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
+			return Headless.Start(this, (IEnumerator)m.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { value }), methodName);
+		}
+		public void StopCoroutine(string methodName) { Headless.Stop(c => c.owner == this && c.method == methodName); }
+		public void StopCoroutine(IEnumerator routine) { Headless.Stop(c => c.owner == this && c.root == routine); }
+		public void StopCoroutine(Coroutine routine) { Headless.Stop(c => c == routine); }
+		public void StopAllCoroutines() { Headless.Stop(c => c.owner == this); }
+
+		public void Invoke(string methodName, float time) { Headless.invokes.Add(new Headless.Timer { mb = this, method = methodName, at = Time.time + time }); }
+		public void InvokeRepeating(string methodName, float time, float repeatRate) { Headless.invokes.Add(new Headless.Timer { mb = this, method = methodName, at = Time.time + time, rate = repeatRate }); }
+		public void CancelInvoke() { Headless.invokes.RemoveAll(t => t.mb == this); }
+		public void CancelInvoke(string methodName) { Headless.invokes.RemoveAll(t => t.mb == this && t.method == methodName); }
+		public bool IsInvoking() { return Headless.invokes.Any(t => t.mb == this); }
+		public bool IsInvoking(string methodName) { return Headless.invokes.Any(t => t.mb == this && t.method == methodName); }
+	}
+
+	public static partial class Headless
+	{
+		internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
+		internal static readonly List<Timer> invokes = new List<Timer>();
+		internal static readonly List<AsyncOperation> asyncOps = new List<AsyncOperation>();
+		internal class Timer { public MonoBehaviour mb; public string method; public float at, rate; }
+
+		internal static Coroutine Start(MonoBehaviour mb, IEnumerator routine, string method)
+		{
+			if (routine == null) return null;
+			if (!mb.go.activeInHierarchy)
+			{
+				Debug.LogError("Coroutine couldn't be started because the the game object '" + mb.name + "' is inactive!");
+				return null;
+			}
+			var co = new Coroutine { owner = mb, method = method, root = routine };
+			co.stack.Push(routine);
+			coroutines.Add(co);
+			Step(co);
+			return co;
+		}
+
+		internal static void Stop(Func<Coroutine, bool> which)
+		{
+			foreach (var co in coroutines.Where(which).ToList()) { co.done = true; coroutines.Remove(co); }
+		}
+
+		// Runs the coroutine until its next yield and notes what it waits for.
+		static void Step(Coroutine co)
+		{
+			co.waitUntil = null; co.endOfFrame = false; co.frame = Time.frameCount;
+			while (!co.done)
+			{
+				var top = co.stack.Peek();
+				bool moved;
+				try { moved = top.MoveNext(); }
+				catch (Exception e) { Debug.LogException(e); moved = false; co.stack.Clear(); }
+				if (co.done) return;
+				if (!moved)
+				{
+					co.stack.Pop();
+					if (co.stack.Count == 0)
+					{
+						co.done = true; coroutines.Remove(co);
+						if (co.waiter != null && !co.waiter.done && co.waiter.frame < Time.frameCount) Step(co.waiter);
+					}
+					continue;
+				}
+				switch (top.Current)
+				{
+					case IEnumerator nested: co.stack.Push(nested); continue;
+					case WaitForSeconds w: { float at = Time.time + w.seconds; co.waitUntil = () => Time.time >= at; break; }
+					case WaitForSecondsRealtime w: { float at = Time.realtimeSinceStartup + w.seconds; co.waitUntil = () => Time.realtimeSinceStartup >= at; break; }
+					case WaitForEndOfFrame _: co.endOfFrame = true; break;
+					case Coroutine c: c.waiter = co; co.waitUntil = () => c.done; break;
+					case AsyncOperation op: co.waitUntil = () => op.isDone; break;
+					case WWW www: co.waitUntil = () => www.isDone; break;
+				}
+				return;
+			}
+		}
+
+		static void RunCoroutines(bool endOfFrame)
+		{
+			foreach (var co in coroutines.ToArray())
+			{
+				if (co.done) continue;
+				if (co.owner.destroyed || !co.owner.go.activeInHierarchy) { co.done = true; coroutines.Remove(co); continue; }
+				if (co.endOfFrame != endOfFrame || (!endOfFrame && co.frame >= Time.frameCount)) continue;
+				if (co.waitUntil == null || co.waitUntil()) Step(co);
+			}
+		}
+
+		static void RunInvokes()
+		{
+			foreach (var t in invokes.ToArray())
+			{
+				if (t.at > Time.time || !invokes.Contains(t)) continue;
+				if (t.mb.destroyed) { invokes.Remove(t); continue; }
+				if (t.rate > 0) t.at += t.rate; else invokes.Remove(t);
+				if (Messages.Find(t.mb.GetType(), t.method) == null) Debug.LogError("Trying to Invoke method: " + t.mb.GetType().Name + "." + t.method + " couldn't be called.");
+				else Messages.Call(t.mb, t.method);
+			}
+		}
+	}
+}

@@ -1,0 +1,234 @@
+// Stand-in for Unity's GameObject, Component, Behaviour and MonoBehaviour: headless objects with tag, layer, activation
+// (Awake/OnEnable/OnDisable), components, lookups by name and tag, and SendMessage/BroadcastMessage by method name.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+
+namespace UnityEngine
+{
+	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
+
+	public sealed partial class GameObject : Object
+	{
+		[NonSerialized] internal readonly List<Component> components = new List<Component>();
+		[NonSerialized] internal bool activeSelf_ = true, inScene = !Headless.loadingTemplate, keepOnLoad;
+		[NonSerialized] Transform transform_;
+		public string tag { get; set; } = "Untagged";
+		public int layer { get; set; }
+
+		public GameObject() : this("New Game Object") { }
+		public GameObject(string name, params Type[] components)
+		{
+			this.name = name;
+			transform_ = (Transform)AddComponentRaw(components.Contains(typeof(RectTransform)) ? typeof(RectTransform) : typeof(Transform));
+			if (inScene) Headless.objects.Add(this);
+			foreach (var t in components) if (!typeof(Transform).IsAssignableFrom(t)) AddComponent(t);
+		}
+
+		public GameObject gameObject { get { return this; } }
+		public Transform transform { get { return transform_; } }
+		public bool activeSelf { get { return activeSelf_; } }
+		public bool activeInHierarchy { get { return activeSelf_ && (transform_.parent == null || transform_.parent.gameObject.activeInHierarchy); } }
+		public bool CompareTag(string tag) { return this.tag == tag; }
+
+		public void SetActive(bool value)
+		{
+			if (activeSelf_ == value) return;
+			bool was = activeInHierarchy;
+			activeSelf_ = value;
+			if (was && !activeInHierarchy) Headless.Deactivate(this);
+			else if (!was && activeInHierarchy) Headless.Activate(this);
+		}
+
+		internal Component AddComponentRaw(Type type)
+		{
+			foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
+				foreach (var req in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
+					if (req != null && GetComponent(req) == null) AddComponentRaw(req);
+			if (type == typeof(RectTransform) && transform_ != null && !(transform_ is RectTransform)) return transform_ = RectTransform.Replace(transform_);
+			var c = (Component)Cloner.New(type);
+			c.go = this;
+			components.Add(c);
+			if (c is MonoBehaviour mb && inScene) Headless.behaviours.Add(mb);
+			return c;
+		}
+		public Component AddComponent(Type type)
+		{
+			var c = AddComponentRaw(type);
+			if (inScene && activeInHierarchy && !Headless.quiet) Headless.Wake(c);
+			return c;
+		}
+		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
+
+		public Component GetComponent(Type type) { foreach (var c in components) if (!c.destroyed && type.IsInstanceOfType(c)) return c; return null; }
+		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
+		public Component GetComponent(string type) { return components.FirstOrDefault(c => !c.destroyed && c.GetType().Name == type); }
+		public Component[] GetComponents(Type type) { return components.Where(c => !c.destroyed && type.IsInstanceOfType(c)).ToArray(); }
+		public T[] GetComponents<T>() { return components.Where(c => !c.destroyed && c is T).Cast<T>().ToArray(); }
+		public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(GetComponents<T>()); }
+		public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
+		public T GetComponentInChildren<T>(bool includeInactive) { return GetComponentsInChildren<T>(includeInactive).FirstOrDefault(); }
+		public Component GetComponentInChildren(Type type) { return GetComponentsInChildren(type, false).FirstOrDefault(); }
+		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
+		public T[] GetComponentsInChildren<T>(bool includeInactive) { return GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray(); }
+		public void GetComponentsInChildren<T>(bool includeInactive, List<T> result) { result.Clear(); result.AddRange(GetComponentsInChildren<T>(includeInactive)); }
+		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
+		{
+			var list = new List<Component>();
+			Collect(this, type, includeInactive, list);
+			return list.ToArray();
+		}
+		static void Collect(GameObject go, Type type, bool inactive, List<Component> list)
+		{
+			if (!inactive && !go.activeInHierarchy) return;
+			list.AddRange(go.GetComponents(type));
+			foreach (Transform child in go.transform) Collect(child.gameObject, type, inactive, list);
+		}
+		public T GetComponentInParent<T>() { for (var t = transform; t != null; t = t.parent) { var c = t.gameObject.GetComponent<T>(); if (c != null && t.gameObject.activeInHierarchy) return c; } return default(T); }
+		public T[] GetComponentsInParent<T>(bool includeInactive = false)
+		{
+			var list = new List<T>();
+			for (var t = transform; t != null; t = t.parent) if (includeInactive || t.gameObject.activeInHierarchy) list.AddRange(t.gameObject.GetComponents<T>());
+			return list.ToArray();
+		}
+
+		public static GameObject Find(string name)
+		{
+			var parts = name.TrimStart('/').Split(new[] { '/' }, 2);
+			foreach (var go in Headless.objects)
+			{
+				if (go.destroyed || !go.activeInHierarchy || go.name != parts[0]) continue;
+				if (parts.Length == 1) return go;
+				var t = go.transform.Find(parts[1]);
+				if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
+			}
+			return null;
+		}
+		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
+		public static GameObject FindGameObjectWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
+		public static GameObject[] FindGameObjectsWithTag(string tag)
+		{
+			return Headless.objects.Where(go => !go.destroyed && go.activeInHierarchy && go.tag == tag).ToArray();
+		}
+
+		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
+		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
+		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
+		public void SendMessage(string methodName, object value, SendMessageOptions options)
+		{
+			if (!Messages.Send(this, methodName, value) && options == SendMessageOptions.RequireReceiver)
+				Debug.LogError("SendMessage " + methodName + " has no receiver!");
+		}
+		public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
+		public void BroadcastMessage(string methodName, object parameter) { BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver); }
+		public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
+		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
+		{
+			if (!Broadcast(this, methodName, parameter) && options == SendMessageOptions.RequireReceiver)
+				Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
+		}
+		static bool Broadcast(GameObject go, string method, object arg)
+		{
+			if (!go.activeInHierarchy) return false;
+			bool any = Messages.Send(go, method, arg);
+			foreach (Transform child in go.transform.Cast<Transform>().ToList()) any |= Broadcast(child.gameObject, method, arg);
+			return any;
+		}
+		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+		{
+			bool any = false;
+			for (var t = transform; t != null; t = t.parent) any |= Messages.Send(t.gameObject, methodName, value);
+			if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessageUpwards " + methodName + " has no receiver!");
+		}
+	}
+
+	public partial class Component : Object
+	{
+		[NonSerialized] internal GameObject go;
+		public GameObject gameObject { get { return go; } }
+		public Transform transform { get { return go.transform; } }
+		public override string name { get { return go.name; } set { go.name = value; } }
+		public string tag { get { return go.tag; } set { go.tag = value; } }
+		public bool CompareTag(string tag) { return go.tag == tag; }
+		public Component GetComponent(Type type) { return go.GetComponent(type); }
+		public T GetComponent<T>() { return go.GetComponent<T>(); }
+		public Component GetComponent(string type) { return go.GetComponent(type); }
+		public T[] GetComponents<T>() { return go.GetComponents<T>(); }
+		public Component[] GetComponents(Type type) { return go.GetComponents(type); }
+		public T GetComponentInChildren<T>(bool includeInactive = false) { return go.GetComponentInChildren<T>(includeInactive); }
+		public Component GetComponentInChildren(Type type) { return go.GetComponentInChildren(type); }
+		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return go.GetComponentsInChildren<T>(includeInactive); }
+		public void GetComponentsInChildren<T>(bool includeInactive, List<T> result) { go.GetComponentsInChildren(includeInactive, result); }
+		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return go.GetComponentsInChildren(type, includeInactive); }
+		public T GetComponentInParent<T>() { return go.GetComponentInParent<T>(); }
+		public T[] GetComponentsInParent<T>(bool includeInactive = false) { return go.GetComponentsInParent<T>(includeInactive); }
+		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { go.SendMessage(methodName, value, options); }
+		public void SendMessage(string methodName, SendMessageOptions options) { go.SendMessage(methodName, null, options); }
+		public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { go.BroadcastMessage(methodName, parameter, options); }
+		public void BroadcastMessage(string methodName, SendMessageOptions options) { go.BroadcastMessage(methodName, null, options); }
+		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { go.SendMessageUpwards(methodName, value, options); }
+	}
+
+	public partial class Behaviour : Component
+	{
+		bool enabled_ = true;
+		public bool enabled
+		{
+			get { return enabled_; }
+			set
+			{
+				if (enabled_ == value) return;
+				enabled_ = value;
+				if (this is MonoBehaviour mb && go.inScene && go.activeInHierarchy && mb.awoken && !destroyed)
+					Messages.Call0(mb, value ? "OnEnable" : "OnDisable");
+			}
+		}
+		public bool isActiveAndEnabled { get { return enabled_ && go.activeInHierarchy; } }
+	}
+
+	public partial class MonoBehaviour : Behaviour
+	{
+		[NonSerialized] internal bool awoken, started;
+		public static void print(object message) { Debug.Log(message); }
+	}
+
+	// Calls script methods by name as Unity does: any access level, declared on the class or a base class.
+	static class Messages
+	{
+		static readonly Dictionary<(Type, string), MethodInfo> cache = new Dictionary<(Type, string), MethodInfo>();
+		static readonly Dictionary<(Type, string), MethodInfo> cache0 = new Dictionary<(Type, string), MethodInfo>();
+		public static MethodInfo Find(Type type, string name, bool noArg = false)
+		{
+			var c = noArg ? cache0 : cache;
+			if (c.TryGetValue((type, name), out var m)) return m;
+			for (var t = type; t != null && m == null; t = t.BaseType)
+				m = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+					.Where(x => x.Name == name && x.GetParameters().Length <= (noArg ? 0 : 1)).OrderBy(x => x.GetParameters().Length).FirstOrDefault();
+			return c[(type, name)] = m;
+		}
+		// A script callback without argument (Awake, Update, ...): only a parameterless method of that name.
+		public static void Call0(MonoBehaviour mb, string name) { if (Find(mb.GetType(), name, true) != null) Call(mb, name); }
+		public static bool Call(MonoBehaviour mb, string name, object arg = null)
+		{
+			var m = Find(mb.GetType(), name);
+			if (m == null) return false;
+			var ps = m.GetParameters();
+			try
+			{
+				var r = m.Invoke(mb, ps.Length == 0 ? null : new[] { arg ?? (ps[0].ParameterType.IsValueType ? Activator.CreateInstance(ps[0].ParameterType) : null) });
+				if (r is System.Collections.IEnumerator e) mb.StartCoroutine(e);
+			}
+			catch (TargetInvocationException ex) { Debug.LogException(ex.InnerException); }
+			return true;
+		}
+		public static bool Send(GameObject go, string name, object arg)
+		{
+			bool any = false;
+			if (go.activeInHierarchy)
+				foreach (var c in go.components.ToList())
+					if (c is MonoBehaviour mb && !mb.destroyed && mb.awoken) any |= Call(mb, name, arg);
+			return any;
+		}
+	}
+}

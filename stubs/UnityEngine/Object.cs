@@ -1,0 +1,198 @@
+// Stand-in for Unity's UnityEngine.Object and the serialization attributes: headless object identity, Instantiate (deep copy with
+// references remapped into the copy), deferred Destroy, DontDestroyOnLoad, FindObject(s)OfType, and Unity's "== null" for destroyed objects.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+
+namespace UnityEngine
+{
+	public partial class Object
+	{
+		static int nextId;
+		[NonSerialized] internal int id = ++nextId;
+		[NonSerialized] internal bool destroyed;
+		[NonSerialized] string name_;
+		public virtual string name { get { return name_; } set { name_ = value; } }
+		public HideFlags hideFlags { get; set; }
+
+		public int GetInstanceID() { return id; }
+		public override string ToString() { return name + " (" + GetType().Name + ")"; }
+		public override int GetHashCode() { return id; }
+		public override bool Equals(object o) { return o is Object x ? this == x : o == null && Dead(this); }
+		static bool Dead(Object o) { return (object)o == null || o.destroyed; }
+		public static bool operator ==(Object a, Object b) { return Dead(a) || Dead(b) ? Dead(a) && Dead(b) : ReferenceEquals(a, b); }
+		public static bool operator !=(Object a, Object b) { return !(a == b); }
+		public static implicit operator bool(Object o) { return !Dead(o); }
+
+		public static Object Instantiate(Object original) { return Cloner.Clone(original, null, false); }
+		public static Object Instantiate(Object original, Transform parent) { return Cloner.Clone(original, parent, false); }
+		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) { return Cloner.Clone(original, parent, instantiateInWorldSpace); }
+		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Cloner.Clone(original, null, false, position, rotation); }
+		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) { return Cloner.Clone(original, parent, false, position, rotation); }
+		public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Clone(original, null, false); }
+		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Cloner.Clone(original, parent, false); }
+		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Cloner.Clone(original, parent, worldPositionStays); }
+		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Cloner.Clone(original, null, false, position, rotation); }
+		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Cloner.Clone(original, parent, false, position, rotation); }
+
+		public static void Destroy(Object obj) { Destroy(obj, 0f); }
+		public static void Destroy(Object obj, float t) { if (obj) Headless.destroyQueue.Add((obj, Time.time + t)); }
+		public static void DestroyImmediate(Object obj) { Headless.DestroyNow(obj); }
+		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { Headless.DestroyNow(obj); }
+		public static void DontDestroyOnLoad(Object target)
+		{
+			var go = target as GameObject ?? (target as Component)?.gameObject;
+			if (go) go.transform.root.gameObject.keepOnLoad = true;
+		}
+
+		public static Object FindObjectOfType(Type type) { return FindObjectsOfType(type).FirstOrDefault(); }
+		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
+		public static T[] FindObjectsOfType<T>() where T : Object { return FindObjectsOfType(typeof(T)).Cast<T>().ToArray(); }
+		public static Object[] FindObjectsOfType(Type type)
+		{
+			var found = new List<Object>();
+			foreach (var go in Headless.objects)
+			{
+				if (go.destroyed || !go.activeInHierarchy) continue;
+				if (type.IsInstanceOfType(go)) found.Add(go);
+				foreach (var c in go.components)
+					if (type.IsInstanceOfType(c)) found.Add(c);
+			}
+			var arr = (Object[])Array.CreateInstance(type, found.Count);
+			for (int i = 0; i < found.Count; i++) arr[i] = found[i];
+			return arr;
+		}
+
+		internal Object ShallowCopy() { var o = (Object)MemberwiseClone(); o.id = ++nextId; return o; }
+	}
+
+	public partial class ScriptableObject : Object
+	{
+		public static T CreateInstance<T>() where T : ScriptableObject { return (T)Cloner.New(typeof(T)); }
+	}
+
+	public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSave = 52, HideAndDontSave = 61 }
+
+	[AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
+	[AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
+	[AttributeUsage(AttributeTargets.Field)] public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
+	[AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
+	[AttributeUsage(AttributeTargets.Field)] public sealed class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
+	[AttributeUsage(AttributeTargets.Field)] public sealed class TextAreaAttribute : Attribute { public TextAreaAttribute() { } public TextAreaAttribute(int minLines, int maxLines) { } }
+	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public sealed class SpaceAttribute : Attribute { public SpaceAttribute() { } public SpaceAttribute(float height) { } }
+	[AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
+	[AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
+	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+	public sealed class RequireComponent : Attribute
+	{
+		public Type m_Type0, m_Type1, m_Type2;
+		public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
+		public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
+	}
+
+	// Copies objects as Unity's Instantiate does: a GameObject (or a component's GameObject) with its whole hierarchy; serialized
+	// field values are copied deeply and references to objects inside the copied hierarchy point into the copy.
+	static class Cloner
+	{
+		public static Object Clone(Object original, Transform parent, bool worldStays, Vector3? pos = null, Quaternion? rot = null)
+		{
+			if (!original) throw new ArgumentException("The Object you want to instantiate is null.");
+			var srcGo = original as GameObject ?? (original as Component)?.gameObject;
+			if (srcGo == null) { var copy = original.ShallowCopy(); copy.name = original.name + "(Clone)"; return copy; }
+			var map = new Dictionary<Object, Object>();
+			GameObject copyGo;
+			using (Headless.Quiet())
+			{
+				copyGo = CopyTree(srcGo, map);
+				foreach (var kv in map)
+					if (kv.Key is Component c && !(c is Transform)) CopyFields(c, (Component)kv.Value, map, c.GetType().Assembly == typeof(Object).Assembly);
+			}
+			copyGo.name = srcGo.name + "(Clone)";
+			var t = copyGo.transform;
+			if (parent != null) t.SetParent(parent, worldStays);
+			if (pos.HasValue) { t.position = pos.Value; t.rotation = rot.Value; }
+			Headless.Activate(copyGo);
+			return map[original];
+		}
+
+		static GameObject CopyTree(GameObject src, Dictionary<Object, Object> map)
+		{
+			var go = new GameObject(src.name);
+			go.tag = src.tag; go.layer = src.layer; go.activeSelf_ = src.activeSelf;
+			var st = src.transform;
+			if (st is RectTransform) go.AddComponent<RectTransform>();
+			var t = go.transform;
+			t.localPosition = st.localPosition; t.localRotation = st.localRotation; t.localScale = st.localScale;
+			map[src] = go; map[st] = t;
+			if (st is RectTransform) CopyFields(st, t, map, true);
+			foreach (var c in src.components)
+				if (!(c is Transform)) map[c] = go.AddComponentRaw(c.GetType());
+			foreach (Transform child in st) CopyTree(child.gameObject, map).transform.SetParent(t, false);
+			return go;
+		}
+
+		public static bool Serialized(FieldInfo f, bool engine)
+		{
+			if (f.IsStatic || f.IsInitOnly || f.IsLiteral || f.IsDefined(typeof(NonSerializedAttribute)) || typeof(Delegate).IsAssignableFrom(f.FieldType)) return false;
+			return engine || f.IsPublic || f.IsDefined(typeof(SerializeField));
+		}
+
+		public static IEnumerable<FieldInfo> Fields(Type t, Type stop)
+		{
+			for (; t != null && t != stop && t != typeof(object); t = t.BaseType)
+				foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+					yield return f;
+		}
+
+		static void CopyFields(object src, object dst, Dictionary<Object, Object> map, bool engine)
+		{
+			var stop = src is RectTransform ? typeof(Transform) : src is Component ? typeof(Component) : typeof(object);
+			foreach (var f in Fields(src.GetType(), stop))
+			{
+				bool eng = engine || f.DeclaringType.Assembly == typeof(Object).Assembly;
+				if (Serialized(f, eng)) { var v = CopyValue(f.GetValue(src), map, eng); if (v != Skip) f.SetValue(dst, v); }
+			}
+		}
+
+		// Unity copies serialized values only: Objects (remapped), primitives, strings, enums, arrays/lists of those and
+		// [Serializable] classes/structs of the game or the engine; anything else (delegates, dictionaries, ...) starts fresh.
+		static object CopyValue(object v, Dictionary<Object, Object> map, bool engine)
+		{
+			if (v == null || v is string || v.GetType().IsPrimitive || v.GetType().IsEnum) return v;
+			if (v is Object o) return o != null && map.TryGetValue(o, out var m) ? m : v;
+			var t = v.GetType();
+			var elem = t.IsArray ? t.GetElementType() : t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? t.GetGenericArguments()[0] : null;
+			if (elem != null)
+			{
+				if (typeof(Delegate).IsAssignableFrom(elem)) return Skip;
+				var src = (IList)v;
+				var r = t.IsArray ? (IList)Array.CreateInstance(elem, src.Count) : (IList)Activator.CreateInstance(t);
+				for (int i = 0; i < src.Count; i++)
+				{
+					var e = CopyValue(src[i], map, engine);
+					if (t.IsArray) r[i] = e == Skip ? null : e; else r.Add(e == Skip ? null : e);
+				}
+				return r;
+			}
+			if (t.Namespace != null && t.Namespace.StartsWith("System")) return Skip;
+			if (t.IsValueType && t.Assembly == typeof(Object).Assembly) return v;
+			if (t.IsDefined(typeof(SerializableAttribute), false) || t.Assembly == typeof(Object).Assembly)
+			{
+				var r = t.IsValueType ? v : New(t);
+				foreach (var f in Fields(t, typeof(object)))
+					if (Serialized(f, engine)) { var e = CopyValue(f.GetValue(v), map, engine); if (e != Skip) f.SetValue(r, e); }
+				return r;
+			}
+			return Skip;
+		}
+
+		static readonly object Skip = new object();
+		public static object New(Type t)
+		{
+			return t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+				? Activator.CreateInstance(t, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
+		}
+	}
+}
