@@ -1,5 +1,5 @@
 // Stand-in for Unity's coroutines and timers: headless StartCoroutine/StopCoroutine, yield instructions (null, a number,
-// WaitForSeconds, WaitForSecondsRealtime, WaitForEndOfFrame, nested IEnumerator/Coroutine, AsyncOperation, WWW) and Invoke timers.
+// WaitForSeconds, WaitForEndOfFrame, nested IEnumerator/Coroutine, AsyncOperation, WWW) and Invoke timers.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -9,9 +9,7 @@ namespace UnityEngine
 {
 	public partial class YieldInstruction { }
 	public sealed partial class WaitForSeconds : YieldInstruction { internal float seconds; public WaitForSeconds(float seconds) { this.seconds = seconds; } }
-	public partial class WaitForSecondsRealtime : YieldInstruction { internal float seconds; public WaitForSecondsRealtime(float time) { seconds = time; } }
 	public sealed partial class WaitForEndOfFrame : YieldInstruction { }
-	public sealed partial class WaitForFixedUpdate : YieldInstruction { }
 
 	public sealed partial class Coroutine : YieldInstruction
 	{
@@ -32,7 +30,6 @@ namespace UnityEngine
 		public bool isDone { get; internal set; }
 		public float progress { get; internal set; }
 		public bool allowSceneActivation { get; set; } = true;
-		public int priority { get; set; }
 		internal void Tick()
 		{
 			progress = Mathf.Min(0.9f, progress + 0.3f);
@@ -63,7 +60,6 @@ namespace UnityEngine
 		public void InvokeRepeating(string methodName, float time, float repeatRate) { Headless.invokes.Add(new Headless.Timer { mb = this, method = methodName, at = Time.time + time, rate = repeatRate }); }
 		public void CancelInvoke() { Headless.invokes.RemoveAll(t => t.mb == this); }
 		public void CancelInvoke(string methodName) { Headless.invokes.RemoveAll(t => t.mb == this && t.method == methodName); }
-		public bool IsInvoking() { return Headless.invokes.Any(t => t.mb == this); }
 		public bool IsInvoking(string methodName) { return Headless.invokes.Any(t => t.mb == this && t.method == methodName); }
 	}
 
@@ -79,7 +75,7 @@ namespace UnityEngine
 			if (routine == null) return null;
 			if (!mb.go.activeInHierarchy)
 			{
-				Debug.LogError("Coroutine couldn't be started because the the game object '" + mb.name + "' is inactive!");
+				Debug.LogError("Coroutine couldn't be started because the game object '" + mb.name + "' is inactive!");
 				return null;
 			}
 			var co = new Coroutine { owner = mb, method = method, root = routine };
@@ -103,7 +99,7 @@ namespace UnityEngine
 				var top = co.stack.Peek();
 				bool moved;
 				try { moved = top.MoveNext(); }
-				catch (Exception e) { Debug.LogException(e); moved = false; co.stack.Clear(); }
+				catch (Exception e) { Debug.LogException(e); co.done = true; coroutines.Remove(co); return; }
 				if (co.done) return;
 				if (!moved)
 				{
@@ -119,7 +115,6 @@ namespace UnityEngine
 				{
 					case IEnumerator nested: co.stack.Push(nested); continue;
 					case WaitForSeconds w: { float at = Time.time + w.seconds; co.waitUntil = () => Time.time >= at; break; }
-					case WaitForSecondsRealtime w: { float at = Time.realtimeSinceStartup + w.seconds; co.waitUntil = () => Time.realtimeSinceStartup >= at; break; }
 					case WaitForEndOfFrame _: co.endOfFrame = true; break;
 					case Coroutine c: c.waiter = co; co.waitUntil = () => c.done; break;
 					case AsyncOperation op: co.waitUntil = () => op.isDone; break;

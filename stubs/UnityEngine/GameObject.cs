@@ -44,8 +44,7 @@ namespace UnityEngine
 		internal Component AddComponentRaw(Type type)
 		{
 			foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (var req in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
-					if (req != null && GetComponent(req) == null) AddComponentRaw(req);
+				if (GetComponent(r.m_Type0) == null) AddComponentRaw(r.m_Type0);
 			if (type == typeof(RectTransform) && transform_ != null && !(transform_ is RectTransform)) return transform_ = RectTransform.Replace(transform_);
 			var c = (Component)Cloner.New(type);
 			c.go = this;
@@ -63,27 +62,19 @@ namespace UnityEngine
 
 		public Component GetComponent(Type type) { foreach (var c in components) if (!c.destroyed && type.IsInstanceOfType(c)) return c; return null; }
 		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
-		public Component GetComponent(string type) { return components.FirstOrDefault(c => !c.destroyed && c.GetType().Name == type); }
-		public Component[] GetComponents(Type type) { return components.Where(c => !c.destroyed && type.IsInstanceOfType(c)).ToArray(); }
 		public T[] GetComponents<T>() { return components.Where(c => !c.destroyed && c is T).Cast<T>().ToArray(); }
-		public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(GetComponents<T>()); }
-		public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
-		public T GetComponentInChildren<T>(bool includeInactive) { return GetComponentsInChildren<T>(includeInactive).FirstOrDefault(); }
-		public Component GetComponentInChildren(Type type) { return GetComponentsInChildren(type, false).FirstOrDefault(); }
-		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive) { return GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray(); }
-		public void GetComponentsInChildren<T>(bool includeInactive, List<T> result) { result.Clear(); result.AddRange(GetComponentsInChildren<T>(includeInactive)); }
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
+		public T GetComponentInChildren<T>(bool includeInactive = false) { return GetComponentsInChildren<T>(includeInactive).FirstOrDefault(); }
+		public T[] GetComponentsInChildren<T>(bool includeInactive = false)
 		{
-			var list = new List<Component>();
-			Collect(this, type, includeInactive, list);
+			var list = new List<T>();
+			Collect(this, includeInactive, list);
 			return list.ToArray();
 		}
-		static void Collect(GameObject go, Type type, bool inactive, List<Component> list)
+		static void Collect<T>(GameObject go, bool inactive, List<T> list)
 		{
 			if (!inactive && !go.activeInHierarchy) return;
-			list.AddRange(go.GetComponents(type));
-			foreach (Transform child in go.transform) Collect(child.gameObject, type, inactive, list);
+			list.AddRange(go.GetComponents<T>());
+			foreach (Transform child in go.transform) Collect(child.gameObject, inactive, list);
 		}
 		public T GetComponentInParent<T>() { for (var t = transform; t != null; t = t.parent) { var c = t.gameObject.GetComponent<T>(); if (c != null && t.gameObject.activeInHierarchy) return c; } return default(T); }
 		public T[] GetComponentsInParent<T>(bool includeInactive = false)
@@ -112,18 +103,14 @@ namespace UnityEngine
 			return Headless.objects.Where(go => !go.destroyed && go.activeInHierarchy && go.tag == tag).ToArray();
 		}
 
-		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
-		public void SendMessage(string methodName, object value, SendMessageOptions options)
+		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
 		{
 			if (!Messages.Send(this, methodName, value) && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
-		public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string methodName, object parameter) { BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver); }
 		public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
-		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
+		public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
 		{
 			if (!Broadcast(this, methodName, parameter) && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
@@ -153,14 +140,9 @@ namespace UnityEngine
 		public bool CompareTag(string tag) { return go.tag == tag; }
 		public Component GetComponent(Type type) { return go.GetComponent(type); }
 		public T GetComponent<T>() { return go.GetComponent<T>(); }
-		public Component GetComponent(string type) { return go.GetComponent(type); }
 		public T[] GetComponents<T>() { return go.GetComponents<T>(); }
-		public Component[] GetComponents(Type type) { return go.GetComponents(type); }
 		public T GetComponentInChildren<T>(bool includeInactive = false) { return go.GetComponentInChildren<T>(includeInactive); }
-		public Component GetComponentInChildren(Type type) { return go.GetComponentInChildren(type); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return go.GetComponentsInChildren<T>(includeInactive); }
-		public void GetComponentsInChildren<T>(bool includeInactive, List<T> result) { go.GetComponentsInChildren(includeInactive, result); }
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return go.GetComponentsInChildren(type, includeInactive); }
 		public T GetComponentInParent<T>() { return go.GetComponentInParent<T>(); }
 		public T[] GetComponentsInParent<T>(bool includeInactive = false) { return go.GetComponentsInParent<T>(includeInactive); }
 		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { go.SendMessage(methodName, value, options); }
@@ -190,7 +172,6 @@ namespace UnityEngine
 	public partial class MonoBehaviour : Behaviour
 	{
 		[NonSerialized] internal bool awoken, started;
-		public static void print(object message) { Debug.Log(message); }
 	}
 
 	// Calls script methods by name as Unity does: any access level, declared on the class or a base class.
@@ -219,7 +200,7 @@ namespace UnityEngine
 				var r = m.Invoke(mb, ps.Length == 0 ? null : new[] { arg ?? (ps[0].ParameterType.IsValueType ? Activator.CreateInstance(ps[0].ParameterType) : null) });
 				if (r is System.Collections.IEnumerator e) mb.StartCoroutine(e);
 			}
-			catch (TargetInvocationException ex) { Debug.LogException(ex.InnerException); }
+			catch (Exception ex) { Debug.LogException(ex is TargetInvocationException ? ex.InnerException : ex); }
 			return true;
 		}
 		public static bool Send(GameObject go, string name, object arg)

@@ -35,7 +35,7 @@ namespace UnityEngine
 			objects.Clear(); behaviours.Clear(); destroyQueue.Clear(); coroutines.Clear(); invokes.Clear(); asyncOps.Clear();
 			sceneOrder.Clear(); pendingScene = null; Application.loadedLevelName = ""; SceneHook = null; Log = null;
 			keysDown.Clear(); keysHeld.Clear(); keysUp.Clear(); keysPressed.Clear(); mouseHeld = mouseWas = false; MousePosition = Vector3.zero;
-			Time.time = Time.unscaledTime = Time.realtimeSinceStartup = Time.deltaTime = Time.unscaledDeltaTime = 0; Time.timeScale = 1; Time.frameCount = 0;
+			Time.time = Time.realtimeSinceStartup = Time.deltaTime = Time.unscaledDeltaTime = 0; Time.timeScale = 1; Time.frameCount = 0;
 			PlayerPrefsPath = null; PlayerPrefs.Clear(); QuitRequested = false; guiPresses.Clear(); AudioSource.OneShots.Clear();
 			Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork; OpenedUrls.Clear(); Resources.cache.Clear(); Random.InitState(Environment.TickCount);
 			Physics.contacts.Clear(); MainScheduler.Instance.Clear();
@@ -70,7 +70,8 @@ namespace UnityEngine
 			{
 				Task[] now;
 				lock (queue) { now = queue.ToArray(); queue.Clear(); }
-				foreach (var t in now) TryExecuteTask(t);
+				foreach (var t in now)
+					if (TryExecuteTask(t) && t.IsFaulted) Debug.LogException(t.Exception.InnerException);
 			}
 		}
 
@@ -78,7 +79,7 @@ namespace UnityEngine
 		{
 			if (pendingScene != null) LoadNow();
 			Time.unscaledDeltaTime = deltaTime; Time.deltaTime = deltaTime * Time.timeScale;
-			Time.time += Time.deltaTime; Time.unscaledTime += deltaTime; Time.realtimeSinceStartup += deltaTime; Time.frameCount++;
+			Time.time += Time.deltaTime; Time.realtimeSinceStartup += deltaTime; Time.frameCount++;
 			keysUp.Clear(); keysUp.UnionWith(keysHeld); keysHeld.Clear(); keysDown.Clear();
 			keysDown.UnionWith(keysPressed); keysHeld.UnionWith(keysPressed); keysPressed.Clear();
 			foreach (var op in asyncOps.ToArray()) op.Tick();
@@ -198,7 +199,6 @@ namespace UnityEngine
 		public static float deltaTime { get; internal set; }
 		public static float unscaledDeltaTime { get; internal set; }
 		public static float time { get; internal set; }
-		public static float unscaledTime { get; internal set; }
 		public static float realtimeSinceStartup { get; internal set; }
 		public static int frameCount { get; internal set; }
 		public static float timeScale { get; set; } = 1;
@@ -216,22 +216,16 @@ namespace UnityEngine
 		public static int touchCount { get { return Headless.mouseHeld ? 1 : 0; } }
 	}
 
-	public enum KeyCode { None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32, Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9, A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z, UpArrow = 273, DownArrow, RightArrow, LeftArrow, Menu = 319, Mouse0 = 323 }
+	public enum KeyCode { None = 0, Backspace = 8, Return = 13, Escape = 27, Space = 32 }
 
 	public enum LogType { Error, Assert, Warning, Log, Exception }
 
 	public static partial class Debug
 	{
-		public static bool isDebugBuild { get { return true; } }
 		public static void Log(object message) { Headless.Write(LogType.Log, message?.ToString() ?? "Null"); }
-		public static void Log(object message, Object context) { Log(message); }
 		public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
 		public static void LogWarning(object message) { Headless.Write(LogType.Warning, message?.ToString() ?? "Null"); }
-		public static void LogWarning(object message, Object context) { LogWarning(message); }
-		public static void LogWarningFormat(string format, params object[] args) { LogWarning(string.Format(format, args)); }
 		public static void LogError(object message) { Headless.Write(LogType.Error, message?.ToString() ?? "Null"); }
-		public static void LogError(object message, Object context) { LogError(message); }
-		public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
 		public static void LogException(Exception exception) { Headless.Write(LogType.Exception, exception.ToString()); }
 	}
 }

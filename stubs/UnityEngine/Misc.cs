@@ -7,18 +7,13 @@ using System.Linq;
 namespace UnityEngine
 {
 	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
 	public enum SystemLanguage { Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian, Faroese, Finnish, French, German, Greek, Hebrew, Icelandic = 19, Indonesian, Italian, Japanese, Korean, Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian, Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown, Hungarian = 18 }
 
 	public static partial class Application
 	{
 		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
-		public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
 		public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
 		public static int targetFrameRate { get; set; } = -1;
-		public static bool isPlaying { get { return true; } }
-		public static string version { get; set; } = "1.0";
-		public static string persistentDataPath { get { return System.IO.Path.GetTempPath(); } }
 		public static string loadedLevelName { get; internal set; } = "";
 		public static int loadedLevel { get { return Headless.sceneOrder.IndexOf(loadedLevelName); } }
 		public static void LoadLevel(string name) { Headless.pendingScene = name; }
@@ -44,19 +39,9 @@ namespace UnityEngine
 
 	public static partial class SleepTimeout { public const int NeverSleep = -1, SystemSetting = -2; }
 
-	public static partial class SystemInfo
-	{
-		public static string deviceUniqueIdentifier { get; set; } = "headless-device";
-		public static string deviceModel { get { return "Headless"; } }
-		public static string operatingSystem { get { return Environment.OSVersion.ToString(); } }
-	}
-
 	public sealed partial class Camera : Behaviour
 	{
-		public float orthographicSize = 5, fieldOfView = 60, depth;
-		public bool orthographic = true;
-		public int cullingMask = -1;
-		public Color backgroundColor;
+		public float orthographicSize = 5;
 		public static Camera main { get { return Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled && c.CompareTag("MainCamera")); } }
 		float UnitsPerPixel { get { return orthographicSize * 2 / Screen.height; } }
 		public Vector3 ScreenToWorldPoint(Vector3 p)
@@ -85,45 +70,32 @@ namespace UnityEngine
 		public Material(Shader shader) { this.shader = shader; name = shader?.name; }
 		public Material(Material source) { name = source.name; shader = source.shader; props = new Dictionary<string, object>(source.props); }
 		internal Material() { }
-		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
-		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 		public void SetFloat(string name, float value) { props[name] = value; }
 		public float GetFloat(string name) { return props.TryGetValue(name, out var v) ? (float)v : 0; }
 		public void SetColor(string name, Color value) { props[name] = value; }
-		public Color GetColor(string name) { return props.TryGetValue(name, out var v) ? (Color)v : Color.white; }
 		public void SetTexture(string name, Texture value) { props[name] = value; }
-		public Texture GetTexture(string name) { return props.TryGetValue(name, out var v) ? (Texture)v : null; }
 		public bool HasProperty(string name) { return props.ContainsKey(name); }
 	}
 
-	public partial class Texture : Object
-	{
-		public int width, height;
-	}
+	public partial class Texture : Object { }
 	public sealed partial class Texture2D : Texture
 	{
-		public Texture2D(int width, int height) { this.width = width; this.height = height; }
+		public Texture2D(int width, int height) { }
 	}
 	public sealed partial class Sprite : Object
 	{
-		public Texture2D texture;
-		public Rect rect;
+		public Rect rect = new Rect(0, 0, 1, 1);
 		public Rect textureRect { get { return rect; } }
-		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return new Sprite { texture = texture, rect = rect, name = texture?.name }; }
 	}
-	public partial class Font : Object { }
 
 	public partial class Renderer : Component
 	{
 		public bool enabled = true;
-		public int sortingOrder;
-		public string sortingLayerName = "Default";
 		public Material[] sharedMaterials = { new Material() };
-		public Material sharedMaterial { get { return sharedMaterials.FirstOrDefault(); } set { sharedMaterials = new[] { value }; } }
 		public Material material
 		{
 			get { return materials.FirstOrDefault(); }
-			set { sharedMaterial = value; instanced = true; }
+			set { sharedMaterials = new[] { value }; instanced = true; }
 		}
 		[NonSerialized] bool instanced;
 		public Material[] materials
@@ -131,16 +103,13 @@ namespace UnityEngine
 			get { if (!instanced) { sharedMaterials = sharedMaterials.Select(m => m == null ? null : new Material(m)).ToArray(); instanced = true; } return sharedMaterials; }
 			set { sharedMaterials = value; instanced = true; }
 		}
-		public Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
 	}
 	public sealed partial class SpriteRenderer : Renderer
 	{
 		public Sprite sprite;
 		public Color color = Color.white;
-		public bool flipX, flipY;
 	}
-	public sealed partial class MeshRenderer : Renderer { }
-	public partial class SkinnedMeshRenderer : Renderer { public Mesh sharedMesh; }
+	public partial class SkinnedMeshRenderer : Renderer { }
 
 	public sealed partial class Mesh : Object
 	{
@@ -148,75 +117,63 @@ namespace UnityEngine
 		public Vector3[] normals = new Vector3[0];
 		public Vector2[] uv = new Vector2[0];
 		public int[] triangles = new int[0];
-		public void RecalculateNormals() { normals = vertices.Select(v => Vector3.back).ToArray(); }
-		public void RecalculateBounds() { }
 	}
-	public sealed partial class MeshFilter : Component { public Mesh mesh, sharedMesh; }
+	public sealed partial class MeshFilter : Component { public Mesh mesh; }
 
 	public sealed partial class ParticleSystem : Component
 	{
 		public bool isPlaying { get; private set; }
-		public bool isPaused { get; private set; }
-		public bool playOnAwake = true;
-		public void Play() { Play(true); }
-		public void Play(bool withChildren) { isPlaying = true; isPaused = false; if (withChildren) foreach (var p in Children()) { p.isPlaying = true; p.isPaused = false; } }
-		public void Stop() { Stop(true); }
-		public void Stop(bool withChildren) { isPlaying = isPaused = false; if (withChildren) foreach (var p in Children()) p.isPlaying = p.isPaused = false; }
-		public void Pause() { Pause(true); }
-		public void Pause(bool withChildren) { if (isPlaying) { isPlaying = false; isPaused = true; } if (withChildren) foreach (var p in Children()) if (p.isPlaying) { p.isPlaying = false; p.isPaused = true; } }
-		public void Clear(bool withChildren = true) { }
-		IEnumerable<ParticleSystem> Children() { return GetComponentsInChildren<ParticleSystem>(true).Where(p => p != this); }
+		public void Play(bool withChildren = true) { Set(true, withChildren); }
+		public void Pause(bool withChildren = true) { Set(false, withChildren); }
+		void Set(bool playing, bool withChildren)
+		{
+			foreach (var p in withChildren ? GetComponentsInChildren<ParticleSystem>(true) : new[] { this }) p.isPlaying = playing;
+		}
 	}
 
 	public sealed partial class AudioClip : Object
 	{
 		public float length;
-		public int samples, channels = 1, frequency = 44100;
 	}
 
 	public sealed partial class AudioSource : Behaviour
 	{
 		public AudioClip clip;
-		public float volume = 1, pitch = 1;
-		public bool loop, mute, playOnAwake = true;
+		public float volume = 1;
+		public bool loop, playOnAwake = true;
 		public int priority = 128;
-		public float time;
 		public bool isPlaying { get { return playing; } }
 		[NonSerialized] bool playing;
 		public static readonly List<AudioClip> OneShots = new List<AudioClip>();
-		public void Play() { playing = clip != null; time = 0; }
-		public void Stop() { playing = false; time = 0; }
+		public void Play() { playing = clip != null; }
+		public void Stop() { playing = false; }
 		public void Pause() { playing = false; }
 		public void UnPause() { playing = clip != null; }
 		public void PlayOneShot(AudioClip clip, float volumeScale = 1) { OneShots.Add(clip); }
 	}
 
 	// The URL fetch of Unity's WWW. There is no network: it completes on the next frame with an error (and a blank texture).
-	public partial class WWW : IDisposable
+	public partial class WWW
 	{
 		public string url { get; private set; }
 		public string error { get { return "headless: no network"; } }
 		public string text { get { return ""; } }
-		public byte[] bytes { get { return new byte[0]; } }
 		public Texture2D texture { get { return new Texture2D(2, 2) { name = url }; } }
 		readonly int frame = Time.frameCount;
 		public bool isDone { get { return Time.frameCount > frame; } }
 		public float progress { get { return isDone ? 1 : 0; } }
 		public WWW(string url) { this.url = url; }
 		public static string EscapeURL(string s) { return Uri.EscapeDataString(s ?? "").Replace("%20", "+"); }
-		public void Dispose() { }
 	}
 
 	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-	public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
 
-	// Immediate-mode GUI of the debug tools: nothing is drawn; buttons report a press only when a test or the host asks
-	// for one with Headless.PressGuiButton(label) before the OnGUI call.
+	// Immediate-mode GUI of the debug tools: nothing is drawn; a GUILayout.Button reports a press only after a test or the
+	// host asks for it with Headless.PressGuiButton(label) (OnGUI runs every frame).
 	public partial class GUIStyle
 	{
 		public int fontSize;
 		public TextAnchor alignment;
-		public FontStyle fontStyle;
 		public GUIStyleState normal = new GUIStyleState();
 	}
 	public partial class GUIStyleState { public Color textColor; }
@@ -243,7 +200,7 @@ namespace UnityEngine
 	public static partial class Headless
 	{
 		internal static readonly HashSet<string> guiPresses = new HashSet<string>();
-		// Presses the OnGUI button with this label the next time a script's OnGUI draws it (call the script's OnGUI yourself).
+		// Presses the OnGUI button with this label the next time a script's OnGUI draws it.
 		public static void PressGuiButton(string label) { guiPresses.Add(label); }
 	}
 }

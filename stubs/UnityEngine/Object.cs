@@ -15,9 +15,7 @@ namespace UnityEngine
 		[NonSerialized] internal bool destroyed;
 		[NonSerialized] string name_;
 		public virtual string name { get { return name_; } set { name_ = value; } }
-		public HideFlags hideFlags { get; set; }
 
-		public int GetInstanceID() { return id; }
 		public override string ToString() { return name + " (" + GetType().Name + ")"; }
 		public override int GetHashCode() { return id; }
 		public override bool Equals(object o) { return o is Object x ? this == x : o == null && Dead(this); }
@@ -26,21 +24,13 @@ namespace UnityEngine
 		public static bool operator !=(Object a, Object b) { return !(a == b); }
 		public static implicit operator bool(Object o) { return !Dead(o); }
 
-		public static Object Instantiate(Object original) { return Cloner.Clone(original, null, false); }
-		public static Object Instantiate(Object original, Transform parent) { return Cloner.Clone(original, parent, false); }
-		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) { return Cloner.Clone(original, parent, instantiateInWorldSpace); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Cloner.Clone(original, null, false, position, rotation); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) { return Cloner.Clone(original, parent, false, position, rotation); }
 		public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Clone(original, null, false); }
-		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Cloner.Clone(original, parent, false); }
-		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Cloner.Clone(original, parent, worldPositionStays); }
+		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays = false) where T : Object { return (T)Cloner.Clone(original, parent, worldPositionStays); }
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Cloner.Clone(original, null, false, position, rotation); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Cloner.Clone(original, parent, false, position, rotation); }
 
 		public static void Destroy(Object obj) { Destroy(obj, 0f); }
 		public static void Destroy(Object obj, float t) { if (obj) Headless.destroyQueue.Add((obj, Time.time + t)); }
 		public static void DestroyImmediate(Object obj) { Headless.DestroyNow(obj); }
-		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { Headless.DestroyNow(obj); }
 		public static void DontDestroyOnLoad(Object target)
 		{
 			var go = target as GameObject ?? (target as Component)?.gameObject;
@@ -68,28 +58,17 @@ namespace UnityEngine
 		internal Object ShallowCopy() { var o = (Object)MemberwiseClone(); o.id = ++nextId; return o; }
 	}
 
-	public partial class ScriptableObject : Object
-	{
-		public static T CreateInstance<T>() where T : ScriptableObject { return (T)Cloner.New(typeof(T)); }
-	}
-
-	public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSave = 52, HideAndDontSave = 61 }
+	public partial class ScriptableObject : Object { }
 
 	[AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
 	[AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
 	[AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class TextAreaAttribute : Attribute { public TextAreaAttribute() { } public TextAreaAttribute(int minLines, int maxLines) { } }
-	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public sealed class SpaceAttribute : Attribute { public SpaceAttribute() { } public SpaceAttribute(float height) { } }
 	[AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
-	[AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 	public sealed class RequireComponent : Attribute
 	{
-		public Type m_Type0, m_Type1, m_Type2;
+		public Type m_Type0;
 		public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-		public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
 	}
 
 	// Copies objects as Unity's Instantiate does: a GameObject (or a component's GameObject) with its whole hierarchy; serialized
@@ -107,7 +86,7 @@ namespace UnityEngine
 			{
 				copyGo = CopyTree(srcGo, map);
 				foreach (var kv in map)
-					if (kv.Key is Component c && !(c is Transform)) CopyFields(c, (Component)kv.Value, map, c.GetType().Assembly == typeof(Object).Assembly);
+					if (kv.Key is Component c && !(c is Transform)) CopyFields(c, kv.Value, map);
 			}
 			copyGo.name = srcGo.name + "(Clone)";
 			var t = copyGo.transform;
@@ -126,7 +105,7 @@ namespace UnityEngine
 			var t = go.transform;
 			t.localPosition = st.localPosition; t.localRotation = st.localRotation; t.localScale = st.localScale;
 			map[src] = go; map[st] = t;
-			if (st is RectTransform) CopyFields(st, t, map, true);
+			if (st is RectTransform) CopyFields(st, t, map);
 			foreach (var c in src.components)
 				if (!(c is Transform)) map[c] = go.AddComponentRaw(c.GetType());
 			foreach (Transform child in st) CopyTree(child.gameObject, map).transform.SetParent(t, false);
@@ -146,12 +125,12 @@ namespace UnityEngine
 					yield return f;
 		}
 
-		static void CopyFields(object src, object dst, Dictionary<Object, Object> map, bool engine)
+		// Engine classes (this assembly) keep all their fields; game classes the ones Unity serializes.
+		static void CopyFields(Component src, Object dst, Dictionary<Object, Object> map)
 		{
-			var stop = src is RectTransform ? typeof(Transform) : src is Component ? typeof(Component) : typeof(object);
-			foreach (var f in Fields(src.GetType(), stop))
+			foreach (var f in Fields(src.GetType(), src is RectTransform ? typeof(Transform) : typeof(Component)))
 			{
-				bool eng = engine || f.DeclaringType.Assembly == typeof(Object).Assembly;
+				bool eng = f.DeclaringType.Assembly == typeof(Object).Assembly;
 				if (Serialized(f, eng)) { var v = CopyValue(f.GetValue(src), map, eng); if (v != Skip) f.SetValue(dst, v); }
 			}
 		}

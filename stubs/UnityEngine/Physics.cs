@@ -1,9 +1,9 @@
 // Stand-in for Unity's physics as far as the battle needs it: headless. Each frame non-kinematic Rigidbodies move by their
 // velocity and angular velocity (gravity if useGravity, constraints respected, damped by drag; a falling body stops on a
-// solid collider of another object — no other collision response), then trigger overlaps are computed from the colliders' world
-// boxes: a pair overlaps when at least one collider is a trigger and at least one side has a Rigidbody (on it or a parent);
-// the scripts of both objects (disabled ones too, as in Unity) get OnTriggerEnter / OnTriggerStay / OnTriggerExit(Collider other) (no exit when one side is destroyed, disabled or
-// deactivated, as in Unity). Physics2D.Raycast is a point query.
+// solid collider of another object, no other collision response). Then trigger overlaps are computed from the colliders'
+// world boxes: a pair overlaps when one collider is a trigger and one side has a Rigidbody (on it or a parent); the scripts
+// of both objects (disabled ones too, as in Unity) get OnTriggerEnter / OnTriggerStay / OnTriggerExit(Collider other), with
+// no exit when a side is destroyed, disabled or deactivated. Physics2D.Raycast finds the BoxCollider2D under a point.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -16,7 +16,7 @@ namespace UnityEngine
 	public sealed partial class Rigidbody : Component
 	{
 		public Vector3 velocity, angularVelocity;
-		public float mass = 1, drag, angularDrag = 0.05f;
+		public float drag;
 		public bool isKinematic, useGravity = true;
 		public RigidbodyConstraints constraints;
 	}
@@ -51,14 +51,6 @@ namespace UnityEngine
 		internal override Vector3 LocalCenter { get { return center; } }
 		internal override Vector3 LocalSize { get { var s = Vector3.one * radius * 2; s[direction] = Math.Max(height, radius * 2); return s; } }
 	}
-	public sealed partial class SphereCollider : Collider
-	{
-		public Vector3 center;
-		public float radius = 0.5f;
-		internal override Vector3 LocalCenter { get { return center; } }
-		internal override Vector3 LocalSize { get { return Vector3.one * radius * 2; } }
-	}
-
 	public static partial class Physics
 	{
 		// A falling body stops on a solid (non-trigger) collider of another object below it.
@@ -135,7 +127,7 @@ namespace UnityEngine
 	}
 	public sealed partial class BoxCollider2D : Collider2D
 	{
-		public Vector2 size = Vector2.one;
+		public Vector2 size = new Vector2(1, 1);
 		internal override Vector2 Size { get { return size; } }
 	}
 
@@ -143,25 +135,15 @@ namespace UnityEngine
 	{
 		public Collider2D collider { get; internal set; }
 		public Transform transform { get { return collider != null ? collider.transform : null; } }
-		public Vector2 point { get; internal set; }
 		public static implicit operator bool(RaycastHit2D hit) { return hit.collider != null; }
 	}
 
 	public static partial class Physics2D
 	{
-		// A ray of zero direction (the scripts' use) hits the collider containing the point; otherwise the first one along
-		// the ray (sampled every 0.1 units up to distance 100).
+		// The scripts cast with a zero direction: the hit is the enabled collider under the origin point.
 		public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction)
 		{
-			var cols = Object.FindObjectsOfType<Collider2D>();
-			var dir = direction.normalized;
-			for (float d = 0; d <= (dir == Vector2.zero ? 0 : 100); d += 0.1f)
-			{
-				var p = origin + dir * d;
-				var hit = cols.FirstOrDefault(c => c.OverlapPoint(p));
-				if (hit != null) return new RaycastHit2D { collider = hit, point = p };
-			}
-			return new RaycastHit2D();
+			return new RaycastHit2D { collider = Object.FindObjectsOfType<Collider2D>().FirstOrDefault(c => c.enabled && c.OverlapPoint(origin)) };
 		}
 	}
 }

@@ -81,8 +81,7 @@ namespace UnityEngine
 		internal static Object Placeholder(Type type, string name)
 		{
 			if (type == typeof(Object) || type == typeof(GameObject) || type == typeof(TextAsset) || typeof(Component).IsAssignableFrom(type) || type.IsAbstract) return null;
-			Object o = type == typeof(Sprite) ? Sprite.Create(new Texture2D(1, 1) { name = name }, new Rect(0, 0, 1, 1), Vector2.zero)
-				: typeof(Texture).IsAssignableFrom(type) ? new Texture2D(1, 1) : (Object)Cloner.New(type);
+			var o = typeof(Texture).IsAssignableFrom(type) ? new Texture2D(1, 1) : (Object)Cloner.New(type);
 			o.name = name;
 			return o;
 		}

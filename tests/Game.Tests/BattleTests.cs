@@ -7,11 +7,13 @@ using Xunit;
 // J9/J10: a small stage from the test views in Views/Battle (Stage.prefab: managers, play field with five lines, a hero set,
 // skins with stats, gauges, timer, monster panel, line touch panels, Slime.prefab). The test makes the stage as GameStageMaker
 // does, starts play, summons monsters as the player does (monster panel, then a line panel), and runs the player loop.
-[Collection("Headless")]
-public class BattleTests
+public class BattleTests : System.IDisposable
 {
 	const float Step = 1 / 30f;
 	readonly List<string> exceptions = new List<string>();
+	readonly string resourcesRoot = Headless.ResourcesRoot;
+
+	public void Dispose() { Headless.ResourcesRoot = resourcesRoot; }
 
 	static string ViewsDir([CallerFilePath] string file = "") { return Path.Combine(Path.GetDirectoryName(file), "Views"); }
 

@@ -1,6 +1,6 @@
 // J1, online part: ServerManager from onServerInit through device login and connect to Initialized(), on the Parse stand-in.
+using System.Collections.Generic;
 using System.Linq;
-using System.Threading;
 using Facebook.Unity;
 using Parse;
 using UnityEngine;
@@ -8,19 +8,19 @@ using Xunit;
 
 public class ServerLoginTests
 {
-	static ServerManager Boot()
+	static void Boot()
 	{
+		Object.Instantiate(Resources.Load<GameObject>("Prefab/Manager/DDDManager"));
 		Object.Instantiate(Resources.Load<GameObject>("Prefab/UI/DDDUI"));
-		var sm = new GameObject("ServerManager").AddComponent<ServerManager>();
-		Assert.True(Headless.RunUntil(() => { Thread.Sleep(1); return sm.Initialized(); }, 2000));
-		return sm;
+		var sm = Singleton<ServerManager>.instance;
+		Assert.True(Headless.RunUntil(() => sm.Initialized(), 300));
 	}
 
 	[Fact]
 	public void DeviceSignsUpThenLogsInAgainAndConnects()
 	{
 		Headless.Reset(); ParseServer.Reset(); FB.LogOut(); FacebookAccount.User = null;
-		ParseServer.Add("DataShopItem", new System.Collections.Generic.Dictionary<string, object> { { "dataId", "item_starter_pkg" }, { "price", 30 } });
+		ParseServer.Add("DataShopItem", new Dictionary<string, object> { { "dataId", "item_starter_pkg" }, { "price", 30 } });
 
 		Boot();
 		string id = PlayerPrefs.GetString("user_id"), key = PlayerPrefs.GetString("user_key");
@@ -33,12 +33,14 @@ public class ServerLoginTests
 		Assert.Equal("ServerSystem", Server.System.inst.gameObject.name);
 		Assert.Equal(0.5f, Singleton<UIManager>.instance.GetLoadingProgress());
 
-		// next start of the app on the same device: same stored id/key, no current user yet
+		// next start of the app on the same device (same stored id/key, no current user yet), with a gift waiting
+		ParseServer.Add("Reward", new Dictionary<string, object> { { "owner", player }, { "type", "daily" }, { "money", 5 }, { "status", 0 } });
 		Headless.Reset(); ParseUser.LogOut();
 		PlayerPrefs.SetString("user_id", id); PlayerPrefs.SetString("user_key", key);
 		Boot();
 		Assert.Single(ParseServer.Find("_User"));
 		Assert.Equal(player.ObjectId, Server.System.inst.currentUser.player.ObjectId);
 		Assert.Equal(2, ParseServer.Find("LogConnect").Count);
+		Assert.True(Headless.RunUntil(() => Singleton<GameManager>.instance.CurrentRewardMailCount == 1, 300));
 	}
 }

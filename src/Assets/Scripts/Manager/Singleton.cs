@@ -29,7 +29,6 @@ public abstract class Singleton<T> : MonoBehaviour where T : Singleton<T> {
     }
 
     private void OnApplicationQuit() {
-        m_Instance = null;
         isApplicationQuit = true;
     }
 }

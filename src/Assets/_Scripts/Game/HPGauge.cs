@@ -43,7 +43,6 @@ public class HPGauge : MonoBehaviour
         bossStep = 3;
         bossTriggered = false;
         EndShieldMode();
-        Refresh();
     }
 
     public void ResetForLevelUp(float max)

@@ -29,8 +29,8 @@ public class StageButtonControl : MonoBehaviour
             Vector3 canvasPositionOfButton = StageMap.SP.WorldToCanvas(StageMap.SP.StageButtonPositionArray[i].position);
             ((RectTransform)stageButtonArray_[i].transform).anchoredPosition3D = new Vector3(canvasPositionOfButton.x, canvasPositionOfButton.y, 0);
 
-            // 스테이지 데이터가 있는 곳까지 열려 있다.
-            stageButtonArray_[i].SetStage(i + 1, i < DataBank.stageDatas.Count);
+            // 첫 스테이지와 스테이지 데이터가 있는 곳까지 열려 있다.
+            stageButtonArray_[i].SetStage(i + 1, i == 0 || i < DataBank.stageDatas.Count);
         }
     }
 
