@@ -1,8 +1,12 @@
-// The start: plays the Unity player's part for the game's scripts. It names the PlayerPrefs file, supplies the scenes' root
-// objects through the scene hook, loads Title and runs frames (Debug.Log lines and scene changes are printed) until the flow
-// has left the title and stays in one scene for 150 frames, Application.Quit is called, or the frame limit (first argument, default 3000) passes.
+// The start: plays the Unity player's part for the game's scripts. It names the PlayerPrefs file, seeds the Parse stand-in
+// with the server's catalog, supplies the scenes' root objects through the scene hook, loads Title and runs frames (Debug.Log
+// lines, scene changes and the server's events are printed) until the scene after LevelDesign has run 30 frames,
+// Application.Quit is called, or the frame limit (first argument, default 3000) passes.
 using System;
+using System.Collections.Generic;
 using System.IO;
+using Newtonsoft.Json.Linq;
+using Parse;
 using UnityEngine;
 
 public static class Program
@@ -10,29 +14,35 @@ public static class Program
 	public static int Main(string[] args)
 	{
 		Headless.PlayerPrefsPath = Path.Combine(Environment.CurrentDirectory, "PlayerPrefs.json");
-		// A scene's roots are the children of its view Resources/Scene/<name>.prefab; Title without a view gets its two roots.
-		Headless.SceneHook = scene =>
-		{
-			var view = Resources.Load<GameObject>("Scene/" + scene);
-			if (view != null)
-				foreach (Transform root in view.transform) UnityEngine.Object.Instantiate(root.gameObject).name = root.name;
-			else if (scene == "Title")
-			{
-				new GameObject("Detector").AddComponent<Detector>();
-				new GameObject("TitleManager").AddComponent<TitleManager>();
-			}
-		};
+		foreach (var table in JObject.Parse(Resources.Load<TextAsset>("Data/ServerCatalog").text).Properties())
+			foreach (JObject row in table.Value) ParseServer.Add(table.Name, row.ToObject<Dictionary<string, object>>());
+		Headless.SceneHook = SceneRoots;
+		new GameObject("StartLog").AddComponent<StartLog>();
 		Application.LoadLevel("Title");
 		int limit = args.Length > 0 ? int.Parse(args[0]) : 3000, settled = 0;
-		string scene = null;
-		for (int i = 0; i < limit && !Headless.QuitRequested && settled < 150; i++)
+		for (int i = 0; i < limit && !Headless.QuitRequested && settled < 30; i++)
 		{
 			Headless.Frame(1f / 30);
-			settled = Application.loadedLevelName == scene && scene != "Title" ? settled + 1 : 0;
-			scene = Application.loadedLevelName;
+			if (Application.loadedLevelName != "Title" && Application.loadedLevelName != "LevelDesign") settled++;
 		}
 		Headless.ApplicationQuit();
 		Console.WriteLine("host: stopped in scene " + Application.loadedLevelName + " after " + Time.frameCount + " frames");
 		return 0;
+	}
+
+	// Engine scenes are not written: each scene's root objects. The stage data (stages and skins) is the view Prefab/Stage/StageInfoList.
+	static void SceneRoots(string scene)
+	{
+		if (scene == "Title")
+		{
+			new GameObject("Detector").AddComponent<Detector>();
+			new GameObject("TitleManager").AddComponent<TitleManager>();
+		}
+		else if (scene == "LevelDesign")
+		{
+			new GameObject("LevelDesigin").AddComponent<LevelDesigin>();
+			UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefab/Stage/StageInfoList")).name = "StageInfoList";
+			new GameObject("StageInfoSender").AddComponent<StageInfoSender>();
+		}
 	}
 }

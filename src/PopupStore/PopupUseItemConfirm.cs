@@ -87,7 +87,7 @@ public class PopupUseItemConfirm : PopupNormal
 		{
 			return;
 		}
-		if (itemCount < GameManager.instance.GemCount)
+		if (itemCount <= GameManager.instance.GemCount)
 		{
 			countText.color = Color.white;
 		}

@@ -121,7 +121,7 @@ namespace Parse
 				if (achieve == null || I(achieve, "status") == 0) return Ret("AchieveNotCompleted");
 				if (I(achieve, "status") == 2) return Ret("AchieveAlreadyClaimed");
 				achieve["status"] = 2;
-				me["money"] = I(me, "money") + I(achieve, "money");
+				me["money"] = I(me, "money") + I(ParseServer.FirstRow("DataRewardItem", r => S(r, "dataId") == id) ?? new Row(), "count");	// the server's reward per step
 				return Ret("ok");
 			}
 			case "purchaseApple":

@@ -150,7 +150,7 @@ namespace UnityEngine
 		static void Assign(JToken value, Type type, List<Action<GameObject>> later, Action<object> set)
 		{
 			if (value is JObject o && o["ref"] != null) later.Add(root => set(Ref(root, o, type)));
-			else set(Value(value, type, later));
+			else { int n = later?.Count ?? 0; var v = Value(value, type, later); set(v); if (type.IsValueType && later?.Count > n) later.Add(root => set(v)); }
 		}
 
 		static object Ref(GameObject root, JObject o, Type type)

@@ -15,7 +15,8 @@ public static partial class Vungle
 	public static event Action<AdFinishedEventArgs> onAdFinishedEvent;
 	static bool initialized_, paused_;
 
-	public static void init(string androidAppId, string iosAppId, string winAppId = "") { initialized_ = true; }
+	// init starts the plugin of a new app run: handlers of an earlier run (an earlier Headless world) are dropped
+	public static void init(string androidAppId, string iosAppId, string winAppId = "") { initialized_ = true; paused_ = false; adPlayableEvent = null; onAdStartedEvent = null; onAdFinishedEvent = null; }
 	public static bool isAdvertAvailable() { return initialized_ && !paused_; }
 	public static void onPause() { paused_ = true; }
 	public static void onResume() { paused_ = false; }

@@ -116,7 +116,7 @@ public class GameTutorial : MonoBehaviour
 
         touchEnableTime = Time.time + 0.5f;
 
-        TMPro.TextMeshProUGUI messageText = messageBox.transform.GetComponentInChildren<TMPro.TextMeshProUGUI>();
+        TMPro.TextMeshProUGUI messageText = messageBox.transform.GetComponentInChildren<TMPro.TextMeshProUGUI>(true);
         if(messageText != null)
             messageText.text = Singleton<DataManager>.instance.GetVaule(ts.keyword);
 

@@ -1,0 +1,145 @@
+// J6 hearts, J15 store, J23 rewarded ads, J26 local notifications: the managers from their views, then a GameScene made of
+// Views/JobsB/GameScene.prefab (heart panel, start popup, tutorial), entered through GameManager.ChangeScene.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using Parse;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Object = UnityEngine.Object;
+
+public class JobsBTests
+{
+	readonly List<string> exceptions = new List<string>();
+	readonly List<string> all = new List<string>();
+
+	static string Ticks(double minutes) { return DateTime.Now.AddMinutes(minutes).Ticks.ToString(); }
+	static string ViewsDir([CallerFilePath] string file = "") { return Path.Combine(Path.GetDirectoryName(file), "Views"); }
+	static Dictionary<string, object> Me { get { return ParseServer.Find("_User").Single(); } }
+	static TextMeshProUGUI Text(string path) { return GameObject.Find(path).GetComponent<TextMeshProUGUI>(); }
+
+	void Wait(Func<bool> done) { Assert.True(Headless.RunUntil(done, 300), "DBG " + string.Join("\n", all) + Dbg()); }
+	static string Dbg() {
+		var sm = Singleton<ServerManager>.instance; var f = typeof(ServerManager).GetFields(System.Reflection.BindingFlags.NonPublic|System.Reflection.BindingFlags.Instance);
+		string r = string.Join(",", f.Select(x => x.Name + "=" + x.GetValue(sm)));
+		r += "\nPOPUPS " + Singleton<PopupManager>.instance.PopupCount + " last=" + Singleton<PopupManager>.instance.LastPopup;
+		r += "\nUSER " + string.Join(",", Me.Select(kv => kv.Key + "=" + kv.Value));
+		r += "\nROOTS " + string.Join(",", Object.FindObjectsOfType<Transform>().Where(t => t.parent == null).Select(t => t.name));
+		return r;
+	}
+
+	static void Click(string path)
+	{
+		GameObject.Find(path).GetComponent<Button>().OnPointerClick(null);
+		Headless.Frame(1 / 30f);
+	}
+
+	// TestGame.Boot with saved prefs set before the managers wake; then, with enterGame, the test GameScene.
+	void Boot(Action prefs, bool enterGame = true)
+	{
+		TestGame.Reset();
+		prefs();
+		Headless.Log += (type, text) => { if (type == LogType.Exception) exceptions.Add(text); all.Add(type + ": " + text); };
+		Headless.SceneHook = scene =>
+		{
+			string root = Headless.ResourcesRoot;
+			Headless.ResourcesRoot = ViewsDir();
+			var view = Resources.Load<GameObject>("JobsB/" + scene);
+			Headless.ResourcesRoot = root;
+			foreach (Transform r in view.transform) Object.Instantiate(r.gameObject).name = r.gameObject.name;
+		};
+		Object.Instantiate(Resources.Load<GameObject>("Prefab/Manager/DDDManager"));
+		Object.Instantiate(Resources.Load<GameObject>("Prefab/UI/DDDUI"));
+		Assert.True(Headless.RunUntil(() => Singleton<ServerManager>.instance.Initialized(), 600));
+		if (!enterGame) return;
+		Singleton<GameManager>.instance.ChangeScene("GameScene");
+		Wait(() => GameSceneUI.SP != null && Singleton<ServerManager>.instance.cWatchableAds == EnumClass.AdsWatchable.can);
+	}
+
+	// J6: hearts come back from the saved timer, the panel and the charging popup show them, a start costs half a heart with the fixed-term item
+	[Fact]
+	public void HeartsRegenerateShowAndCostHalfWithFixedTermItem()
+	{
+		Boot(() => { PlayerPrefs.SetFloat("HEART_COUNT", 1); PlayerPrefs.SetString("HEART_TIME", Ticks(-12)); PlayerPrefs.SetString("FIXEDTERM", Ticks(60)); });
+		Assert.Equal(3f, PlayerPrefs.GetFloat("HEART_COUNT"));
+		Assert.Equal(3, GameHeartPanel.SP.GetComponentsInChildren<Image>().Count(i => i.enabled && i.name.StartsWith("Heart")));
+
+		Click("GameSceneUI/HeartPanel/PlusButton");
+		Assert.Equal("3", Text("PopupHeartCharging/Popup/HeartCount").text);
+		Assert.StartsWith("Next heart 07:", Text("PopupHeartCharging/Popup/HeartTimer").text);
+		Click("PopupHeartCharging/Popup/ExitButton");
+
+		Click("GameSceneUI/PopupGameStart/OneButton");
+		Assert.Equal(2.5f, PlayerPrefs.GetFloat("HEART_COUNT"));
+		Assert.Empty(exceptions);
+	}
+
+	// J15: buying without gems leads to the gem tab; gems bought through billing reach the server; the heart refill is bought with them
+	[Fact]
+	public void StoreBuysGemsThroughBillingThenHeartsWithGems()
+	{
+		Boot(() => { PlayerPrefs.SetFloat("HEART_COUNT", 3); PlayerPrefs.SetString("HEART_TIME", Ticks(5)); });
+		Click("GameSceneUI/HeartPanel/PlusButton");
+		Click("PopupHeartCharging/Popup/RightButton");
+		Action buyHeartRefill = () =>
+		{
+			Click("PopupStore/Popup/Items/Content/StoreItemItem(Clone)/Button");
+			Click("PopupStoreItemConfirm/Popup/OneButton");
+		};
+		buyHeartRefill();
+		Wait(() => GameObject.Find("PopupSmallUntitle3") != null);
+		Click("PopupSmallUntitle3/Popup/OneButton");
+		Assert.NotNull(GameObject.Find("PopupStore/Popup/Gems"));
+
+		string gemButton = "PopupStore/Popup/Gems/Content/StoreGemItem(Clone)/Button";
+		Click(gemButton);
+		Billing.PayNextPurchase("{\"Store\":\"GooglePlay\",\"TransactionID\":\"GPA.1\",\"Payload\":\"{\\\"json\\\":\\\"{\\\\\\\"productId\\\\\\\":\\\\\\\"pelronex_devildecides_tier_1_bonus\\\\\\\"}\\\"}\"}");
+		Click(gemButton);
+		Wait(() => GameObject.Find("PopupMessage") != null);
+		Assert.Equal(200, Convert.ToInt32(Me["money"]));
+		Assert.Single(ParseServer.Find("Purchase"));
+		Click("PopupMessage/Popup/OneButton");
+		bool ok = Headless.RunUntil(() => Text("PopupStore/Popup/Status/GemCount").text == "200", 300);
+		Assert.True(ok, "DBG " + Text("PopupStore/Popup/Status/GemCount").text + " gm=" + Singleton<GameManager>.instance.GemCount + " srv=" + Singleton<ServerManager>.instance.GetGemCount() + " money=" + Me["money"] + string.Join("|", exceptions));
+
+		Click("PopupStore/Popup/Tab1");
+		buyHeartRefill();
+		Wait(() => PlayerPrefs.GetFloat("HEART_COUNT") == 5);
+		Assert.Equal(80, Convert.ToInt32(Me["money"]));
+		Assert.Empty(exceptions);
+	}
+
+	// J23: out of hearts, the charging popup offers a video; the watched video is reported to the server and gives a heart
+	[Fact]
+	public void WatchedVideoGivesAHeart()
+	{
+		Boot(() => { PlayerPrefs.SetFloat("HEART_COUNT", 0); PlayerPrefs.SetString("HEART_TIME", Ticks(5)); });
+		Click("GameSceneUI/HeartPanel/PlusButton");
+		Click("PopupHeartCharging2/Popup/AdsButton");
+		Click("PopupBenefitADS/Popup/OneButton");
+		Wait(() => GameObject.Find("PopupMessage") != null);
+		Assert.Equal(1, Convert.ToInt32(Me["adCount"]));
+		Click("PopupMessage/Popup/OneButton");
+		Assert.Equal(1f, PlayerPrefs.GetFloat("HEART_COUNT"));
+		Assert.Empty(exceptions);
+	}
+
+	// J26: going to the background schedules the come-back notifications and the fixed-term heart one; coming back cancels them
+	[Fact]
+	public void PauseSchedulesNotificationsResumeCancelsThem()
+	{
+		Boot(() => PlayerPrefs.SetString("FIXEDTERM", Ticks(96 * 60)), false);
+		var scheduled = UTNotifications.Manager.Instance.scheduled;
+		Headless.ApplicationPause(true);
+		Assert.Equal(new[] { 11, 12, 21 }, scheduled.Select(n => n.id).OrderBy(id => id));
+		Assert.Equal(3 * 24 * 3600, scheduled.Single(n => n.id == 11).triggerInSeconds);
+		Assert.InRange(scheduled.Single(n => n.id == 21).triggerInSeconds, 95 * 3600 - 60, 95 * 3600);
+		Assert.Equal("Your 24-hour heart item ends in 1 hour.", scheduled.Single(n => n.id == 21).text);
+		Headless.ApplicationPause(false);
+		Assert.Empty(scheduled);
+	}
+}

@@ -1,0 +1,236 @@
+using System.IO;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// Lobby, stage start, result, tutorials and the encyclopedias, on the booted game. The scenes LevelDesign (stage data and
+// skins), StageScene (lobby) and GameScene come from the test views in Views/JobsD (they reuse Views/Battle's monster and gauges).
+public class JobsDTests
+{
+	static string Views([CallerFilePath] string file = "") { return Path.Combine(Path.GetDirectoryName(file), "Views"); }
+
+	static void Boot()
+	{
+		TestGame.Boot();
+		string root = Headless.ResourcesRoot;
+		Headless.SceneHook = scene =>
+		{
+			Headless.ResourcesRoot = Views();
+			var view = Resources.Load<GameObject>("JobsD/" + scene);
+			Headless.ResourcesRoot = root;
+			if (view != null)
+				foreach (Transform r in view.transform) Object.Instantiate(r.gameObject).name = r.name;
+		};
+	}
+
+	// Boots with the opening seen and stages 1..open opened, and goes through LevelDesign to the lobby.
+	static void ToLobby(int open)
+	{
+		Boot();
+		CutSceneManager.SetCutScenePlayed(EnumClass.EnumCutScene.opening);
+		DataBank.GetSatageData(open - 1);
+		Application.LoadLevel("LevelDesign");
+		Assert.True(Headless.RunUntil(() => Application.loadedLevelName == "StageScene", 600));
+		Headless.Frame(1 / 30f);
+	}
+
+	static void Click(string path) { GameObject.Find(path).GetComponent<Button>().OnPointerClick(null); }
+
+	static string Text(string path) { return GameObject.Find(path).GetComponent<TextMeshProUGUI>().text; }
+
+	// J7: the lobby opens the played stages, puts the profile on the highest, and touching an open stage starts it.
+	[Fact]
+	public void LobbyOpensPlayedStagesAndTouchingOneStartsIt()
+	{
+		ToLobby(2);
+		var buttons = Object.FindObjectsOfType<StageButton>().OrderBy(b => b.name).ToArray();
+		Assert.Equal(new[] { true, true, false }, buttons.Select(b => b.selectable));
+		Assert.Equal("2", Text("Lobby/Canvas/Content/Buttons/Stage02/Number"));
+		Assert.True(GameObject.Find("Lobby/Canvas/Content/Buttons/Stage03/Lock").activeSelf);
+		Assert.Equal(buttons[1].transform.position, ProfileControl.SP.transform.position);
+		// the chapter notice sits 2 world units left of and above stage 1 (72 canvas units each)
+		var notice = (RectTransform)GameObject.Find("Lobby/Canvas/Content/Notices/Notice01").transform;
+		Assert.Equal(new Vector3(-144, 144, 0), notice.anchoredPosition3D - ((RectTransform)buttons[0].transform).anchoredPosition3D);
+
+		Click("Lobby/Canvas/Content/Buttons/Stage03");
+		Headless.Frame(1 / 30f);
+		Assert.True(StageInfoSender.SP == null);
+		Click("Lobby/Canvas/Content/Buttons/Stage02");
+		Assert.True(Headless.RunUntil(() => Application.loadedLevelName == "GameScene", 300));
+		Assert.Equal(2, StageInfoSender.SP.GetStageNumber());
+	}
+
+	// From the lobby (best score 6000: two stars) into the game scene of a stage; waits for the start popup.
+	static void StartStage(int stage)
+	{
+		ToLobby(stage);
+		DataBank.GetSatageData(stage - 1).cBestScore = 6000;
+		Click(string.Format("Lobby/Canvas/Content/Buttons/Stage{0:00}", stage));
+		Assert.True(Headless.RunUntil(() => Singleton<PopupManager>.instance.FindPopup("PopupGameStart") != null, 600));
+	}
+
+	const string StartPanel = "Game/Canvas/StartPanel", StartPopup = "Game/Canvas/PopupRoot/PopupGameStart/Popup/";
+
+	static float Fill(string path) { return GameObject.Find(path).GetComponent<Image>().fillAmount; }
+
+	// J8: the game scene builds the stage, the start popup shows the best score's stars, the info buttons open their popups.
+	[Fact]
+	public void StageBuildOpensTheStartPopupWithInfoButtons()
+	{
+		StartStage(3);
+		Assert.True(Headless.RunUntil(() => Fill(StartPopup + "Star2") == 1, 60));
+		Headless.RunUntil(() => false, 30);
+		Assert.Equal(0f, Fill(StartPopup + "Star3"));
+		Assert.Equal("Stage 3", Text(StartPopup + "Title"));
+		Assert.Equal("x2", Text("Game/Canvas/Panels/Panel0/Count"));
+		Assert.Equal(new[] { "Hero0", "Monster1", "MonsterNew0", "ItemNew1" },
+			GameObject.Find(StartPanel).transform.Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t => t.name));
+
+		Click(StartPanel + "/Hero0");
+		Assert.Equal("Heroes", Text("PopupHeroInfo/Popup/Title"));
+		Click("PopupHeroInfo/Popup/ExitButton");
+		Click(StartPanel + "/MonsterNew0");
+		Assert.Equal("Slime", Text("PopupMonsterInfo/Popup/Name"));
+		Click("PopupMonsterInfo/Popup/ExitButton");
+		Headless.Frame(1);
+
+		Click(StartPopup + "OneButton");
+		Assert.True(Headless.RunUntil(() => GameObject.Find(StartPanel) == null, 60));
+		Assert.Equal(4f, Singleton<GameManager>.instance.HeartCount);
+		Assert.Contains(GameObject.Find("Game/HeroSet/Warrior").GetComponent<GameHero>(), PlayManager.SP.GetLiveHeroList(false));
+	}
+
+	// J18: the item button of a monster's drop opens the item popup with its name, kind and story; OK closes it.
+	[Fact]
+	public void ItemButtonShowsTheDroppedItemsInformation()
+	{
+		StartStage(3);
+		Click(StartPanel + "/ItemNew1");
+		const string P = "PopupItemInfo/Popup/";
+		Assert.Equal("Item Info", Text(P + "Title"));
+		Assert.Equal("Short Sword", Text(P + "Name"));
+		Assert.Equal("Weapon", Text(P + "Kind"));
+		Assert.Equal("A weapon for the Warrior.", Text(P + "Description"));
+		Assert.Equal("weapon_0001", GameObject.Find(P + "Profile").GetComponent<Image>().sprite.name);
+		Assert.Null(GameObject.Find(P + "AcquireBg"));
+		Click(P + "OneButton");
+		Assert.True(Headless.RunUntil(() => GameObject.Find("PopupItemInfo") == null, 30));
+	}
+
+	const string Result = "Game/Canvas/Result";
+
+	// Starts the stage and sends a monster of the first panel down the warrior's line.
+	static void PlayStage(int stage)
+	{
+		StartStage(stage);
+		Click(StartPopup + "OneButton");
+		Assert.True(Headless.RunUntil(() => GameObject.Find(StartPanel) == null, 60));
+		MonsterStatePanelGroup.SP.monsterStatePanelList[0].onSelect();
+		LineTouchManager.SP.OnPointDown(0);
+		Headless.Frame(1 / 30f);
+		LineTouchManager.SP.OnPointUp(0);
+	}
+
+	// J12: a won stage shows the clear title, stars and exp, saves the stage, reports it to the server; "next" plays the next stage.
+	[Fact]
+	public void WonStageShowsStarsSavesAndReportsThenNextPlaysTheNextStage()
+	{
+		PlayStage(2);
+		Assert.True(Headless.RunUntil(() => GameObject.Find(Result + "/Next") != null, 30 * 60));
+		Assert.Equal("Stage 2 Clear!", Text(Result + "/Title"));
+		int score = GameScorePanel.SP.GetScore();
+		Assert.Equal(score.ToString(), Text(Result + "/Score"));
+		Assert.True(Headless.RunUntil(() => Fill(Result + "/WinStar/Star3/On") == 1, 60));
+		Assert.Equal("Lv " + DataBank.GetHeroData(Hero.ClassType.Warrior).cLevelR, Text(Result + "/Hero0/Level/Text"));
+		DataBank.LoadGameDatas();
+		Assert.True(DataBank.IsStageClear(1));
+		Assert.Equal(score, DataBank.stageDatas[1].cBestScore);
+		var row = Parse.ParseServer.Find("Score").Single(r => (int)r["stage"] == 2);
+		Assert.Equal(score, row["scoreMax"]);
+
+		Click(Result + "/Next");
+		Assert.True(Headless.RunUntil(() => Application.loadedLevelName == "StageScene", 300));
+		Assert.True(Headless.RunUntil(() => Application.loadedLevelName == "GameScene", 300));
+		Assert.Equal(3, StageInfoSender.SP.GetStageNumber());
+	}
+
+	// J13: a new player gets stage 1 with the opening cut scene; touching it through starts play with the summon tutorial,
+	// and touching the tutorial leads to its next step.
+	[Fact]
+	public void OpeningCutSceneLeadsToTheSummonTutorial()
+	{
+		Boot();
+		Application.LoadLevel("LevelDesign");
+		Assert.True(Headless.RunUntil(() => GameObject.Find("PopupCutScene/Popup/Scenes/opening/Page1") != null, 600));
+		Assert.Equal(1, StageInfoSender.SP.GetStageNumber());
+		Assert.True(CutSceneManager.IsCutScenePlayed(EnumClass.EnumCutScene.opening));
+		Assert.Equal(0, PlayerPrefs.GetInt("tutorialPlayed0", -1));
+
+		Click("PopupCutScene/Popup/Screen");
+		Assert.True(Headless.RunUntil(() => GameTutorial.SP.IsTutorialShown() && GameObject.Find("Game/Canvas/Tutorial/Message") != null, 60));
+		Assert.Null(GameObject.Find("PopupCutScene"));
+		Assert.Equal("Heroes are coming! Let's summon monsters to meet them.", Text("Game/Canvas/Tutorial/Message/Text"));
+		Assert.True(GameObject.Find("Game/Canvas/Tutorial/Black").activeSelf);
+		Assert.True(PlayManager.SP.GetLiveHeroList(false).Count == 1 && GameObject.Find(StartPanel) == null);
+
+		Headless.RunUntil(() => Time.time > GameTutorial.SP.touchEnableTime, 30);
+		GameTutorial.SP.OnPointUpTutorials();
+		Headless.Frame(1 / 30f);
+		Assert.Equal("Touch a monster to select it.", Text("Game/Canvas/Tutorial/Message/Text"));
+	}
+
+	static void ClickRow(string content, int index)
+	{
+		GameObject.Find(content).transform.GetChild(index).Find("Button").GetComponent<Button>().OnPointerClick(null);
+	}
+
+	// J16: the lobby hero encyclopedia shows a seen hero's level, stats, skill and weapon; unseen heroes stay "???".
+	[Fact]
+	public void HeroEncyclopediaShowsSeenHeroesAndHidesUnseenOnes()
+	{
+		ToLobby(3);
+		CharacterManager.PrepareCharacterForLastStage();
+		Singleton<PopupManager>.instance.OpenHeroInformation(true);
+		const string P = "PopupHeroInfo/Popup/";
+		Assert.Equal(5, GameObject.Find(P + "Scroll/Content").transform.childCount);
+		Assert.Equal("Warrior", Text(P + "Name"));
+		Assert.Equal("Lv.5", Text(P + "Type"));
+		Assert.Equal("25", Text(P + "Stat/Str/Value"));
+		Click(P + "Tab2");
+		Assert.Equal("Bash", Text(P + "Skill/Name"));
+		Click(P + "Tab3");
+		Assert.Equal("Short Sword", Text(P + "Item/Name"));
+
+		ClickRow(P + "Scroll/Content", 1);
+		Assert.Equal("???", Text(P + "Name"));
+		Assert.Equal("???", Text(P + "Stat/Str/Value"));
+	}
+
+	// J17: in the lobby the monster encyclopedia lists all 21 monsters, unseen ones as "???", seen ones with stats for the
+	// highest open stage; in a stage it lists the stage's monsters with their own level's stats.
+	[Fact]
+	public void MonsterEncyclopediaListsAllInLobbyAndTheStagesInGame()
+	{
+		ToLobby(3);
+		CharacterManager.PrepareCharacterForLastStage();
+		Singleton<PopupManager>.instance.OpenMonsterInformation(true);
+		const string P = "PopupMonsterInfo/Popup/";
+		Assert.Equal(21, GameObject.Find(P + "Scroll/Content").transform.childCount);
+		Assert.Equal("Slime", Text(P + "Name"));
+		Assert.Equal("9", Text(P + "Str/Value"));
+		ClickRow(P + "Scroll/Content", 2);
+		Assert.Equal("???", Text(P + "Name"));
+		Click(P + "ExitButton");
+
+		Click("Lobby/Canvas/Content/Buttons/Stage03");
+		Assert.True(Headless.RunUntil(() => GameObject.Find(StartPanel + "/Monster1") != null, 600));
+		Click(StartPanel + "/Monster1");
+		Assert.Equal(2, GameObject.Find(P + "Scroll/Content").transform.childCount);
+		Assert.Equal("Lizardman", Text(P + "Name"));
+		Assert.Equal("Lv.4", Text(P + "Type"));
+		Assert.Equal("16", Text(P + "Str/Value"));
+	}
+}
