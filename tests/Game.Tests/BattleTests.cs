@@ -20,6 +20,7 @@ public class BattleTests : System.IDisposable
 	void LoadStage()
 	{
 		Headless.Reset();
+		DataBank.InitializeHeroDatas();
 		Headless.ResourcesRoot = ViewsDir();
 		Headless.Log += (type, text) => { if (type == LogType.Exception) exceptions.Add(text); };
 		Object.Instantiate(Resources.Load<GameObject>("Battle/Stage"));

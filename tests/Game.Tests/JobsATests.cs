@@ -54,7 +54,7 @@ public class JobsATests
 		Assert.Equal("NotoSansCJK", setting.transform.Find("Popup/Setting/LanguageText").GetComponent<TextMeshProUGUI>().font.name);
 	}
 
-	// J3: the settings popup turns effects and music off and on, and links then unlinks Facebook after a confirm
+	// J3: the settings popup turns effects and music off and on, links then unlinks Facebook after a confirm, mails an inquiry
 	[Fact]
 	public void SettingsSwitchSoundMusicAndFacebook()
 	{
@@ -79,6 +79,10 @@ public class JobsATests
 		Assert.Equal("Log out", Text(Top, "OneButton/NoneText"));
 		Click(Top, "OneButton");
 		Assert.True(Headless.RunUntil(() => Text(setting, "Setting/FacebookButton/Text") == "Connect Facebook", 300));
+
+		Click(setting, "Tab2");
+		Click(setting, "Information/Content/SettingItem(Clone)/Button");
+		Assert.StartsWith("mailto:support@game-studio.example?subject=Contact%20us&body=", Headless.OpenedUrls.Single());
 	}
 
 	// J4: each scene starts its music (none at the title); effects play only while the effect setting is on

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using Newtonsoft.Json;
 using Parse;
 using TMPro;
 using UnityEngine;
@@ -15,26 +16,19 @@ using Object = UnityEngine.Object;
 public class JobsBTests
 {
 	readonly List<string> exceptions = new List<string>();
-	readonly List<string> all = new List<string>();
 
 	static string Ticks(double minutes) { return DateTime.Now.AddMinutes(minutes).Ticks.ToString(); }
 	static string ViewsDir([CallerFilePath] string file = "") { return Path.Combine(Path.GetDirectoryName(file), "Views"); }
 	static Dictionary<string, object> Me { get { return ParseServer.Find("_User").Single(); } }
 	static TextMeshProUGUI Text(string path) { return GameObject.Find(path).GetComponent<TextMeshProUGUI>(); }
 
-	void Wait(Func<bool> done) { Assert.True(Headless.RunUntil(done, 300), "DBG " + string.Join("\n", all) + Dbg()); }
-	static string Dbg() {
-		var sm = Singleton<ServerManager>.instance; var f = typeof(ServerManager).GetFields(System.Reflection.BindingFlags.NonPublic|System.Reflection.BindingFlags.Instance);
-		string r = string.Join(",", f.Select(x => x.Name + "=" + x.GetValue(sm)));
-		r += "\nPOPUPS " + Singleton<PopupManager>.instance.PopupCount + " last=" + Singleton<PopupManager>.instance.LastPopup;
-		r += "\nUSER " + string.Join(",", Me.Select(kv => kv.Key + "=" + kv.Value));
-		r += "\nROOTS " + string.Join(",", Object.FindObjectsOfType<Transform>().Where(t => t.parent == null).Select(t => t.name));
-		return r;
-	}
+	static void Wait(Func<bool> done) { Assert.True(Headless.RunUntil(done, 300)); }
 
-	static void Click(string path)
+	static void Click(string path, int row = -1)
 	{
-		GameObject.Find(path).GetComponent<Button>().OnPointerClick(null);
+		var go = GameObject.Find(path);
+		var button = (row < 0 ? go.transform : go.transform.GetChild(row).Find("Button")).GetComponent<Button>();
+		Headless.Run(() => button.OnPointerClick(null));
 		Headless.Frame(1 / 30f);
 	}
 
@@ -43,7 +37,7 @@ public class JobsBTests
 	{
 		TestGame.Reset();
 		prefs();
-		Headless.Log += (type, text) => { if (type == LogType.Exception) exceptions.Add(text); all.Add(type + ": " + text); };
+		Headless.Log += (type, text) => { if (type == LogType.Exception) exceptions.Add(text); };
 		Headless.SceneHook = scene =>
 		{
 			string root = Headless.ResourcesRoot;
@@ -54,7 +48,7 @@ public class JobsBTests
 		};
 		Object.Instantiate(Resources.Load<GameObject>("Prefab/Manager/DDDManager"));
 		Object.Instantiate(Resources.Load<GameObject>("Prefab/UI/DDDUI"));
-		Assert.True(Headless.RunUntil(() => Singleton<ServerManager>.instance.Initialized(), 600));
+		Wait(() => Singleton<ServerManager>.instance.Initialized());
 		if (!enterGame) return;
 		Singleton<GameManager>.instance.ChangeScene("GameScene");
 		Wait(() => GameSceneUI.SP != null && Singleton<ServerManager>.instance.cWatchableAds == EnumClass.AdsWatchable.can);
@@ -78,38 +72,35 @@ public class JobsBTests
 		Assert.Empty(exceptions);
 	}
 
-	// J15: buying without gems leads to the gem tab; gems bought through billing reach the server; the heart refill is bought with them
+	// J15: buying without gems leads to the gem tab; gems bought through billing (paid only by the test) reach the server; a package is bought with them
 	[Fact]
-	public void StoreBuysGemsThroughBillingThenHeartsWithGems()
+	public void StoreBuysGemsThroughBillingThenAPackageWithGems()
 	{
 		Boot(() => { PlayerPrefs.SetFloat("HEART_COUNT", 3); PlayerPrefs.SetString("HEART_TIME", Ticks(5)); });
 		Click("GameSceneUI/HeartPanel/PlusButton");
 		Click("PopupHeartCharging/Popup/RightButton");
-		Action buyHeartRefill = () =>
-		{
-			Click("PopupStore/Popup/Items/Content/StoreItemItem(Clone)/Button");
-			Click("PopupStoreItemConfirm/Popup/OneButton");
-		};
-		buyHeartRefill();
+		Click("PopupStore/Popup/Items/Content", 0);
+		Click("PopupStoreItemConfirm/Popup/OneButton");
 		Wait(() => GameObject.Find("PopupSmallUntitle3") != null);
 		Click("PopupSmallUntitle3/Popup/OneButton");
 		Assert.NotNull(GameObject.Find("PopupStore/Popup/Gems"));
 
-		string gemButton = "PopupStore/Popup/Gems/Content/StoreGemItem(Clone)/Button";
-		Click(gemButton);
-		Billing.PayNextPurchase("{\"Store\":\"GooglePlay\",\"TransactionID\":\"GPA.1\",\"Payload\":\"{\\\"json\\\":\\\"{\\\\\\\"productId\\\\\\\":\\\\\\\"pelronex_devildecides_tier_1_bonus\\\\\\\"}\\\"}\"}");
-		Click(gemButton);
+		Click("PopupStore/Popup/Gems/Content", 1);
+		var payload = JsonConvert.SerializeObject(new { json = JsonConvert.SerializeObject(new { productId = "pelronex_devildecides_tier_5_bonus" }) });
+		Billing.PayNextPurchase(JsonConvert.SerializeObject(new { Store = "GooglePlay", TransactionID = "GPA.1", Payload = payload }));
+		Click("PopupStore/Popup/Gems/Content", 1);
 		Wait(() => GameObject.Find("PopupMessage") != null);
-		Assert.Equal(200, Convert.ToInt32(Me["money"]));
+		Assert.Equal(1100, Convert.ToInt32(Me["money"]));
 		Assert.Single(ParseServer.Find("Purchase"));
 		Click("PopupMessage/Popup/OneButton");
-		bool ok = Headless.RunUntil(() => Text("PopupStore/Popup/Status/GemCount").text == "200", 300);
-		Assert.True(ok, "DBG " + Text("PopupStore/Popup/Status/GemCount").text + " gm=" + Singleton<GameManager>.instance.GemCount + " srv=" + Singleton<ServerManager>.instance.GetGemCount() + " money=" + Me["money"] + string.Join("|", exceptions));
 
-		Click("PopupStore/Popup/Tab1");
-		buyHeartRefill();
-		Wait(() => PlayerPrefs.GetFloat("HEART_COUNT") == 5);
-		Assert.Equal(80, Convert.ToInt32(Me["money"]));
+		Click("PopupStore/Popup/Tab2");
+		Click("PopupStore/Popup/Packages/Content", 0);
+		Click("PopupStoreItemConfirm/Popup/OneButton");
+		Wait(() => Text("PopupStore/Popup/Status/RevivalCount").text == "1");
+		Assert.Equal(800, Convert.ToInt32(Me["money"]));
+		Assert.Equal("800", Text("PopupStore/Popup/Status/GemCount").text);
+		Assert.InRange(long.Parse(PlayerPrefs.GetString("FIXEDTERM")), long.Parse(Ticks(59)), long.Parse(Ticks(60)));
 		Assert.Empty(exceptions);
 	}
 

@@ -1,6 +1,9 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using Facebook.Unity;
+using Parse;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -12,7 +15,7 @@ public class JobsDTests
 {
 	static string Views([CallerFilePath] string file = "") { return Path.Combine(Path.GetDirectoryName(file), "Views"); }
 
-	static void Boot()
+	internal static void Boot()
 	{
 		TestGame.Boot();
 		string root = Headless.ResourcesRoot;
@@ -27,7 +30,7 @@ public class JobsDTests
 	}
 
 	// Boots with the opening seen and stages 1..open opened, and goes through LevelDesign to the lobby.
-	static void ToLobby(int open)
+	internal static void ToLobby(int open)
 	{
 		Boot();
 		CutSceneManager.SetCutScenePlayed(EnumClass.EnumCutScene.opening);
@@ -37,9 +40,9 @@ public class JobsDTests
 		Headless.Frame(1 / 30f);
 	}
 
-	static void Click(string path) { GameObject.Find(path).GetComponent<Button>().OnPointerClick(null); }
+	internal static void Click(string path) { Headless.Run(() => GameObject.Find(path).GetComponent<Button>().OnPointerClick(null)); }
 
-	static string Text(string path) { return GameObject.Find(path).GetComponent<TextMeshProUGUI>().text; }
+	internal static string Text(string path) { return GameObject.Find(path).GetComponent<TextMeshProUGUI>().text; }
 
 	// J7: the lobby opens the played stages, puts the profile on the highest, and touching an open stage starts it.
 	[Fact]
@@ -47,7 +50,7 @@ public class JobsDTests
 	{
 		ToLobby(2);
 		var buttons = Object.FindObjectsOfType<StageButton>().OrderBy(b => b.name).ToArray();
-		Assert.Equal(new[] { true, true, false }, buttons.Select(b => b.selectable));
+		Assert.Equal(new[] { true, true, false, false }, buttons.Select(b => b.selectable));
 		Assert.Equal("2", Text("Lobby/Canvas/Content/Buttons/Stage02/Number"));
 		Assert.True(GameObject.Find("Lobby/Canvas/Content/Buttons/Stage03/Lock").activeSelf);
 		Assert.Equal(buttons[1].transform.position, ProfileControl.SP.transform.position);
@@ -72,7 +75,7 @@ public class JobsDTests
 		Assert.True(Headless.RunUntil(() => Singleton<PopupManager>.instance.FindPopup("PopupGameStart") != null, 600));
 	}
 
-	const string StartPanel = "Game/Canvas/StartPanel", StartPopup = "Game/Canvas/PopupRoot/PopupGameStart/Popup/";
+	internal const string StartPanel = "Game/Canvas/StartPanel", StartPopup = "Game/Canvas/PopupRoot/PopupGameStart/Popup/";
 
 	static float Fill(string path) { return GameObject.Find(path).GetComponent<Image>().fillAmount; }
 
@@ -82,8 +85,7 @@ public class JobsDTests
 	{
 		StartStage(3);
 		Assert.True(Headless.RunUntil(() => Fill(StartPopup + "Star2") == 1, 60));
-		Headless.RunUntil(() => false, 30);
-		Assert.Equal(0f, Fill(StartPopup + "Star3"));
+		Assert.False(Headless.RunUntil(() => Fill(StartPopup + "Star3") == 1, 30));
 		Assert.Equal("Stage 3", Text(StartPopup + "Title"));
 		Assert.Equal("x2", Text("Game/Canvas/Panels/Panel0/Count"));
 		Assert.Equal(new[] { "Hero0", "Monster1", "MonsterNew0", "ItemNew1" },
@@ -134,9 +136,10 @@ public class JobsDTests
 		LineTouchManager.SP.OnPointUp(0);
 	}
 
-	// J12: a won stage shows the clear title, stars and exp, saves the stage, reports it to the server; "next" plays the next stage.
+	// J12: a won stage shows the clear title, stars and exp, saves the stage, reports it to the server, ranks friends' scores
+	// once Facebook is linked; "next" plays the next stage.
 	[Fact]
-	public void WonStageShowsStarsSavesAndReportsThenNextPlaysTheNextStage()
+	public void WonStageShowsStarsSavesReportsRanksAndNextPlaysTheNextStage()
 	{
 		PlayStage(2);
 		Assert.True(Headless.RunUntil(() => GameObject.Find(Result + "/Next") != null, 30 * 60));
@@ -148,8 +151,19 @@ public class JobsDTests
 		DataBank.LoadGameDatas();
 		Assert.True(DataBank.IsStageClear(1));
 		Assert.Equal(score, DataBank.stageDatas[1].cBestScore);
-		var row = Parse.ParseServer.Find("Score").Single(r => (int)r["stage"] == 2);
+		var row = ParseServer.Find("Score").Single(r => (int)r["stage"] == 2);
 		Assert.Equal(score, row["scoreMax"]);
+
+		// linking Facebook on the result screen ranks the stage's scores of me and my friends
+		FacebookAccount.User = ("fb1", "Devil");
+		FacebookAccount.Friends.Add(("fb2", "Alice"));
+		var alice = ParseServer.Add("Player", new Dictionary<string, object> { { "name", "Alice" }, { "facebookId", "fb2" }, { "linkId", "fb://fb2" } });
+		ParseServer.Add("Score", new Dictionary<string, object> { { "player", new ParseServer.Pointer("Player", alice) }, { "stage", 2 }, { "scoreMax", 99999 } });
+		Click(Result + "/Facebook/Button");
+		var ranking = GameObject.Find(Result + "/Ranking").transform;
+		Assert.True(Headless.RunUntil(() => ranking.childCount == 2, 600));
+		Assert.Equal(new[] { "Alice 99999", "Devil " + score }, ranking.Cast<Transform>()
+			.Select(r => r.Find("Name").GetComponent<TextMeshProUGUI>().text + " " + r.Find("Score").GetComponent<TextMeshProUGUI>().text).OrderBy(r => r));
 
 		Click(Result + "/Next");
 		Assert.True(Headless.RunUntil(() => Application.loadedLevelName == "StageScene", 300));
@@ -157,80 +171,22 @@ public class JobsDTests
 		Assert.Equal(3, StageInfoSender.SP.GetStageNumber());
 	}
 
-	// J13: a new player gets stage 1 with the opening cut scene; touching it through starts play with the summon tutorial,
-	// and touching the tutorial leads to its next step.
+	// J12: a lost stage counts the try on the device and on the server, prices the revive, and "retry" starts the stage again.
 	[Fact]
-	public void OpeningCutSceneLeadsToTheSummonTutorial()
+	public void LostStageCountsTheTryAndRetryStartsItAgain()
 	{
-		Boot();
-		Application.LoadLevel("LevelDesign");
-		Assert.True(Headless.RunUntil(() => GameObject.Find("PopupCutScene/Popup/Scenes/opening/Page1") != null, 600));
-		Assert.Equal(1, StageInfoSender.SP.GetStageNumber());
-		Assert.True(CutSceneManager.IsCutScenePlayed(EnumClass.EnumCutScene.opening));
-		Assert.Equal(0, PlayerPrefs.GetInt("tutorialPlayed0", -1));
+		PlayStage(4);
+		Assert.True(Headless.RunUntil(() => GameObject.Find(Result + "/Revive") != null, 30 * 60));
+		Assert.Equal("Stage 4 Failed", Text(Result + "/Title"));
+		Assert.Null(GameObject.Find(Result + "/Next"));
+		Assert.Equal("200", Text(Result + "/Revive/Count"));
+		DataBank.LoadGameDatas();
+		Assert.False(DataBank.IsStageClear(3));
+		Assert.Equal(1, DataBank.stageDatas[3].cFirstClearCount);
+		Assert.Equal(1, ParseServer.Find("Score").Single(r => (int)r["stage"] == 4)["countTry"]);
 
-		Click("PopupCutScene/Popup/Screen");
-		Assert.True(Headless.RunUntil(() => GameTutorial.SP.IsTutorialShown() && GameObject.Find("Game/Canvas/Tutorial/Message") != null, 60));
-		Assert.Null(GameObject.Find("PopupCutScene"));
-		Assert.Equal("Heroes are coming! Let's summon monsters to meet them.", Text("Game/Canvas/Tutorial/Message/Text"));
-		Assert.True(GameObject.Find("Game/Canvas/Tutorial/Black").activeSelf);
-		Assert.True(PlayManager.SP.GetLiveHeroList(false).Count == 1 && GameObject.Find(StartPanel) == null);
-
-		Headless.RunUntil(() => Time.time > GameTutorial.SP.touchEnableTime, 30);
-		GameTutorial.SP.OnPointUpTutorials();
-		Headless.Frame(1 / 30f);
-		Assert.Equal("Touch a monster to select it.", Text("Game/Canvas/Tutorial/Message/Text"));
-	}
-
-	static void ClickRow(string content, int index)
-	{
-		GameObject.Find(content).transform.GetChild(index).Find("Button").GetComponent<Button>().OnPointerClick(null);
-	}
-
-	// J16: the lobby hero encyclopedia shows a seen hero's level, stats, skill and weapon; unseen heroes stay "???".
-	[Fact]
-	public void HeroEncyclopediaShowsSeenHeroesAndHidesUnseenOnes()
-	{
-		ToLobby(3);
-		CharacterManager.PrepareCharacterForLastStage();
-		Singleton<PopupManager>.instance.OpenHeroInformation(true);
-		const string P = "PopupHeroInfo/Popup/";
-		Assert.Equal(5, GameObject.Find(P + "Scroll/Content").transform.childCount);
-		Assert.Equal("Warrior", Text(P + "Name"));
-		Assert.Equal("Lv.5", Text(P + "Type"));
-		Assert.Equal("25", Text(P + "Stat/Str/Value"));
-		Click(P + "Tab2");
-		Assert.Equal("Bash", Text(P + "Skill/Name"));
-		Click(P + "Tab3");
-		Assert.Equal("Short Sword", Text(P + "Item/Name"));
-
-		ClickRow(P + "Scroll/Content", 1);
-		Assert.Equal("???", Text(P + "Name"));
-		Assert.Equal("???", Text(P + "Stat/Str/Value"));
-	}
-
-	// J17: in the lobby the monster encyclopedia lists all 21 monsters, unseen ones as "???", seen ones with stats for the
-	// highest open stage; in a stage it lists the stage's monsters with their own level's stats.
-	[Fact]
-	public void MonsterEncyclopediaListsAllInLobbyAndTheStagesInGame()
-	{
-		ToLobby(3);
-		CharacterManager.PrepareCharacterForLastStage();
-		Singleton<PopupManager>.instance.OpenMonsterInformation(true);
-		const string P = "PopupMonsterInfo/Popup/";
-		Assert.Equal(21, GameObject.Find(P + "Scroll/Content").transform.childCount);
-		Assert.Equal("Slime", Text(P + "Name"));
-		Assert.Equal("9", Text(P + "Str/Value"));
-		ClickRow(P + "Scroll/Content", 2);
-		Assert.Equal("???", Text(P + "Name"));
-		Click(P + "ExitButton");
-
-		Click("Lobby/Canvas/Content/Buttons/Stage03");
-		Assert.True(Headless.RunUntil(() => GameObject.Find(StartPanel + "/Monster1") != null, 600));
-		Click(StartPanel + "/Monster1");
-		Assert.Equal(2, GameObject.Find(P + "Scroll/Content").transform.childCount);
-		Assert.Equal("Lizardman", Text(P + "Name"));
-		Assert.Equal("Lv.4", Text(P + "Type"));
-		Assert.Equal("16", Text(P + "Str/Value"));
+		Click(Result + "/Retry");
+		Assert.True(Headless.RunUntil(() => Singleton<PopupManager>.instance.FindPopup("PopupGameStart") != null, 300));
+		Assert.Equal("Stage 4", Text(StartPopup + "Title"));
 	}
 }

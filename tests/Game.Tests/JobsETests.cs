@@ -331,6 +331,7 @@ public class JobsETests : System.IDisposable
 		StageInfoSender.SP.SetStageInfoBundle(new StageInfoBundle { stageNumber = 1, warriorInfo = ranger, wizardInfo = ranger, druidInfo = ranger, archerInfo = ranger,
 			monster1Info = new StageMonsterInfo { monsterSkin = Skin<MonsterSkin>("Chimera"), usable = true } });
 		MakeHero("Warrior", "Warrior", 1);
+		GameObject.Find("Heroes/Archer").SetActive(false);
 		var chimera = Fight("Chimera", 1);
 		var body = chimera.transform.Find("Body");
 
