@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Newtonsoft.Json;
 
 namespace Facebook.Unity
 {
@@ -17,7 +16,6 @@ namespace Facebook.Unity
 	{
 		string Error { get; }
 		IDictionary<string, object> ResultDictionary { get; }
-		string RawResult { get; }
 		bool Cancelled { get; }
 	}
 	public interface ILoginResult : IResult { AccessToken AccessToken { get; } }
@@ -32,7 +30,6 @@ namespace Facebook.Unity
 	{
 		public string Error { get; set; }
 		public IDictionary<string, object> ResultDictionary { get; set; } = new Dictionary<string, object>();
-		public string RawResult { get { return JsonConvert.SerializeObject(ResultDictionary); } }
 		public bool Cancelled { get; set; }
 		public AccessToken AccessToken { get; set; }
 		public string RequestID { get; set; }
@@ -73,7 +70,7 @@ namespace Facebook.Unity
 			var user = FacebookAccount.User;
 			if (user != null) AccessToken.CurrentAccessToken = new AccessToken { UserId = user.Value.id, TokenString = "token-" + user.Value.id };
 			callback?.Invoke(new Result { Cancelled = user == null, AccessToken = AccessToken.CurrentAccessToken,
-				ResultDictionary = user == null ? new Dictionary<string, object> { { "cancelled", true } } : new Dictionary<string, object> { { "user_id", user.Value.id }, { "access_token", "token-" + user.Value.id } } });
+				ResultDictionary = user == null ? new Dictionary<string, object> { { "cancelled", true } } : new Dictionary<string, object> { { "user_id", user.Value.id }, { "access_token", AccessToken.CurrentAccessToken.TokenString } } });
 		}
 
 		public static void LogOut() { AccessToken.CurrentAccessToken = null; }

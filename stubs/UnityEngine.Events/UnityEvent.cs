@@ -45,7 +45,6 @@ namespace UnityEngine.Events
 	public abstract partial class UnityEventBase
 	{
 		public List<PersistentCall> calls = new List<PersistentCall>();
-		public int GetPersistentEventCount() { return calls.Count; }
 		protected void InvokePersistent(params object[] args) { foreach (var c in calls.ToArray()) c.Invoke(args); }
 	}
 
@@ -54,8 +53,6 @@ namespace UnityEngine.Events
 	{
 		readonly List<UnityAction> listeners = new List<UnityAction>();
 		public void AddListener(UnityAction call) { listeners.Add(call); }
-		public void RemoveListener(UnityAction call) { listeners.Remove(call); }
-		public void RemoveAllListeners() { listeners.Clear(); }
 		public void Invoke() { InvokePersistent(); foreach (var l in listeners.ToArray()) l(); }
 	}
 
@@ -64,8 +61,6 @@ namespace UnityEngine.Events
 	{
 		readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
 		public void AddListener(UnityAction<T0> call) { listeners.Add(call); }
-		public void RemoveListener(UnityAction<T0> call) { listeners.Remove(call); }
-		public void RemoveAllListeners() { listeners.Clear(); }
 		public void Invoke(T0 arg0) { InvokePersistent(arg0); foreach (var l in listeners.ToArray()) l(arg0); }
 	}
 }

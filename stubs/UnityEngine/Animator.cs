@@ -64,7 +64,6 @@ namespace UnityEngine
 			var s = States.FirstOrDefault(x => x.value == value);
 			if (changed && s != null && s != Current) { state = s; time = 0; }
 		}
-		public int GetInteger(string name) { return parameters.TryGetValue(name, out var v) ? v : 0; }
 
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
 		{

@@ -44,23 +44,18 @@ namespace UnityEngine
 	public partial class MonoBehaviour
 	{
 		public Coroutine StartCoroutine(IEnumerator routine) { return Headless.Start(this, routine, null); }
-		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
-		public Coroutine StartCoroutine(string methodName, object value)
+		public Coroutine StartCoroutine(string methodName)
 		{
 			var m = Messages.Find(GetType(), methodName);
 			if (m == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
-			return Headless.Start(this, (IEnumerator)m.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { value }), methodName);
+			return Headless.Start(this, (IEnumerator)m.Invoke(this, m.GetParameters().Length == 0 ? null : new object[1]), methodName);
 		}
 		public void StopCoroutine(string methodName) { Headless.Stop(c => c.owner == this && c.method == methodName); }
 		public void StopCoroutine(IEnumerator routine) { Headless.Stop(c => c.owner == this && c.root == routine); }
-		public void StopCoroutine(Coroutine routine) { Headless.Stop(c => c == routine); }
 		public void StopAllCoroutines() { Headless.Stop(c => c.owner == this); }
 
 		public void Invoke(string methodName, float time) { Headless.invokes.Add(new Headless.Timer { mb = this, method = methodName, at = Time.time + time }); }
-		public void InvokeRepeating(string methodName, float time, float repeatRate) { Headless.invokes.Add(new Headless.Timer { mb = this, method = methodName, at = Time.time + time, rate = repeatRate }); }
 		public void CancelInvoke() { Headless.invokes.RemoveAll(t => t.mb == this); }
-		public void CancelInvoke(string methodName) { Headless.invokes.RemoveAll(t => t.mb == this && t.method == methodName); }
-		public bool IsInvoking(string methodName) { return Headless.invokes.Any(t => t.mb == this && t.method == methodName); }
 	}
 
 	public static partial class Headless
@@ -68,7 +63,7 @@ namespace UnityEngine
 		internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
 		internal static readonly List<Timer> invokes = new List<Timer>();
 		internal static readonly List<AsyncOperation> asyncOps = new List<AsyncOperation>();
-		internal class Timer { public MonoBehaviour mb; public string method; public float at, rate; }
+		internal class Timer { public MonoBehaviour mb; public string method; public float at; }
 
 		internal static Coroutine Start(MonoBehaviour mb, IEnumerator routine, string method)
 		{
@@ -140,10 +135,9 @@ namespace UnityEngine
 			foreach (var t in invokes.ToArray())
 			{
 				if (t.at > Time.time || !invokes.Contains(t)) continue;
-				if (t.mb.destroyed) { invokes.Remove(t); continue; }
-				if (t.rate > 0) t.at += t.rate; else invokes.Remove(t);
-				if (Messages.Find(t.mb.GetType(), t.method) == null) Debug.LogError("Trying to Invoke method: " + t.mb.GetType().Name + "." + t.method + " couldn't be called.");
-				else Messages.Call(t.mb, t.method);
+				invokes.Remove(t);
+				if (t.mb.destroyed) continue;
+				if (!Messages.Call(t.mb, t.method)) Debug.LogError("Trying to Invoke method: " + t.mb.GetType().Name + "." + t.method + " couldn't be called.");
 			}
 		}
 	}

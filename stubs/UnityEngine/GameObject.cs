@@ -1,5 +1,5 @@
 // Stand-in for Unity's GameObject, Component, Behaviour and MonoBehaviour: headless objects with tag, layer, activation
-// (Awake/OnEnable/OnDisable), components, lookups by name and tag, and SendMessage/BroadcastMessage by method name.
+// (Awake/OnEnable/OnDisable), components, lookups by name and tag, and BroadcastMessage by method name.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -30,7 +30,6 @@ namespace UnityEngine
 		public Transform transform { get { return transform_; } }
 		public bool activeSelf { get { return activeSelf_; } }
 		public bool activeInHierarchy { get { return activeSelf_ && (transform_.parent == null || transform_.parent.gameObject.activeInHierarchy); } }
-		public bool CompareTag(string tag) { return this.tag == tag; }
 
 		public void SetActive(bool value)
 		{
@@ -43,8 +42,6 @@ namespace UnityEngine
 
 		internal Component AddComponentRaw(Type type)
 		{
-			foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
-				if (GetComponent(r.m_Type0) == null) AddComponentRaw(r.m_Type0);
 			if (type == typeof(RectTransform) && transform_ != null && !(transform_ is RectTransform)) return transform_ = RectTransform.Replace(transform_);
 			var c = (Component)Cloner.New(type);
 			c.go = this;
@@ -76,7 +73,7 @@ namespace UnityEngine
 			list.AddRange(go.GetComponents<T>());
 			foreach (Transform child in go.transform) Collect(child.gameObject, inactive, list);
 		}
-		public T GetComponentInParent<T>() { for (var t = transform; t != null; t = t.parent) { var c = t.gameObject.GetComponent<T>(); if (c != null && t.gameObject.activeInHierarchy) return c; } return default(T); }
+		public T GetComponentInParent<T>() { return GetComponentsInParent<T>().FirstOrDefault(); }
 		public T[] GetComponentsInParent<T>(bool includeInactive = false)
 		{
 			var list = new List<T>();
@@ -96,20 +93,12 @@ namespace UnityEngine
 			}
 			return null;
 		}
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
 		public static GameObject FindGameObjectWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
 		public static GameObject[] FindGameObjectsWithTag(string tag)
 		{
 			return Headless.objects.Where(go => !go.destroyed && go.activeInHierarchy && go.tag == tag).ToArray();
 		}
 
-		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
-		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			if (!Messages.Send(this, methodName, value) && options == SendMessageOptions.RequireReceiver)
-				Debug.LogError("SendMessage " + methodName + " has no receiver!");
-		}
-		public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
 		public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
 		{
 			if (!Broadcast(this, methodName, parameter) && options == SendMessageOptions.RequireReceiver)
@@ -119,14 +108,8 @@ namespace UnityEngine
 		{
 			if (!go.activeInHierarchy) return false;
 			bool any = Messages.Send(go, method, arg);
-			foreach (Transform child in go.transform.Cast<Transform>().ToList()) any |= Broadcast(child.gameObject, method, arg);
+			foreach (Transform child in go.transform) any |= Broadcast(child.gameObject, method, arg);
 			return any;
-		}
-		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			bool any = false;
-			for (var t = transform; t != null; t = t.parent) any |= Messages.Send(t.gameObject, methodName, value);
-			if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessageUpwards " + methodName + " has no receiver!");
 		}
 	}
 
@@ -145,11 +128,6 @@ namespace UnityEngine
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return go.GetComponentsInChildren<T>(includeInactive); }
 		public T GetComponentInParent<T>() { return go.GetComponentInParent<T>(); }
 		public T[] GetComponentsInParent<T>(bool includeInactive = false) { return go.GetComponentsInParent<T>(includeInactive); }
-		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { go.SendMessage(methodName, value, options); }
-		public void SendMessage(string methodName, SendMessageOptions options) { go.SendMessage(methodName, null, options); }
-		public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { go.BroadcastMessage(methodName, parameter, options); }
-		public void BroadcastMessage(string methodName, SendMessageOptions options) { go.BroadcastMessage(methodName, null, options); }
-		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { go.SendMessageUpwards(methodName, value, options); }
 	}
 
 	public partial class Behaviour : Component
@@ -177,22 +155,20 @@ namespace UnityEngine
 	// Calls script methods by name as Unity does: any access level, declared on the class or a base class.
 	static class Messages
 	{
-		static readonly Dictionary<(Type, string), MethodInfo> cache = new Dictionary<(Type, string), MethodInfo>();
-		static readonly Dictionary<(Type, string), MethodInfo> cache0 = new Dictionary<(Type, string), MethodInfo>();
+		static readonly Dictionary<(Type, string, bool), MethodInfo> cache = new Dictionary<(Type, string, bool), MethodInfo>();
 		public static MethodInfo Find(Type type, string name, bool noArg = false)
 		{
-			var c = noArg ? cache0 : cache;
-			if (c.TryGetValue((type, name), out var m)) return m;
+			if (cache.TryGetValue((type, name, noArg), out var m)) return m;
 			for (var t = type; t != null && m == null; t = t.BaseType)
 				m = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
 					.Where(x => x.Name == name && x.GetParameters().Length <= (noArg ? 0 : 1)).OrderBy(x => x.GetParameters().Length).FirstOrDefault();
-			return c[(type, name)] = m;
+			return cache[(type, name, noArg)] = m;
 		}
 		// A script callback without argument (Awake, Update, ...): only a parameterless method of that name.
-		public static void Call0(MonoBehaviour mb, string name) { if (Find(mb.GetType(), name, true) != null) Call(mb, name); }
-		public static bool Call(MonoBehaviour mb, string name, object arg = null)
+		public static void Call0(MonoBehaviour mb, string name) { Call(mb, name, null, true); }
+		public static bool Call(MonoBehaviour mb, string name, object arg = null, bool noArg = false)
 		{
-			var m = Find(mb.GetType(), name);
+			var m = Find(mb.GetType(), name, noArg);
 			if (m == null) return false;
 			var ps = m.GetParameters();
 			try

@@ -17,7 +17,7 @@ namespace UnityEngine
 		internal static bool loadingTemplate, quiet;
 		internal static string pendingScene;
 		internal static readonly List<string> sceneOrder = new List<string>();
-		internal static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>(), keysHeld = new HashSet<KeyCode>(), keysUp = new HashSet<KeyCode>(), keysPressed = new HashSet<KeyCode>();
+		internal static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>(), keysPressed = new HashSet<KeyCode>();
 		internal static bool mouseHeld, mouseWas;
 
 		// Called with the scene name when a scene loads: creates that scene's root objects.
@@ -34,14 +34,14 @@ namespace UnityEngine
 			foreach (var go in objects.ToArray()) if (go.transform.parent == null) DestroyNow(go);
 			objects.Clear(); behaviours.Clear(); destroyQueue.Clear(); coroutines.Clear(); invokes.Clear(); asyncOps.Clear();
 			sceneOrder.Clear(); pendingScene = null; Application.loadedLevelName = ""; SceneHook = null; Log = null;
-			keysDown.Clear(); keysHeld.Clear(); keysUp.Clear(); keysPressed.Clear(); mouseHeld = mouseWas = false; MousePosition = Vector3.zero;
-			Time.time = Time.realtimeSinceStartup = Time.deltaTime = Time.unscaledDeltaTime = 0; Time.timeScale = 1; Time.frameCount = 0;
+			keysDown.Clear(); keysPressed.Clear(); mouseHeld = mouseWas = false; MousePosition = Vector3.zero;
+			Time.time = Time.deltaTime = Time.unscaledDeltaTime = 0; Time.timeScale = 1; Time.frameCount = 0;
 			PlayerPrefsPath = null; PlayerPrefs.Clear(); QuitRequested = false; guiPresses.Clear(); AudioSource.OneShots.Clear();
 			Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork; OpenedUrls.Clear(); Resources.cache.Clear(); Random.InitState(Environment.TickCount);
 			Physics.contacts.Clear(); MainScheduler.Instance.Clear();
 		}
 
-		// Presses a key for the next frame (GetKeyDown/GetKey true in it, GetKeyUp in the one after).
+		// Presses a key for the next frame (GetKeyDown true in it).
 		public static void PressKey(KeyCode key) { keysPressed.Add(key); }
 		// Puts the finger (mouse button 0) down or lifts it at a screen position.
 		public static void Touch(Vector3 screenPosition, bool down) { MousePosition = screenPosition; mouseHeld = down; }
@@ -79,19 +79,18 @@ namespace UnityEngine
 		{
 			if (pendingScene != null) LoadNow();
 			Time.unscaledDeltaTime = deltaTime; Time.deltaTime = deltaTime * Time.timeScale;
-			Time.time += Time.deltaTime; Time.realtimeSinceStartup += deltaTime; Time.frameCount++;
-			keysUp.Clear(); keysUp.UnionWith(keysHeld); keysHeld.Clear(); keysDown.Clear();
-			keysDown.UnionWith(keysPressed); keysHeld.UnionWith(keysPressed); keysPressed.Clear();
+			Time.time += Time.deltaTime; Time.frameCount++;
+			keysDown.Clear(); keysDown.UnionWith(keysPressed); keysPressed.Clear();
 			foreach (var op in asyncOps.ToArray()) op.Tick();
 			Physics.Step();
 			foreach (var mb in Live()) if (!mb.started && mb.enabled) { mb.started = true; Messages.Call0(mb, "Start"); }
-			foreach (var mb in Live()) if (mb.started && mb.enabled) Messages.Call0(mb, "Update");
+			CallStarted("Update");
 			MainScheduler.Instance.RunQueued();
 			RunInvokes();
 			RunCoroutines(false);
 			Animator.Step();
-			foreach (var mb in Live()) if (mb.started && mb.enabled) Messages.Call0(mb, "LateUpdate");
-			foreach (var mb in Live()) if (mb.started && mb.enabled) Messages.Call0(mb, "OnGUI");
+			CallStarted("LateUpdate");
+			CallStarted("OnGUI");
 			RunCoroutines(true);
 			foreach (var d in destroyQueue.ToArray())
 				if (d.at <= Time.time) { destroyQueue.Remove(d); DestroyNow(d.obj); }
@@ -110,6 +109,8 @@ namespace UnityEngine
 			for (int i = 0; i < maxFrames && !condition(); i++) Frame(deltaTime);
 			return condition();
 		}
+
+		static void CallStarted(string callback) { foreach (var mb in Live()) if (mb.started && mb.enabled) Messages.Call0(mb, callback); }
 
 		static IEnumerable<MonoBehaviour> Live()
 		{
@@ -199,7 +200,6 @@ namespace UnityEngine
 		public static float deltaTime { get; internal set; }
 		public static float unscaledDeltaTime { get; internal set; }
 		public static float time { get; internal set; }
-		public static float realtimeSinceStartup { get; internal set; }
 		public static int frameCount { get; internal set; }
 		public static float timeScale { get; set; } = 1;
 	}
@@ -207,8 +207,6 @@ namespace UnityEngine
 	public static partial class Input
 	{
 		public static bool GetKeyDown(KeyCode key) { return Headless.keysDown.Contains(key); }
-		public static bool GetKey(KeyCode key) { return Headless.keysHeld.Contains(key); }
-		public static bool GetKeyUp(KeyCode key) { return Headless.keysUp.Contains(key); }
 		public static bool GetMouseButton(int button) { return button == 0 && Headless.mouseHeld; }
 		public static bool GetMouseButtonDown(int button) { return button == 0 && Headless.mouseHeld && !Headless.mouseWas; }
 		public static bool GetMouseButtonUp(int button) { return button == 0 && !Headless.mouseHeld && Headless.mouseWas; }
@@ -223,8 +221,6 @@ namespace UnityEngine
 	public static partial class Debug
 	{
 		public static void Log(object message) { Headless.Write(LogType.Log, message?.ToString() ?? "Null"); }
-		public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
-		public static void LogWarning(object message) { Headless.Write(LogType.Warning, message?.ToString() ?? "Null"); }
 		public static void LogError(object message) { Headless.Write(LogType.Error, message?.ToString() ?? "Null"); }
 		public static void LogException(Exception exception) { Headless.Write(LogType.Exception, exception.ToString()); }
 	}

@@ -15,7 +15,6 @@ namespace UnityEngine
 		public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
 		public static int targetFrameRate { get; set; } = -1;
 		public static string loadedLevelName { get; internal set; } = "";
-		public static int loadedLevel { get { return Headless.sceneOrder.IndexOf(loadedLevelName); } }
 		public static void LoadLevel(string name) { Headless.pendingScene = name; }
 		public static AsyncOperation LoadLevelAsync(string name)
 		{

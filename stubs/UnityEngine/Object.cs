@@ -64,12 +64,6 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
 	[AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
 	[AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
-	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-	public sealed class RequireComponent : Attribute
-	{
-		public Type m_Type0;
-		public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-	}
 
 	// Copies objects as Unity's Instantiate does: a GameObject (or a component's GameObject) with its whole hierarchy; serialized
 	// field values are copied deeply and references to objects inside the copied hierarchy point into the copy.
@@ -142,7 +136,7 @@ namespace UnityEngine
 			if (v == null || v is string || v.GetType().IsPrimitive || v.GetType().IsEnum) return v;
 			if (v is Object o) return o != null && map.TryGetValue(o, out var m) ? m : v;
 			var t = v.GetType();
-			var elem = t.IsArray ? t.GetElementType() : t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? t.GetGenericArguments()[0] : null;
+			var elem = ElementType(t);
 			if (elem != null)
 			{
 				if (typeof(Delegate).IsAssignableFrom(elem)) return Skip;
@@ -165,6 +159,12 @@ namespace UnityEngine
 				return r;
 			}
 			return Skip;
+		}
+
+		// The element type of an array or List<T>, else null.
+		public static Type ElementType(Type t)
+		{
+			return t.IsArray ? t.GetElementType() : t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? t.GetGenericArguments()[0] : null;
 		}
 
 		static readonly object Skip = new object();

@@ -66,7 +66,8 @@ namespace UnityEngine
 		internal static void Step()
 		{
 			float dt = Time.deltaTime;
-			var solid = Object.FindObjectsOfType<Collider>().Where(c => c.enabled && !c.isTrigger).ToArray();
+			var enabled = Object.FindObjectsOfType<Collider>().Where(c => c.enabled).ToArray();
+			var solid = enabled.Where(c => !c.isTrigger).ToArray();
 			foreach (var rb in Object.FindObjectsOfType<Rigidbody>())
 			{
 				if (rb.isKinematic) continue;
@@ -86,7 +87,7 @@ namespace UnityEngine
 				if ((c & RigidbodyConstraints.FreezeRotationZ) != 0) w.z = 0;
 				if (w != Vector3.zero) t.rotation = Quaternion.Euler(w) * t.rotation;
 			}
-			var cols = Object.FindObjectsOfType<Collider>().Where(c => c.enabled).Select(c => (c, rb: c.attachedRigidbody != null, box: c.bounds)).ToArray();
+			var cols = enabled.Select(c => (c, rb: c.attachedRigidbody != null, box: c.bounds)).ToArray();
 			var now = new HashSet<(Collider, Collider)>();
 			for (int i = 0; i < cols.Length; i++)
 				for (int j = i + 1; j < cols.Length; j++)

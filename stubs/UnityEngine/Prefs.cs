@@ -37,8 +37,6 @@ namespace UnityEngine
 		public static void SetFloat(string key, float value) { Data[key] = value; Save(); }
 		public static void SetString(string key, string value) { Data[key] = value; Save(); }
 		public static bool HasKey(string key) { return Data.ContainsKey(key); }
-		public static void DeleteKey(string key) { Data.Remove(key); Save(); }
-		public static void DeleteAll() { Data.Clear(); Save(); }
 		public static void Save()
 		{
 			if (Headless.PlayerPrefsPath != null) File.WriteAllText(Headless.PlayerPrefsPath, JsonConvert.SerializeObject(Data, Formatting.Indented));

@@ -127,7 +127,7 @@ namespace UnityEngine
 			foreach (JObject c in j["components"] ?? new JArray())
 			{
 				var type = FindType((string)c["type"]);
-				var comp = type == typeof(RectTransform) ? go.AddComponentRaw(type) : type == typeof(Transform) ? go.transform : go.AddComponentRaw(type);
+				var comp = type == typeof(Transform) ? go.transform : go.AddComponentRaw(type);
 				if (c["enabled"] != null && comp is Behaviour b) b.enabled = (bool)c["enabled"];
 				foreach (var p in (JObject)c["fields"] ?? new JObject()) SetMember(comp, p.Key, p.Value, later);
 			}
@@ -183,7 +183,7 @@ namespace UnityEngine
 			}
 			if (type == typeof(Quaternion) && v is JArray qa && qa.Count == 3) return Quaternion.Euler((float)qa[0], (float)qa[1], (float)qa[2]);
 			if (type == typeof(Color) && v is JArray ca && ca.Count == 3) return new Color((float)ca[0], (float)ca[1], (float)ca[2]);
-			var elem = type.IsArray ? type.GetElementType() : type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? type.GetGenericArguments()[0] : null;
+			var elem = Cloner.ElementType(type);
 			if (elem != null)
 			{
 				var arr = (JArray)v;

@@ -89,17 +89,17 @@ namespace UnityEngine
 		{
 			get
 			{
-				var pr = parent is RectTransform p ? p.rect : new Rect(0, 0, Screen.width, Screen.height);
-				var size = sizeDelta + Vector2.Scale(anchorMax - anchorMin, pr.size);
+				var size = sizeDelta + Vector2.Scale(anchorMax - anchorMin, ParentSize);
 				return new Rect(-pivot.x * size.x, -pivot.y * size.y, size.x, size.y);
 			}
 		}
+		// The parent's rect size; at the root, the screen's.
+		Vector2 ParentSize { get { return parent is RectTransform p ? p.rect.size : new Vector2(Screen.width, Screen.height); } }
 		public void SetSizeWithCurrentAnchors(Axis axis, float size)
 		{
-			var pr = parent is RectTransform p ? p.rect.size : new Vector2(Screen.width, Screen.height);
 			var s = sizeDelta;
 			int i = (int)axis;
-			s[i] = size - (anchorMax[i] - anchorMin[i]) * pr[i];
+			s[i] = size - (anchorMax[i] - anchorMin[i]) * ParentSize[i];
 			sizeDelta = s;
 		}
 

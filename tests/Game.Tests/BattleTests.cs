@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
-using System.Runtime.CompilerServices;
 using UnityEngine;
 using Xunit;
 
@@ -15,28 +13,28 @@ public class BattleTests : System.IDisposable
 
 	public void Dispose() { Headless.ResourcesRoot = resourcesRoot; }
 
-	static string ViewsDir([CallerFilePath] string file = "") { return Path.Combine(Path.GetDirectoryName(file), "Views"); }
+	void LoadStage() { LoadStage(exceptions); }
 
-	void LoadStage()
+	// A fresh loop with the stage (and the extra view, its monsters entering at the line's start), exceptions logged into faults.
+	internal static void LoadStage(List<string> faults, string extra = null)
 	{
 		Headless.Reset();
 		DataBank.InitializeHeroDatas();
-		Headless.ResourcesRoot = ViewsDir();
-		Headless.Log += (type, text) => { if (type == LogType.Exception) exceptions.Add(text); };
+		Headless.ResourcesRoot = TestGame.ViewsDir();
+		Headless.Log += (type, text) => { if (type == LogType.Exception) faults.Add(text); };
 		Object.Instantiate(Resources.Load<GameObject>("Battle/Stage"));
+		if (extra != null) { Object.Instantiate(Resources.Load<GameObject>(extra)); PlayManager.SP.monsterSpawnRange = 0; }
 		Headless.Frame(Step);
 	}
 
-	static GameHero MakeHero(string name, int lineNumber, string skill = null, int level = 5)
+	internal static T Skin<T>(string name) where T : Component { return GameObject.Find("Skins/" + name).GetComponent<T>(); }
+
+	// The hero of the hero set as GameStageMaker makes it (its own skin, or another's).
+	internal static GameHero MakeHero(string name, int lineNumber, string skill = null, int level = 5, string skin = null)
 	{
-		SkillSkin skillSkin = null;
-		if (skill != null)
-		{
-			skillSkin = GameObject.Find("Skins/" + skill).GetComponent<SkillSkin>();
-			skillSkin.InitializeEffectList();
-		}
-		var skin = GameObject.Find("Skins/" + name).GetComponent<HeroSkin>();
-		var info = new StageHeroInfo(new StageHeroInfo { heroSkin = skin, skillSkin = skillSkin, usable = true, level = level, lineNumber = lineNumber });
+		var skillSkin = skill == null ? null : Skin<SkillSkin>(skill);
+		if (skillSkin) skillSkin.InitializeEffectList();
+		var info = new StageHeroInfo(new StageHeroInfo { heroSkin = Skin<HeroSkin>(skin ?? name), skillSkin = skillSkin, usable = true, level = level, lineNumber = lineNumber });
 		var hero = GameObject.Find("Heroes/" + name).GetComponent<GameHero>();
 		hero.cModel = new Hero(info);
 		hero.cLineIndex = lineNumber - 1;
@@ -46,28 +44,32 @@ public class BattleTests : System.IDisposable
 		return hero;
 	}
 
-	static GameMonster AddMonster(string skinName, int level = 5)
+	// A monster as GameStageMaker makes it, with the weapon or potion it carries, in the monster panel.
+	internal static GameMonster AddMonster(string skin, int level = 5, string weapon = null, string potion = null)
 	{
-		var skin = GameObject.Find("Skins/" + skinName).GetComponent<MonsterSkin>();
-		var info = new StageMonsterInfo(new StageMonsterInfo { monsterSkin = skin, usable = true, level = level, count = 1 });
+		var info = new StageMonsterInfo(new StageMonsterInfo { monsterSkin = Skin<MonsterSkin>(skin), usable = true, level = level, count = 1,
+			weaponSkin = weapon == null ? null : Skin<EquipmentSkin>(weapon), posionSkin = potion == null ? null : Skin<PosionSkin>(potion) });
 		var monster = ((GameObject)Object.Instantiate(info.cMonsterInfo.prefab)).GetComponent<GameMonster>();
 		monster.cModel = new Monster(info);
+		if (weapon != null) monster.cWeapon = new Weapon(info.cWeaponInfo);
+		if (potion != null) monster.cPosion = new Posion(info.cPosionInfo);
 		MonsterStatePanelGroup.SP.monsterStatePanelList[0].AddMonster(monster);
 		return monster;
 	}
 
-	static void StartPlay(int heroCount, int monsterCount, int stageNumber = 5)
+	// Play of stage 5 starts with the given counts and time.
+	internal static void StartPlay(int heroCount, int monsterCount, int time = 60)
 	{
 		PlayManager.SP.cHeroCount = heroCount;
 		PlayManager.SP.cMonsterCount = monsterCount;
-		ExpCalculator.InitForStageInfo(monsterCount, stageNumber);
-		GameTimer.SP.SetTime(60);
+		ExpCalculator.InitForStageInfo(monsterCount, 5);
+		GameTimer.SP.SetTime(time);
 		PlayManager.SP.StartGamePlay();
 		Headless.Frame(Step);
 	}
 
 	// The player picks the monster panel, then touches a line.
-	static void Summon(int lineIndex)
+	internal static void Summon(int lineIndex)
 	{
 		MonsterStatePanelGroup.SP.monsterStatePanelList[0].onSelect();
 		TouchLine(lineIndex);
@@ -80,6 +82,7 @@ public class BattleTests : System.IDisposable
 		LineTouchManager.SP.OnPointUp(lineIndex);
 	}
 
+	// J9: a summoned monster meets the hero of its line; the hero's hits lower its HP, the kill gives score and exp
 	[Fact]
 	public void HeroAttackLowersMonsterHpAndTheKillGivesScoreAndExp()
 	{
@@ -106,6 +109,7 @@ public class BattleTests : System.IDisposable
 		Assert.Empty(exceptions.FindAll(e => e.Contains("GameCharacter") || e.Contains("PlayManager") || e.Contains("Gauge")));
 	}
 
+	// J10: the hero's full item gauge starts its skill, pausing the timer while it casts
 	[Fact]
 	public void FullItemGaugeStartsTheHeroSkill()
 	{
@@ -128,6 +132,7 @@ public class BattleTests : System.IDisposable
 		Assert.NotEqual(GameCharacter.State.Skill, warrior.cState);
 	}
 
+	// J11: kill exp levels the hero up, remakes its stats and writes the hero data
 	[Fact]
 	public void KillExpLevelsTheHeroUpAndWritesHeroData()
 	{
@@ -137,7 +142,7 @@ public class BattleTests : System.IDisposable
 		var warrior = MakeHero("Warrior", 1, null, 1);
 		var slime = AddMonster("Slime", 1);
 		AddMonster("Slime", 1);
-		StartPlay(1, 2, 5);
+		StartPlay(1, 2);
 		Summon(0);
 
 		Assert.True(Headless.RunUntil(() => slime.cHpGauge.cCurHP == 0, 30 * 60, Step));
@@ -151,6 +156,7 @@ public class BattleTests : System.IDisposable
 		Assert.Equal(250f, warrior.cHpGauge.cCurHP);
 	}
 
+	// J9: a hit boss asks the player for a line and travels to the one touched
 	[Fact]
 	public void HitBossTravelsToTheLineThePlayerTouches()
 	{

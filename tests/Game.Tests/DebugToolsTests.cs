@@ -1,7 +1,5 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using Parse;
 using UnityEngine;
 using UnityEngine.UI;
@@ -9,19 +7,12 @@ using Xunit;
 
 public class DebugToolsTests
 {
-	static string ViewsDir([CallerFilePath] string file = "") { return Path.Combine(Path.GetDirectoryName(file), "Views"); }
-
-	// J28: the debug tools over a started game (Views/JobsE/DebugTools.prefab: dummy area, FPS display, KV button; and the
-	// ServerTester console): the console's Use Time spends a timer item on the server, the KV button lists the keywords looked up,
-	// holding the dummy area for a second hides the debug overlay.
+	// J28: ServerTester's Use Time spends a timer item, the KV button lists the looked-up keywords, holding the dummy area hides the overlay
 	[Fact]
 	public void DebugToolsActOnTheServerAndTheOverlay()
 	{
 		TestGame.Boot();
-		string root = Headless.ResourcesRoot;
-		Headless.ResourcesRoot = ViewsDir();
-		var tools = Object.Instantiate(Resources.Load<GameObject>("JobsE/DebugTools"));
-		Headless.ResourcesRoot = root;
+		var tools = Object.Instantiate(TestGame.View("JobsE/DebugTools"));
 		tools.AddComponent<ServerTester>();
 		Headless.Frame(1 / 30f);
 

@@ -1,8 +1,8 @@
 using Xunit;
 
-// J11: the exp rules that kills, clears and level-ups rest on.
 public class ExpCalculatorTests
 {
+	// J11: the exp rules that kills, clears and level-ups rest on
 	[Fact]
 	public void KillAndClearExpFollowStageLevelAndHeroLevel()
 	{

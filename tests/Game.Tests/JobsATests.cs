@@ -1,7 +1,6 @@
 // J2 language, J3 settings, J4 sound, J5 popup stack and back key, J14 exit check in game, J24 review prompt.
-using System.IO;
+// J14 and J24 play in Views/JobsA/GameScene.prefab (exit button, line touch, result panel).
 using System.Linq;
-using System.Runtime.CompilerServices;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -15,19 +14,8 @@ public class JobsATests
 
 	static void Frames(int n = 1) { for (int i = 0; i < n; i++) Headless.Frame(1 / 30f); }
 	static void Back() { Headless.PressKey(KeyCode.Escape); Frames(); }
-	static void Click(GameObject popup, string path) { Headless.Run(() => popup.transform.Find("Popup/" + path).GetComponent<Button>().OnPointerClick(null)); Frames(); }
-	static string Text(GameObject popup, string path) { return popup.transform.Find("Popup/" + path).GetComponent<TextMeshProUGUI>().text; }
-
-	// the game scene's parts that the exit check and the result panel touch (Views/JobsA/GameScene.prefab), one root per child
-	static void GameSceneHook(string scene) { if (scene == "GameScene") BuildGameScene(); }
-	static void BuildGameScene([CallerFilePath] string file = "")
-	{
-		string root = Headless.ResourcesRoot;
-		Headless.ResourcesRoot = Path.Combine(Path.GetDirectoryName(file), "Views");
-		var view = Resources.Load<GameObject>("JobsA/GameScene");
-		Headless.ResourcesRoot = root;
-		foreach (Transform r in view.transform) Object.Instantiate(r.gameObject).name = r.gameObject.name;
-	}
+	static void Click(GameObject popup, string path) { TestGame.Click(popup.transform, "Popup/" + path); }
+	static string Text(GameObject popup, string path) { return TestGame.Text(popup.transform, "Popup/" + path); }
 
 	static void GoTo(string scene)
 	{
@@ -153,7 +141,7 @@ public class JobsATests
 	public void BackKeyInAStagePausesAndAsksToLeave()
 	{
 		TestGame.Boot();
-		Headless.SceneHook = GameSceneHook;
+		Headless.SceneHook = TestGame.SceneViews("JobsA");
 		GoTo("GameScene");
 		var lineTouch = GameSceneUI.SP.lineTouchGroup;
 		Back();
@@ -177,7 +165,7 @@ public class JobsATests
 	public void WinOnTheReviewStageAsksForAReview()
 	{
 		TestGame.Boot();
-		Headless.SceneHook = GameSceneHook;
+		Headless.SceneHook = TestGame.SceneViews("JobsA");
 		GoTo("GameScene");
 		new GameObject("StageInfoSender").AddComponent<StageInfoSender>().SetStageInfoBundle(StageInfoList.SP.GetStageInfo(10).stageInfoBundle);
 		var bundle = StageInfoSender.SP.GetStageInfoBundle();

@@ -2,34 +2,25 @@
 // Views/JobsB/GameScene.prefab (heart panel, start popup, tutorial), entered through GameManager.ChangeScene.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using Newtonsoft.Json;
 using Parse;
-using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
-using Object = UnityEngine.Object;
+using static TestGame;
 
 public class JobsBTests
 {
 	readonly List<string> exceptions = new List<string>();
 
 	static string Ticks(double minutes) { return DateTime.Now.AddMinutes(minutes).Ticks.ToString(); }
-	static string ViewsDir([CallerFilePath] string file = "") { return Path.Combine(Path.GetDirectoryName(file), "Views"); }
 	static Dictionary<string, object> Me { get { return ParseServer.Find("_User").Single(); } }
-	static TextMeshProUGUI Text(string path) { return GameObject.Find(path).GetComponent<TextMeshProUGUI>(); }
-
-	static void Wait(Func<bool> done) { Assert.True(Headless.RunUntil(done, 300)); }
 
 	static void Click(string path, int row = -1)
 	{
-		var go = GameObject.Find(path);
-		var button = (row < 0 ? go.transform : go.transform.GetChild(row).Find("Button")).GetComponent<Button>();
-		Headless.Run(() => button.OnPointerClick(null));
-		Headless.Frame(1 / 30f);
+		if (row < 0) TestGame.Click(path);
+		else TestGame.Click(GameObject.Find(path).transform.GetChild(row), "Button");
 	}
 
 	// TestGame.Boot with saved prefs set before the managers wake; then, with enterGame, the test GameScene.
@@ -38,17 +29,8 @@ public class JobsBTests
 		TestGame.Reset();
 		prefs();
 		Headless.Log += (type, text) => { if (type == LogType.Exception) exceptions.Add(text); };
-		Headless.SceneHook = scene =>
-		{
-			string root = Headless.ResourcesRoot;
-			Headless.ResourcesRoot = ViewsDir();
-			var view = Resources.Load<GameObject>("JobsB/" + scene);
-			Headless.ResourcesRoot = root;
-			foreach (Transform r in view.transform) Object.Instantiate(r.gameObject).name = r.gameObject.name;
-		};
-		Object.Instantiate(Resources.Load<GameObject>("Prefab/Manager/DDDManager"));
-		Object.Instantiate(Resources.Load<GameObject>("Prefab/UI/DDDUI"));
-		Wait(() => Singleton<ServerManager>.instance.Initialized());
+		Headless.SceneHook = TestGame.SceneViews("JobsB");
+		TestGame.Start();
 		if (!enterGame) return;
 		Singleton<GameManager>.instance.ChangeScene("GameScene");
 		Wait(() => GameSceneUI.SP != null && Singleton<ServerManager>.instance.cWatchableAds == EnumClass.AdsWatchable.can);
@@ -63,8 +45,8 @@ public class JobsBTests
 		Assert.Equal(3, GameHeartPanel.SP.GetComponentsInChildren<Image>().Count(i => i.enabled && i.name.StartsWith("Heart")));
 
 		Click("GameSceneUI/HeartPanel/PlusButton");
-		Assert.Equal("3", Text("PopupHeartCharging/Popup/HeartCount").text);
-		Assert.StartsWith("Next heart 07:", Text("PopupHeartCharging/Popup/HeartTimer").text);
+		Assert.Equal("3", Text("PopupHeartCharging/Popup/HeartCount"));
+		Assert.StartsWith("Next heart 07:", Text("PopupHeartCharging/Popup/HeartTimer"));
 		Click("PopupHeartCharging/Popup/ExitButton");
 
 		Click("GameSceneUI/PopupGameStart/OneButton");
@@ -97,9 +79,9 @@ public class JobsBTests
 		Click("PopupStore/Popup/Tab2");
 		Click("PopupStore/Popup/Packages/Content", 0);
 		Click("PopupStoreItemConfirm/Popup/OneButton");
-		Wait(() => Text("PopupStore/Popup/Status/RevivalCount").text == "1");
+		Wait(() => Text("PopupStore/Popup/Status/RevivalCount") == "1");
 		Assert.Equal(800, Convert.ToInt32(Me["money"]));
-		Assert.Equal("800", Text("PopupStore/Popup/Status/GemCount").text);
+		Assert.Equal("800", Text("PopupStore/Popup/Status/GemCount"));
 		Assert.InRange(long.Parse(PlayerPrefs.GetString("FIXEDTERM")), long.Parse(Ticks(59)), long.Parse(Ticks(60)));
 		Assert.Empty(exceptions);
 	}

@@ -5,12 +5,11 @@ using System.Linq;
 using Facebook.Unity;
 using GooglePlayGames;
 using Parse;
-using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static TestGame;
 using Row = System.Collections.Generic.Dictionary<string, object>;
-using Object = UnityEngine.Object;
 
 public class JobsCTests
 {
@@ -19,25 +18,22 @@ public class JobsCTests
 	static Server.Player Me { get { return Server.System.inst.currentUser.player; } }
 
 	static T Run<T>(Func<T> call) { T result = default; Headless.Run(() => result = call()); return result; }
-	static void Wait(Func<bool> done) { Assert.True(Headless.RunUntil(done, 900)); }
-	static void Click(Component c, string path) { Headless.Run(() => c.transform.Find(path).GetComponent<Button>().OnPointerClick(null)); Headless.Frame(1 / 30f); }
-	static string Text(Component c, string path) { return c.transform.Find(path).GetComponent<TextMeshProUGUI>().text; }
 	static Row ServerRow(string className, string id) { return ParseServer.Find(className, r => (string)r["objectId"] == id).Single(); }
 
-	// the start of the app with the stage list of LevelDesign, then until the answers to the start's requests are in
+	// a fresh start of the app, then until the answers to the start's requests are in
 	static void Boot()
 	{
-		TestGame.Boot();
-		new GameObject("StageInfoList").AddComponent<StageInfoList>();
-		Wait(() => !Sm.SyncingDatas && !Sm.syncingReward && !Sm.syncingNotice && !Sm.syncingAchieve);
+		TestGame.Reset();
+		Start();
+		Wait(() => !Sm.syncingReward && !Sm.syncingNotice && !Sm.syncingAchieve);
 	}
 
+	// the start of the app with the stage list of LevelDesign, until its data sync is done
 	static void Start()
 	{
-		Object.Instantiate(Resources.Load<GameObject>("Prefab/Manager/DDDManager"));
-		Object.Instantiate(Resources.Load<GameObject>("Prefab/UI/DDDUI"));
 		new GameObject("StageInfoList").AddComponent<StageInfoList>();
-		Wait(() => Sm.Initialized() && !Sm.SyncingDatas);
+		TestGame.Start();
+		Wait(() => !Sm.SyncingDatas);
 	}
 
 	// a player who plays on Facebook as Alice (fb2); the device's account is Devil (fb1) with Carol (fb3) to invite

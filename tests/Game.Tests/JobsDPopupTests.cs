@@ -1,8 +1,8 @@
 using System.Linq;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 using static JobsDTests;
+using static TestGame;
 
 // The first stage's opening and tutorial, and the hero and monster encyclopedias (scenes from Views/JobsD, see JobsDTests).
 public class JobsDPopupTests
@@ -12,7 +12,7 @@ public class JobsDPopupTests
 	[Fact]
 	public void OpeningCutSceneLeadsToTheSummonTutorial()
 	{
-		Boot();
+		JobsDTests.Boot();
 		Application.LoadLevel("LevelDesign");
 		Assert.True(Headless.RunUntil(() => GameObject.Find("PopupCutScene/Popup/Scenes/opening/Page1") != null, 600));
 		Assert.Equal(1, StageInfoSender.SP.GetStageNumber());
@@ -33,11 +33,6 @@ public class JobsDPopupTests
 		Assert.Equal("Touch a monster to select it.", Text("Game/Canvas/Tutorial/Message/Text"));
 	}
 
-	static void ClickRow(string content, int index)
-	{
-		GameObject.Find(content).transform.GetChild(index).Find("Button").GetComponent<Button>().OnPointerClick(null);
-	}
-
 	// J16: the lobby hero encyclopedia shows a seen hero's level, stats, skill and weapon; unseen heroes stay "???".
 	[Fact]
 	public void HeroEncyclopediaShowsSeenHeroesAndHidesUnseenOnes()
@@ -55,7 +50,7 @@ public class JobsDPopupTests
 		Click(P + "Tab3");
 		Assert.Equal("Short Sword", Text(P + "Item/Name"));
 
-		ClickRow(P + "Scroll/Content", 1);
+		Click(GameObject.Find(P + "Scroll/Content").transform.GetChild(1), "Button");
 		Assert.Equal("???", Text(P + "Name"));
 		Assert.Equal("???", Text(P + "Stat/Str/Value"));
 	}
@@ -72,7 +67,7 @@ public class JobsDPopupTests
 		Assert.Equal(21, GameObject.Find(P + "Scroll/Content").transform.childCount);
 		Assert.Equal("Slime", Text(P + "Name"));
 		Assert.Equal("9", Text(P + "Str/Value"));
-		ClickRow(P + "Scroll/Content", 2);
+		Click(GameObject.Find(P + "Scroll/Content").transform.GetChild(2), "Button");
 		Assert.Equal("???", Text(P + "Name"));
 		Click(P + "ExitButton");
 

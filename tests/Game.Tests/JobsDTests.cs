@@ -1,32 +1,21 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using Facebook.Unity;
 using Parse;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static TestGame;
 
 // Lobby, stage start, result, tutorials and the encyclopedias, on the booted game. The scenes LevelDesign (stage data and
 // skins), StageScene (lobby) and GameScene come from the test views in Views/JobsD (they reuse Views/Battle's monster and gauges).
 public class JobsDTests
 {
-	static string Views([CallerFilePath] string file = "") { return Path.Combine(Path.GetDirectoryName(file), "Views"); }
-
 	internal static void Boot()
 	{
 		TestGame.Boot();
-		string root = Headless.ResourcesRoot;
-		Headless.SceneHook = scene =>
-		{
-			Headless.ResourcesRoot = Views();
-			var view = Resources.Load<GameObject>("JobsD/" + scene);
-			Headless.ResourcesRoot = root;
-			if (view != null)
-				foreach (Transform r in view.transform) Object.Instantiate(r.gameObject).name = r.name;
-		};
+		Headless.SceneHook = SceneViews("JobsD");
 	}
 
 	// Boots with the opening seen and stages 1..open opened, and goes through LevelDesign to the lobby.
@@ -39,10 +28,6 @@ public class JobsDTests
 		Assert.True(Headless.RunUntil(() => Application.loadedLevelName == "StageScene", 600));
 		Headless.Frame(1 / 30f);
 	}
-
-	internal static void Click(string path) { Headless.Run(() => GameObject.Find(path).GetComponent<Button>().OnPointerClick(null)); }
-
-	internal static string Text(string path) { return GameObject.Find(path).GetComponent<TextMeshProUGUI>().text; }
 
 	// J7: the lobby opens the played stages, puts the profile on the highest, and touching an open stage starts it.
 	[Fact]
@@ -171,13 +156,17 @@ public class JobsDTests
 		Assert.Equal(3, StageInfoSender.SP.GetStageNumber());
 	}
 
-	// J12: a lost stage counts the try on the device and on the server, prices the revive, and "retry" starts the stage again.
+	// J9/J12: the last hero killed loses the stage: the result says so, counts the try on the device and on the server, prices
+	// the revive, and "retry" starts the stage again.
 	[Fact]
 	public void LostStageCountsTheTryAndRetryStartsItAgain()
 	{
 		PlayStage(4);
 		Assert.True(Headless.RunUntil(() => GameObject.Find(Result + "/Revive") != null, 30 * 60));
+		Assert.Equal(0, PlayManager.SP.GetLiveHeroCount());
+		Assert.False(GameObject.Find(Result).transform.Find("WinBg").gameObject.activeSelf);
 		Assert.Equal("Stage 4 Failed", Text(Result + "/Title"));
+		Assert.Equal("Level up your heroes and try again.", Text(Result + "/LoseMessage"));
 		Assert.Null(GameObject.Find(Result + "/Next"));
 		Assert.Equal("200", Text(Result + "/Revive/Count"));
 		DataBank.LoadGameDatas();

@@ -1,13 +1,13 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Parse;
-using System.Runtime.CompilerServices;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static BattleTests;
 
-// J9/J10 beyond BattleTests: the stage of Views/Battle/Stage.prefab plus Views/JobsE/Extras.prefab (more skins, end-of-play UI, drops, tiles).
+// J9/J10 beyond BattleTests, with its helpers: the stage of Views/Battle/Stage.prefab plus Views/JobsE/Extras.prefab (more skins,
+// end-of-play UI, drops, tiles).
 public class JobsETests : System.IDisposable
 {
 	const float Step = 1 / 30f;
@@ -16,25 +16,14 @@ public class JobsETests : System.IDisposable
 
 	public void Dispose() { Headless.ResourcesRoot = resourcesRoot; }
 
-	static string ViewsDir([CallerFilePath] string file = "") { return Path.Combine(Path.GetDirectoryName(file), "Views"); }
-
-	void LoadStage()
-	{
-		Headless.Reset();
-		Headless.ResourcesRoot = ViewsDir();
-		Headless.Log += (type, text) => { if (type == LogType.Exception) exceptions.Add(text); };
-		Object.Instantiate(Resources.Load<GameObject>("Battle/Stage"));
-		Object.Instantiate(Resources.Load<GameObject>("JobsE/Extras"));
-		PlayManager.SP.monsterSpawnRange = 0;
-		Headless.Frame(Step);
-	}
+	void LoadStage() { BattleTests.LoadStage(exceptions, "JobsE/Extras"); }
 
 	// The managers and UI from their views (TestGame.Boot), then the battle stage in the game's design-test mode (its ModeManager).
 	void BootStage()
 	{
 		TestGame.Boot();
 		Headless.Log += (type, text) => { if (type == LogType.Exception) exceptions.Add(text); };
-		Headless.ResourcesRoot = ViewsDir();
+		Headless.ResourcesRoot = TestGame.ViewsDir();
 		var stage = Object.Instantiate(Resources.Load<GameObject>("Battle/Stage"));
 		Object.Instantiate(Resources.Load<GameObject>("JobsE/Extras"));
 		Headless.ResourcesRoot = resourcesRoot;
@@ -55,56 +44,14 @@ public class JobsETests : System.IDisposable
 		Assert.Empty(exceptions.FindAll(e => !e.Contains("at GameManager.") && !e.Contains("at UIManager.")));
 	}
 
-	static T Skin<T>(string name) where T : Component { return GameObject.Find("Skins/" + name).GetComponent<T>(); }
-
-	static GameHero MakeHero(string skin, string hero, int lineNumber, int level = 5, string skill = null)
-	{
-		var skillSkin = skill == null ? null : Skin<SkillSkin>(skill);
-		if (skillSkin) skillSkin.InitializeEffectList();
-		var info = new StageHeroInfo(new StageHeroInfo { heroSkin = Skin<HeroSkin>(skin), skillSkin = skillSkin, usable = true, level = level, lineNumber = lineNumber });
-		var gameHero = GameObject.Find("Heroes/" + hero).GetComponent<GameHero>();
-		gameHero.cModel = new Hero(info);
-		gameHero.cLineIndex = lineNumber - 1;
-		if (skillSkin) gameHero.cSkill = new Skill(info.cSkillInfo);
-		gameHero.Initialize();
-		PlayManager.SP.RegisterLiveHero(gameHero);
-		return gameHero;
-	}
-
-	// A monster as GameStageMaker makes it, with the weapon or potion it carries, in the monster panel.
-	static GameMonster AddMonster(string skin, int level, string weapon = null, string potion = null)
-	{
-		var info = new StageMonsterInfo(new StageMonsterInfo { monsterSkin = Skin<MonsterSkin>(skin), usable = true, level = level, count = 1,
-			weaponSkin = weapon == null ? null : Skin<EquipmentSkin>(weapon), posionSkin = potion == null ? null : Skin<PosionSkin>(potion) });
-		var monster = ((GameObject)Object.Instantiate(info.cMonsterInfo.prefab)).GetComponent<GameMonster>();
-		monster.cModel = new Monster(info);
-		if (weapon != null) monster.cWeapon = new Weapon(info.cWeaponInfo);
-		if (potion != null) monster.cPosion = new Posion(info.cPosionInfo);
-		MonsterStatePanelGroup.SP.monsterStatePanelList[0].AddMonster(monster);
-		return monster;
-	}
-
 	// The given monster and a slime of its level in the panel, play started (one hero), then that many summons into line 0.
 	static GameMonster Fight(string skin, int level = 5, string weapon = null, string potion = null, int summons = 1, int time = 60)
 	{
 		var monster = AddMonster(skin, level, weapon, potion);
 		AddMonster("Slime", level);
-		PlayManager.SP.cHeroCount = 1;
-		PlayManager.SP.cMonsterCount = 2;
-		ExpCalculator.InitForStageInfo(2, 5);
-		GameTimer.SP.SetTime(time);
-		PlayManager.SP.StartGamePlay();
-		Headless.Frame(Step);
+		StartPlay(1, 2, time);
 		for (int i = 0; i < summons; i++) Summon(0);
 		return monster;
-	}
-
-	static void Summon(int lineIndex)
-	{
-		MonsterStatePanelGroup.SP.monsterStatePanelList[0].onSelect();
-		LineTouchManager.SP.OnPointDown(lineIndex);
-		Headless.Frame(Step);
-		LineTouchManager.SP.OnPointUp(lineIndex);
 	}
 
 	// J9: a ranged hero shoots a projectile that flies to the monster and damages it when it hits.
@@ -112,7 +59,7 @@ public class JobsETests : System.IDisposable
 	public void RangedHeroShootsAProjectileThatHitsTheMonster()
 	{
 		LoadStage();
-		MakeHero("Ranger", "Archer", 1);
+		MakeHero("Archer", 1, skin: "Ranger");
 		var slime = Fight("Slime");
 
 		var projectiles = PlayManager.SP.projectiles;
@@ -126,46 +73,26 @@ public class JobsETests : System.IDisposable
 		AssertNoFaults();
 	}
 
-	GameResultPanel PlayToTheEnd(int heroLevel, int monsterLevel)
-	{
-		BootStage();
-		MakeHero("Warrior", "Warrior", 1, heroLevel);
-		Fight("Slime", monsterLevel, summons: 2);
-		var panel = GameSceneUI.SP.resultPanel;
-		Assert.True(Headless.RunUntil(() => panel.gameObject.activeSelf, 30 * 60, Step));
-		Assert.Equal(1, PlayerPrefs.GetInt("IAP_PLAY_COUNT"));
-		return panel;
-	}
-
-	static string Label(GameResultPanel panel, string name) { return panel.transform.Find(name).GetComponent<TMPro.TextMeshProUGUI>().text; }
-
 	// J9: the last monster killed wins the stage: time and live-hero bonus on the score, clear exp, the result window.
 	[Fact]
 	public void KillingTheLastMonsterWinsTheStage()
 	{
-		var panel = PlayToTheEnd(5, 5);
+		BootStage();
+		MakeHero("Warrior", 1);
+		Fight("Slime", summons: 2);
+		var panel = GameSceneUI.SP.resultPanel;
+		Assert.True(Headless.RunUntil(() => panel.gameObject.activeSelf, 30 * 60, Step));
+		Assert.Equal(1, PlayerPrefs.GetInt("IAP_PLAY_COUNT"));
 		var warrior = (Hero)PlayManager.SP.GetLiveHeroList(false)[0].cModel;
 		Assert.True(panel.transform.Find("WinBg").gameObject.activeSelf);
-		Assert.Equal("Stage 5 Clear!", Label(panel, "Title"));
+		Assert.Equal("Stage 5 Clear!", TestGame.Text(panel, "Title"));
 		int score = GameScorePanel.SP.GetScore();
 		int bonus = 2 * 500 + 10000 + (int)(GameTimer.SP.cCurrentCount * 1000);
 		Assert.InRange(score, bonus - 1, bonus + 1);
-		Assert.Equal(score.ToString(), Label(panel, "Score"));
+		Assert.Equal(score.ToString(), TestGame.Text(panel, "Score"));
 		double killExp = 2 * ExpCalculator.GetKillExp(5, false);
 		Assert.True(Headless.RunUntil(() => warrior.cGainExp > killExp, 60, Step));
 		Assert.Equal(killExp + ExpCalculator.GetClearExp(5), warrior.cGainExp, 3);
-		AssertNoFaults();
-	}
-
-	// J9: the last hero killed loses the stage: the result window says so.
-	[Fact]
-	public void LosingTheLastHeroLosesTheStage()
-	{
-		var panel = PlayToTheEnd(1, 10);
-		Assert.Equal(0, PlayManager.SP.GetLiveHeroCount());
-		Assert.False(panel.transform.Find("WinBg").gameObject.activeSelf);
-		Assert.Equal("Stage 5 Failed", Label(panel, "Title"));
-		Assert.Equal("Level up your heroes and try again.", Label(panel, "LoseMessage"));
 		AssertNoFaults();
 	}
 
@@ -174,7 +101,7 @@ public class JobsETests : System.IDisposable
 	public void TimeOutSendsTheRemainingMonsters()
 	{
 		LoadStage();
-		MakeHero("Warrior", "Warrior", 2);
+		MakeHero("Warrior", 2);
 		Fight("Slime", summons: 0, time: 2);
 		Assert.Equal(0, PlayManager.SP.GetAllLiveMonsterCount(false));
 
@@ -195,7 +122,7 @@ public class JobsETests : System.IDisposable
 		ParseServer.Set(user.ObjectId, new Dictionary<string, object> { { "itemTime", 1 } });
 		Headless.Run(() => user.FetchAsync());
 		Assert.True(Headless.RunUntil(() => Singleton<GameManager>.instance.TimerCount == 1, 60));
-		MakeHero("Warrior", "Warrior", 1);
+		MakeHero("Warrior", 1);
 		Fight("Slime", summons: 0, time: 30);
 
 		Headless.Run(GameTimer.SP.TryRefillTime);
@@ -216,7 +143,7 @@ public class JobsETests : System.IDisposable
 		BootStage();
 		Skin<EquipmentSkin>("Sword").InitializeEffectList();
 		var data = DataBank.MakeHeroData(Hero.ClassType.Warrior);
-		var warrior = MakeHero("Warrior", "Warrior", 1);
+		var warrior = MakeHero("Warrior", 1);
 		Fight("Slime", weapon: "Sword", summons: 2);
 		float atk = warrior.cModel.cStet.GetAdjustValue(Stet.StetType.PhysAtk);
 
@@ -237,7 +164,7 @@ public class JobsETests : System.IDisposable
 	{
 		LoadStage();
 		Skin<PosionSkin>("Potion").InitializeEffectList();
-		var warrior = MakeHero("Warrior", "Warrior", 1);
+		var warrior = MakeHero("Warrior", 1);
 		Fight("Slime", potion: "Potion", summons: 2);
 
 		Assert.True(Headless.RunUntil(() => DropItemSpawner.GetDropItemCount(0) == 1, 30 * 30, Step));
@@ -259,7 +186,7 @@ public class JobsETests : System.IDisposable
 		var tile = ((GameObject)Object.Instantiate(info.cTileInfo.prefab)).GetComponent<GameTile>();
 		tile.cTileEffectList = info.cTileInfo.cTileEffectList;
 		TileManager.SP.AddTile(tile);
-		var warrior = MakeHero("Warrior", "Warrior", 4);
+		var warrior = MakeHero("Warrior", 4);
 		Random.InitState(0); // the tile's line drawn next is index 3
 		Fight("Slime", summons: 0);
 
@@ -275,7 +202,7 @@ public class JobsETests : System.IDisposable
 	public void StunSkillStopsTheMonsterForItsDuration()
 	{
 		LoadStage();
-		MakeHero("Warrior", "Warrior", 1, skill: "Stun");
+		MakeHero("Warrior", 1, "Stun");
 		var slime = Fight("Slime");
 
 		Assert.True(Headless.RunUntil(() => slime.cEffector.faintingCount == 1, 30 * 10, Step));
@@ -291,7 +218,7 @@ public class JobsETests : System.IDisposable
 	public void SummonedGolemDrawsTheMonsterUntilItsTimeIsUp()
 	{
 		LoadStage();
-		var warrior = MakeHero("Warrior", "Warrior", 1, skill: "SummonGolem");
+		var warrior = MakeHero("Warrior", 1, "SummonGolem");
 		var slime = Fight("Slime");
 		var golem = warrior.cSkill.cGolem;
 		Assert.False(golem.gameObject.activeSelf);
@@ -309,7 +236,7 @@ public class JobsETests : System.IDisposable
 	public void DevilUsesASkillOfItsListThenTakesANewOne()
 	{
 		LoadStage();
-		var warrior = MakeHero("Warrior", "Warrior", 1);
+		var warrior = MakeHero("Warrior", 1);
 		var devil = Fight("Devil");
 		Headless.Frame(Step);
 		var skill = devil.cSkill;
@@ -330,7 +257,7 @@ public class JobsETests : System.IDisposable
 		var ranger = new StageHeroInfo { heroSkin = Skin<HeroSkin>("Ranger"), usable = true, level = 1 };
 		StageInfoSender.SP.SetStageInfoBundle(new StageInfoBundle { stageNumber = 1, warriorInfo = ranger, wizardInfo = ranger, druidInfo = ranger, archerInfo = ranger,
 			monster1Info = new StageMonsterInfo { monsterSkin = Skin<MonsterSkin>("Chimera"), usable = true } });
-		MakeHero("Warrior", "Warrior", 1);
+		MakeHero("Warrior", 1);
 		GameObject.Find("Heroes/Archer").SetActive(false);
 		var chimera = Fight("Chimera", 1);
 		var body = chimera.transform.Find("Body");

@@ -1,4 +1,3 @@
-// J1, online part: ServerManager from onServerInit through device login and connect to Initialized(), on the Parse stand-in.
 using System.Collections.Generic;
 using System.Linq;
 using Facebook.Unity;
@@ -8,21 +7,14 @@ using Xunit;
 
 public class ServerLoginTests
 {
-	static void Boot()
-	{
-		Object.Instantiate(Resources.Load<GameObject>("Prefab/Manager/DDDManager"));
-		Object.Instantiate(Resources.Load<GameObject>("Prefab/UI/DDDUI"));
-		var sm = Singleton<ServerManager>.instance;
-		Assert.True(Headless.RunUntil(() => sm.Initialized(), 300));
-	}
-
+	// J1: a new device signs up and connects; at its next start it logs in as the same player, connects again and gets its mail
 	[Fact]
 	public void DeviceSignsUpThenLogsInAgainAndConnects()
 	{
 		Headless.Reset(); ParseServer.Reset(); FB.LogOut(); FacebookAccount.User = null;
 		ParseServer.Add("DataShopItem", new Dictionary<string, object> { { "dataId", "item_starter_pkg" }, { "price", 30 } });
 
-		Boot();
+		TestGame.Start();
 		string id = PlayerPrefs.GetString("user_id"), key = PlayerPrefs.GetString("user_key");
 		var user = ParseServer.Find("_User").Single();
 		Assert.Equal(id, user["username"]);
@@ -37,7 +29,7 @@ public class ServerLoginTests
 		ParseServer.Add("Reward", new Dictionary<string, object> { { "owner", player }, { "type", "daily" }, { "money", 5 }, { "status", 0 } });
 		Headless.Reset(); ParseUser.LogOut();
 		PlayerPrefs.SetString("user_id", id); PlayerPrefs.SetString("user_key", key);
-		Boot();
+		TestGame.Start();
 		Assert.Single(ParseServer.Find("_User"));
 		Assert.Equal(player.ObjectId, Server.System.inst.currentUser.player.ObjectId);
 		Assert.Equal(2, ParseServer.Find("LogConnect").Count);

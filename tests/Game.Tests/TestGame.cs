@@ -1,11 +1,17 @@
-// Shared start for the job tests: a fresh player loop, an empty Parse server seeded with the game's catalog,
+// Shared start and helpers for the job tests: a fresh player loop, an empty Parse server seeded with the game's catalog,
 // no Facebook user, then the managers and the UI from their views, run until the server is initialized.
+using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Runtime.CompilerServices;
 using Facebook.Unity;
 using Newtonsoft.Json.Linq;
 using Parse;
+using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
+using Object = UnityEngine.Object;
 
 public static class TestGame
 {
@@ -20,11 +26,47 @@ public static class TestGame
 	}
 
 	// Resets, then builds what Detector builds in every scene and waits for the server login and connect.
-	public static void Boot()
+	public static void Boot() { Reset(); Start(); }
+
+	// What Detector builds, on the current loop, until the server is initialized.
+	public static void Start()
 	{
-		Reset();
 		Object.Instantiate(Resources.Load<GameObject>("Prefab/Manager/DDDManager"));
 		Object.Instantiate(Resources.Load<GameObject>("Prefab/UI/DDDUI"));
 		Assert.True(Headless.RunUntil(() => Singleton<ServerManager>.instance.Initialized(), 600));
 	}
+
+	// Runs the player loop until done, failing after 900 frames.
+	public static void Wait(Func<bool> done) { Assert.True(Headless.RunUntil(done, 900)); }
+
+	public static string ViewsDir([CallerFilePath] string file = "") { return Path.Combine(Path.GetDirectoryName(file), "Views"); }
+
+	// A test view from Views (e.g. "JobsE/DebugTools"), or null.
+	public static GameObject View(string name)
+	{
+		string root = Headless.ResourcesRoot;
+		Headless.ResourcesRoot = ViewsDir();
+		var view = Resources.Load<GameObject>(name);
+		Headless.ResourcesRoot = root;
+		return view;
+	}
+
+	// A scene hook that makes each child of the view <dir>/<scene> a root of that scene.
+	public static Action<string> SceneViews(string dir)
+	{
+		return scene =>
+		{
+			var view = View(dir + "/" + scene);
+			if (view != null)
+				foreach (Transform r in view.transform) Object.Instantiate(r.gameObject).name = r.name;
+		};
+	}
+
+	// The player clicks the button at path (in the scene, or below under), then a frame runs.
+	public static void Click(string path) { Click(GameObject.Find(path).transform); }
+	public static void Click(Component under, string path) { Click(under.transform.Find(path)); }
+	static void Click(Transform t) { var button = t.GetComponent<Button>(); Headless.Run(() => button.OnPointerClick(null)); Headless.Frame(1 / 30f); }
+
+	public static string Text(string path) { return GameObject.Find(path).GetComponent<TextMeshProUGUI>().text; }
+	public static string Text(Component under, string path) { return under.transform.Find(path).GetComponent<TextMeshProUGUI>().text; }
 }

@@ -93,8 +93,6 @@ public class PopupAchievement : PopupNormal {
 	}
 
 	void SelectTab(int index, EnumClass.AchievementGroup group) {
-		if (tabButtonController_ == null)
-			tabButtonController_ = GetComponent<TabButtonController>();
 		tabButtonController_.SelectTabButton(index);
 
 		Singleton<SoundManager>.instance.PlaySound(EnumClass.EffectSound.ui_button, 1f, EnumClass.SoundChannel.System);

@@ -14,11 +14,6 @@ public class StageButton : MonoBehaviour
 
     private int stageNumber_;
 
-    public int StageNumber
-    {
-        get { return stageNumber_; }
-    }
-
     public void SetStage(int stageNumber, bool isOpen)
     {
         stageNumber_ = stageNumber;
