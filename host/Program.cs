@@ -30,19 +30,11 @@ public static class Program
 		return 0;
 	}
 
-	// Engine scenes are not written: each scene's root objects. The stage data (stages and skins) is the view Prefab/Stage/StageInfoList.
+	// Engine scenes are not written: each child of the scene's view Scene/<name> is a root object of the scene.
 	static void SceneRoots(string scene)
 	{
-		if (scene == "Title")
-		{
-			new GameObject("Detector").AddComponent<Detector>();
-			new GameObject("TitleManager").AddComponent<TitleManager>();
-		}
-		else if (scene == "LevelDesign")
-		{
-			new GameObject("LevelDesigin").AddComponent<LevelDesigin>();
-			UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefab/Stage/StageInfoList")).name = "StageInfoList";
-			new GameObject("StageInfoSender").AddComponent<StageInfoSender>();
-		}
+		var view = Resources.Load<GameObject>("Scene/" + scene);
+		if (view != null)
+			foreach (Transform root in view.transform) UnityEngine.Object.Instantiate(root.gameObject).name = root.name;
 	}
 }

@@ -1,26 +1,16 @@
 // J1, the start as the host plays it: Title's roots, the managers, server login and connect, LevelDesign with the shipped
-// stage data (Prefab/Stage/StageInfoList), then the first stage.
+// stage data, all from the scene views under Scene/, then the first stage.
 using UnityEngine;
 using Xunit;
 
 public class StartTests
 {
-	// The same scene roots as host/Program.cs.
-	static void SceneRoots(string scene)
-	{
-		if (scene == "Title") { new GameObject("Detector").AddComponent<Detector>(); new GameObject("TitleManager").AddComponent<TitleManager>(); }
-		if (scene != "LevelDesign") return;
-		new GameObject("LevelDesigin").AddComponent<LevelDesigin>();
-		Object.Instantiate(Resources.Load<GameObject>("Prefab/Stage/StageInfoList")).name = "StageInfoList";
-		new GameObject("StageInfoSender").AddComponent<StageInfoSender>();
-	}
-
 	// J1: start: Title → managers → server login and connect → LevelDesign → the first stage
 	[Fact]
 	public void NewPlayerGoesFromTitleThroughLoginToTheFirstStage()
 	{
 		TestGame.Reset();
-		Headless.SceneHook = SceneRoots;
+		Headless.SceneHook = TestGame.SceneViews();
 		Application.LoadLevel("Title");
 		Assert.True(Headless.RunUntil(() => Application.loadedLevelName == "GameScene", 900));
 		Assert.True(Singleton<ServerManager>.instance.Initialized());

@@ -51,12 +51,12 @@ public static class TestGame
 		return view;
 	}
 
-	// A scene hook that makes each child of the view <dir>/<scene> a root of that scene.
-	public static Action<string> SceneViews(string dir)
+	// A scene hook that makes each child of the view <dir>/<scene> a root of that scene (the game's own Scene/<scene> by default).
+	public static Action<string> SceneViews(string dir = null)
 	{
 		return scene =>
 		{
-			var view = View(dir + "/" + scene);
+			var view = dir == null ? Resources.Load<GameObject>("Scene/" + scene) : View(dir + "/" + scene);
 			if (view != null)
 				foreach (Transform r in view.transform) Object.Instantiate(r.gameObject).name = r.name;
 		};
