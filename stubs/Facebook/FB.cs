@@ -1,8 +1,9 @@
-// Stands in for the Facebook SDK for Unity (Facebook.Unity): init, log in/out, Graph API queries and app requests,
+// Stands in for the Facebook SDK for Unity (Facebook.Unity): init, log in/out, Graph API queries (the picture query through WWW too) and app requests,
 // answered from the account the host or a test puts in FacebookAccount (no account = login cancelled).
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 
 namespace Facebook.Unity
 {
@@ -60,7 +61,15 @@ namespace Facebook.Unity
 		public static void Init(InitDelegate onInitComplete = null, HideUnityDelegate onHideUnity = null, string authResponse = null)
 		{
 			IsInitialized = true;
+			UnityEngine.WWW.Answer = PictureAddress;
 			onInitComplete?.Invoke();
+		}
+
+		// The Graph picture query made through WWW (graph.facebook.com/<id>/picture?...redirect=false): the JSON with the picture's address.
+		static string PictureAddress(string url)
+		{
+			var match = Regex.Match(url, @"^https://graph\.facebook\.com/(\w+)/picture\?.*redirect=false");
+			return match.Success ? "{\"data\":{\"url\":\"https://platform-lookaside.fbsbx.com/platform/profilepic/?asid=" + match.Groups[1].Value + "\",\"is_silhouette\":false}}" : null;
 		}
 
 		public static void ActivateApp() { }

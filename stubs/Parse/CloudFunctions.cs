@@ -5,7 +5,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
-using Newtonsoft.Json.Linq;
 using Row = System.Collections.Generic.Dictionary<string, object>;
 
 namespace Parse
@@ -128,9 +127,9 @@ namespace Parse
 			case "purchaseGoogle":
 			{
 				var tid = S(p, "transactionID");
-				if (string.IsNullOrEmpty(tid)) return Ret("ReceiptInvalid");
+				var product = Billing.ProductOfReceipt(tid, S(p, "payload"));	// the store's check of the receipt
+				if (product == null) return Ret("ReceiptInvalid");
 				if (ParseServer.FirstRow("Purchase", r => S(r, "transactionId") == tid) != null) return Ret("PurchaseAlreadyExists");
-				var product = ProductOf(S(p, "payload"));
 				var item = ParseServer.FirstRow("DataCashItem", r => S(r, "dataId") == product);
 				if (item == null) return Ret("ItemInvalid");
 				ParseServer.Add("Purchase", new Row { { "user", Ptr("_User", me) }, { "player", me["player"] }, { "status", "complete" }, { "cashItem", Ptr("DataCashItem", item) },
@@ -222,18 +221,6 @@ namespace Parse
 			var play = ParseServer.FirstRow("LogPlay", r => S(r, "objectId") == S(p, "play_id"));
 			if (play != null) { play["status"] = status; play["score"] = I(p, "score"); play["time"] = I(p, "time"); }
 			return play;
-		}
-
-		// the store's product id: Google's payload {"json": "{\"productId\": ...}"}, a JSON with productId, or the id itself
-		static string ProductOf(string payload)
-		{
-			try
-			{
-				var json = JObject.Parse(payload);
-				if (json["json"] != null) json = JObject.Parse((string)json["json"]);
-				return (string)json["productId"];
-			}
-			catch (Exception) { return payload; }
 		}
 	}
 }

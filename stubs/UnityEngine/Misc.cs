@@ -151,12 +151,14 @@ namespace UnityEngine
 		public void PlayOneShot(AudioClip clip, float volumeScale = 1) { OneShots.Add(clip); }
 	}
 
-	// The URL fetch of Unity's WWW. There is no network: it completes on the next frame with an error (and a blank texture).
+	// The URL fetch of Unity's WWW. There is no network: it completes on the next frame with an error (and a blank texture);
+	// its text is what Answer (set by an SDK stand-in for its own web API) gives for the URL, else empty.
 	public partial class WWW
 	{
+		public static Func<string, string> Answer;
 		public string url { get; private set; }
 		public string error { get { return "headless: no network"; } }
-		public string text { get { return ""; } }
+		public string text { get { return Answer?.Invoke(url) ?? ""; } }
 		public Texture2D texture { get { return new Texture2D(2, 2) { name = url }; } }
 		readonly int frame = Time.frameCount;
 		public bool isDone { get { return Time.frameCount > frame; } }

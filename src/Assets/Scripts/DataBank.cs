@@ -69,10 +69,10 @@ public static class DataBank
 		return heroData;
 	}
 
-	// 열린 스테이지 중 가장 높은 스테이지의 인덱스 (없으면 -1)
+	// 열린 스테이지 중 가장 높은 스테이지의 인덱스 (없으면 첫 스테이지 0; 호출하는 쪽은 -1을 모든 스테이지를 한 것으로 읽는다)
 	public static int GetPlayHighestStage()
 	{
-		return stageDatas.Count - 1;
+		return Mathf.Max(0, stageDatas.Count - 1);
 	}
 
 	public static bool IsStageClear(int index)

@@ -28,6 +28,7 @@ public class GameSpirit : MonoBehaviour
 
     public void Initialize()
     {
+        if (visible) return;    // 레벨업으로 장비 효과를 다시 초기화할 때, 소환되어 있는 정령은 그대로 둔다
         transform.SetParent(owner.transform);
         transform.localPosition = Vector3.zero;
         visible = false;
