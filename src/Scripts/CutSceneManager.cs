@@ -121,6 +121,7 @@ public class CutSceneManager : Singleton<CutSceneManager>
     {
         if(Singleton<ModeManager>.instance.CurrentMode == ModeManager.PlayMode.General)
         {
+            if (!IsCutScenePlayed(cutScene)) Singleton<GameManager>.instance.SetNewReplay();
             SetCutScenePlayed(cutScene);
         }
 

@@ -42,7 +42,7 @@ public class UIManager : Singleton<UIManager> {
         if (sceneName == Singleton<GameManager>.instance.SCENE_NAME_TITLE_SCENE) {
 
         } else if (sceneName == Singleton<GameManager>.instance.SCENE_NAME_STAGE_SCENE) {
-
+            AddChild(UIRootComponent.MenuRoot, Instantiate(Resources.Load<GameObject>("Prefab/UI/Menu/LobbyMenu")));
         } else if (sceneName == Singleton<GameManager>.instance.SCENE_NAME_GAME_SCENE) {
 
         } else if (sceneName == Singleton<GameManager>.instance.SCENE_NAME_LEVEL_DISIGN_SCENE) {
