@@ -1,10 +1,14 @@
-// The start: plays the Unity player's part for the game's scripts. It names the PlayerPrefs file, seeds the Parse stand-in
-// with the server's catalog, supplies the scenes' root objects through the scene hook, loads Title and runs frames (Debug.Log
-// lines, scene changes and the server's events are printed) until the scene after LevelDesign has run 30 frames,
-// Application.Quit is called, or the frame limit (first argument, default 3000) passes.
+// The start: plays the Unity player's part for the game's scripts. It names the PlayerPrefs file, opens the Parse stand-in
+// on its file beside it (a new server is seeded with the catalog), reads the device's Facebook account from the file beside
+// it, supplies the scenes' root objects through the scene hook, loads Title and runs frames (Debug.Log lines, scene changes
+// and the server's events are printed) until the scene after LevelDesign has run 30 frames, Application.Quit is called, or
+// the frame limit (first argument, default 3000) passes. Then it runs the player's commands from standard input
+// (Commands.cs) and quits at the end of input.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using Facebook.Unity;
 using Newtonsoft.Json.Linq;
 using Parse;
 using UnityEngine;
@@ -13,18 +17,23 @@ public static class Program
 {
 	public static int Main(string[] args)
 	{
-		Headless.PlayerPrefsPath = Path.Combine(Environment.CurrentDirectory, "PlayerPrefs.json");
-		foreach (var table in JObject.Parse(Resources.Load<TextAsset>("Data/ServerCatalog").text).Properties())
-			foreach (JObject row in table.Value) ParseServer.Add(table.Name, row.ToObject<Dictionary<string, object>>());
+		var dir = Environment.CurrentDirectory;
+		Headless.PlayerPrefsPath = Path.Combine(dir, "PlayerPrefs.json");
+		if (!ParseServer.Open(Path.Combine(dir, "ParseServer.json")))
+			foreach (var table in JObject.Parse(Resources.Load<TextAsset>("Data/ServerCatalog").text).Properties())
+				foreach (JObject row in table.Value) ParseServer.Add(table.Name, row.ToObject<Dictionary<string, object>>());
+		ReadFacebookAccount(Path.Combine(dir, "Facebook.json"));
 		Headless.SceneHook = SceneRoots;
 		new GameObject("StartLog").AddComponent<StartLog>();
 		Application.LoadLevel("Title");
 		int limit = args.Length > 0 ? int.Parse(args[0]) : 3000, settled = 0;
 		for (int i = 0; i < limit && !Headless.QuitRequested && settled < 30; i++)
 		{
-			Headless.Frame(1f / 30);
+			Headless.Frame(Commands.FrameTime);
 			if (Application.loadedLevelName != "Title" && Application.loadedLevelName != "LevelDesign") settled++;
 		}
+		string line;
+		while (!Headless.QuitRequested && (line = Console.ReadLine()) != null) Commands.Run(line.Trim());
 		Headless.ApplicationQuit();
 		Console.WriteLine("host: stopped in scene " + Application.loadedLevelName + " after " + Time.frameCount + " frames");
 		return 0;
@@ -36,5 +45,26 @@ public static class Program
 		var view = Resources.Load<GameObject>("Scene/" + scene);
 		if (view != null)
 			foreach (Transform root in view.transform) UnityEngine.Object.Instantiate(root.gameObject).name = root.name;
+	}
+
+	// The device's Facebook account (format in the README). A friend with scores plays the game: while the server has no
+	// player linked to that Facebook id, one is added with those best scores.
+	static void ReadFacebookAccount(string path)
+	{
+		if (!File.Exists(path)) return;
+		var account = JObject.Parse(File.ReadAllText(path));
+		(string id, string name) Person(JToken p) { return ((string)p["id"], (string)p["name"]); }
+		if (account["user"] != null) FacebookAccount.User = Person(account["user"]);
+		foreach (var friend in account["friends"] ?? new JArray())
+		{
+			var (id, name) = Person(friend);
+			FacebookAccount.Friends.Add((id, name));
+			if (!(friend["scores"] is JObject scores) || ParseServer.Find("Player", r => r.TryGetValue("linkId", out var link) && Equals(link, "fb://" + id)).Count > 0) continue;
+			var stages = scores.Properties().ToDictionary(s => int.Parse(s.Name), s => (int)s.Value);
+			var player = new ParseServer.Pointer("Player", ParseServer.Add("Player", new Dictionary<string, object> {
+				{ "name", name }, { "facebookId", id }, { "linkId", "fb://" + id }, { "stage", stages.Keys.DefaultIfEmpty(0).Max() } }));
+			foreach (var s in stages) ParseServer.Add("Score", new Dictionary<string, object> { { "player", player }, { "stage", s.Key }, { "scoreMax", s.Value } });
+		}
+		foreach (var friend in account["invitable"] ?? new JArray()) FacebookAccount.InvitableFriends.Add(Person(friend));
 	}
 }

@@ -1,10 +1,15 @@
 // Stands in for the game's Parse server, storage side: rows by class kept in memory, one live client object per
-// objectId, pointers between rows. Host and tests seed and inspect rows here (Reset, Add, Set, Find).
+// objectId, pointers between rows. Host and tests seed and inspect rows here (Reset, Add, Set, Find). Opened on a file
+// (Open), the rows are read from it and written back after every request, as a server keeps its data between runs.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 
 namespace Parse
 {
@@ -23,7 +28,7 @@ namespace Parse
 
 		public static void Reset()
 		{
-			lock (Gate) { classes.Clear(); byId.Clear(); live.Clear(); seq = 0; ParseUser.CurrentUser = null; }
+			lock (Gate) { classes.Clear(); byId.Clear(); live.Clear(); seq = 0; file = null; ParseUser.CurrentUser = null; }
 		}
 
 		// a row of className; values may be ParseObjects or Pointers (stored as Pointers); returns its objectId
@@ -76,7 +81,52 @@ namespace Parse
 			{
 				try { return Task.FromResult(work()); }
 				catch (Exception e) { return Task.FromException<T>(e); }
+				finally { if (file != null) File.WriteAllText(file, new JObject(classes.Select(c => new JProperty(c.Key, ToJson(c.Value)))).ToString()); }
 			}
+		}
+
+		// Keeps the rows in this file from now on, reading those it holds; false when there is no such file yet. The file is
+		// {"<class>": [row, ...]}, a row's values as JSON, a pointer {"__type": "Pointer", "className", "objectId"} and a date
+		// {"__type": "Date", "iso"}, as Parse's REST API writes them.
+		public static bool Open(string path)
+		{
+			lock (Gate)
+			{
+				file = path;
+				if (!File.Exists(path)) return false;
+				foreach (var table in ((JObject)JToken.ReadFrom(new JsonTextReader(new StringReader(File.ReadAllText(path))) { DateParseHandling = DateParseHandling.None })).Properties())
+					foreach (var row in table.Value.Select(r => (Dictionary<string, object>)FromJson(r)))
+					{
+						if (!classes.TryGetValue(table.Name, out var list)) classes[table.Name] = list = new List<Dictionary<string, object>>();
+						list.Add(row);
+						var id = (string)row["objectId"];
+						byId[id] = row;
+						if (id.StartsWith("obj") && int.TryParse(id.Substring(3), out var n)) seq = Math.Max(seq, n);
+					}
+				return true;
+			}
+		}
+		static string file;
+
+		static JToken ToJson(object v)
+		{
+			if (v is Pointer p) return new JObject { { "__type", "Pointer" }, { "className", p.ClassName }, { "objectId", p.ObjectId } };
+			if (v is DateTime d) return new JObject { { "__type", "Date" }, { "iso", d.ToUniversalTime().ToString("o", CultureInfo.InvariantCulture) } };
+			if (v is JToken j) return j;
+			if (v is IDictionary<string, object> m) return new JObject(m.Select(kv => new JProperty(kv.Key, ToJson(kv.Value))));
+			if (v is IEnumerable e && !(v is string)) return new JArray(e.Cast<object>().Select(ToJson));
+			return new JValue(v);
+		}
+
+		static object FromJson(JToken j)
+		{
+			if (j is JObject o)
+			{
+				if ((string)o["__type"] == "Pointer") return new Pointer((string)o["className"], (string)o["objectId"]);
+				if ((string)o["__type"] == "Date") return DateTime.Parse((string)o["iso"], CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind);
+				return o.Properties().ToDictionary(x => x.Name, x => FromJson(x.Value));
+			}
+			return j is JArray a ? a.Select(FromJson).ToList() : ((JValue)j).Value;
 		}
 
 		internal static ParseObject Live(string objectId, string className)

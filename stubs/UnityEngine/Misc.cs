@@ -168,40 +168,4 @@ namespace UnityEngine
 	}
 
 	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-
-	// Immediate-mode GUI of the debug tools: nothing is drawn; a GUILayout.Button reports a press only after a test or the
-	// host asks for it with Headless.PressGuiButton(label) (OnGUI runs every frame).
-	public partial class GUIStyle
-	{
-		public int fontSize;
-		public TextAnchor alignment;
-		public GUIStyleState normal = new GUIStyleState();
-	}
-	public partial class GUIStyleState { public Color textColor; }
-	public sealed partial class GUILayoutOption { }
-
-	public static partial class GUI
-	{
-		public static bool enabled { get; set; } = true;
-		public static void Label(Rect position, string text, GUIStyle style) { }
-	}
-
-	public static partial class GUILayout
-	{
-		public static GUILayoutOption MinHeight(float minHeight) { return new GUILayoutOption(); }
-		public static void BeginArea(Rect screenRect) { }
-		public static void EndArea() { }
-		public static void BeginVertical(params GUILayoutOption[] options) { }
-		public static void EndVertical() { }
-		public static void Label(string text, params GUILayoutOption[] options) { }
-		public static string TextField(string text, params GUILayoutOption[] options) { return text; }
-		public static bool Button(string text, params GUILayoutOption[] options) { return GUI.enabled && Headless.guiPresses.Remove(text); }
-	}
-
-	public static partial class Headless
-	{
-		internal static readonly HashSet<string> guiPresses = new HashSet<string>();
-		// Presses the OnGUI button with this label the next time a script's OnGUI draws it.
-		public static void PressGuiButton(string label) { guiPresses.Add(label); }
-	}
 }
