@@ -8,10 +8,9 @@ using System.Text.RegularExpressions;
 namespace Facebook.Unity
 {
 	public delegate void InitDelegate();
-	public delegate void HideUnityDelegate(bool isUnityShown);
 	public delegate void FacebookDelegate<T>(T result) where T : IResult;
 
-	public enum HttpMethod { GET, POST, DELETE }
+	public enum HttpMethod { GET }
 
 	public interface IResult
 	{
@@ -19,21 +18,17 @@ namespace Facebook.Unity
 		IDictionary<string, object> ResultDictionary { get; }
 		bool Cancelled { get; }
 	}
-	public interface ILoginResult : IResult { AccessToken AccessToken { get; } }
+	public interface ILoginResult : IResult { }
 	public interface IGraphResult : IResult { }
-	public interface IAppRequestResult : IResult
-	{
-		string RequestID { get; }
-		IEnumerable<string> To { get; }
-	}
+	public interface IAppRequestResult : IResult { IEnumerable<string> To { get; } }
 
+	// What the scripts read of a result: a login's Error (none here: a cancelled login leaves FB.IsLoggedIn false), a Graph
+	// query's ResultDictionary, an app request's Cancelled (never here: the dialog always sends) and To.
 	class Result : ILoginResult, IGraphResult, IAppRequestResult
 	{
-		public string Error { get; set; }
+		public string Error { get; }
 		public IDictionary<string, object> ResultDictionary { get; set; } = new Dictionary<string, object>();
-		public bool Cancelled { get; set; }
-		public AccessToken AccessToken { get; set; }
-		public string RequestID { get; set; }
+		public bool Cancelled { get; }
 		public IEnumerable<string> To { get; set; } = new List<string>();
 	}
 
@@ -54,13 +49,10 @@ namespace Facebook.Unity
 
 	public static class FB
 	{
-		static int requests;
-		public static bool IsInitialized { get; private set; }
 		public static bool IsLoggedIn { get { return AccessToken.CurrentAccessToken != null; } }
 
-		public static void Init(InitDelegate onInitComplete = null, HideUnityDelegate onHideUnity = null, string authResponse = null)
+		public static void Init(InitDelegate onInitComplete)
 		{
-			IsInitialized = true;
 			UnityEngine.WWW.Answer = PictureAddress;
 			onInitComplete?.Invoke();
 		}
@@ -78,23 +70,21 @@ namespace Facebook.Unity
 		{
 			var user = FacebookAccount.User;
 			if (user != null) AccessToken.CurrentAccessToken = new AccessToken { UserId = user.Value.id, TokenString = "token-" + user.Value.id };
-			callback?.Invoke(new Result { Cancelled = user == null, AccessToken = AccessToken.CurrentAccessToken,
-				ResultDictionary = user == null ? new Dictionary<string, object> { { "cancelled", true } } : new Dictionary<string, object> { { "user_id", user.Value.id }, { "access_token", AccessToken.CurrentAccessToken.TokenString } } });
+			callback?.Invoke(new Result());
 		}
 
 		public static void LogOut() { AccessToken.CurrentAccessToken = null; }
 
-		public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null, IDictionary<string, string> formData = null)
+		// A query that is not logged in, or of a path the scripts don't query, answers an empty result.
+		public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null)
 		{
 			var result = new Result();
-			var path = query.TrimStart('/').Split('?')[0];
-			if (!IsLoggedIn) result.Error = "An active access token must be used to query information about the current user.";
-			else if (path == "me") result.ResultDictionary = new Dictionary<string, object> { { "id", FacebookAccount.User.Value.id }, { "name", FacebookAccount.User.Value.name } };
+			var path = IsLoggedIn ? query.TrimStart('/').Split('?')[0] : null;
+			if (path == "me") result.ResultDictionary = new Dictionary<string, object> { { "id", FacebookAccount.User.Value.id }, { "name", FacebookAccount.User.Value.name } };
 			else if (path == "me/friends" || path == "me/invitable_friends")
 				result.ResultDictionary = new Dictionary<string, object> { { "data", (path == "me/friends" ? FacebookAccount.Friends : FacebookAccount.InvitableFriends).Select(f => (object)new Dictionary<string, object> {
 					{ "id", f.id }, { "name", f.name },
 					{ "picture", new Dictionary<string, object> { { "data", new Dictionary<string, object> { { "url", "https://graph.facebook.com/" + f.id + "/picture" } } } } } }).ToList() } };
-			else result.Error = "Unknown path components: /" + path;
 			callback?.Invoke(result);
 		}
 
@@ -102,13 +92,7 @@ namespace Facebook.Unity
 			int? maxRecipients = null, string data = "", string title = "", FacebookDelegate<IAppRequestResult> callback = null)
 		{
 			var result = new Result();
-			if (!IsLoggedIn) result.Error = "LoginRequired";
-			else
-			{
-				result.RequestID = "request" + ++requests;
-				result.To = to?.ToList() ?? new List<string>();
-				result.ResultDictionary = new Dictionary<string, object> { { "request", result.RequestID }, { "to", string.Join(",", result.To) } };
-			}
+			if (IsLoggedIn) result.To = to?.ToList() ?? new List<string>();
 			callback?.Invoke(result);
 		}
 	}

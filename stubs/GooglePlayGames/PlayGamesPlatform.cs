@@ -1,5 +1,6 @@
 // Stand-in for Google Play Games (GooglePlayGames): signing in always succeeds as the user the host or a test sets in
-// PlayGamesPlatform.Instance.user; achievement progress and increments of the signed-in user are kept in dictionaries.
+// PlayGamesPlatform.Instance.user; achievement increments of the signed-in user are kept in a dictionary; reported progress
+// answers whether the user is signed in.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -19,7 +20,6 @@ namespace GooglePlayGames
 	{
 		public static readonly PlayGamesPlatform Instance = new PlayGamesPlatform();
 		public readonly PlayGamesLocalUser user = new PlayGamesLocalUser();
-		public readonly Dictionary<string, double> reportedProgress = new Dictionary<string, double>();
 		public readonly Dictionary<string, int> increments = new Dictionary<string, int>();
 
 		public static PlayGamesPlatform Activate() { Social.Active = Instance; return Instance; }
@@ -28,7 +28,6 @@ namespace GooglePlayGames
 
 		public void ReportProgress(string achievementID, double progress, Action<bool> callback)
 		{
-			if (user.authenticated) reportedProgress[achievementID] = progress;
 			if (callback != null) callback(user.authenticated);
 		}
 

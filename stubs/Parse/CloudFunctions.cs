@@ -11,11 +11,11 @@ namespace Parse
 {
 	static class CloudFunctions
 	{
-		const int Unclaimed = 0, Claimed = 1, HeartRequest = 0, HeartSend = 1;
+		const int Unclaimed = 0, Claimed = 1, HeartRequest = 0, HeartSend = 1, AdsPerDay = 10;
 
 		internal static Row Call(string name, IDictionary<string, object> p, Row me)
 		{
-			if (name == "checkClient") return Ret(I(p, "version") >= ParseServer.MinClientVersion ? "ok" : "ClientVersionTooLow");
+			if (name == "checkClient") return Ret("ok");	// every client version is served
 			if (me == null) return Ret("LoginRequired");
 			var now = DateTime.UtcNow;
 			var player = PlayerOf(me);
@@ -179,12 +179,12 @@ namespace Parse
 			case "playAd":
 			{
 				int watched = Equals(me.GetValueOrDefault("adDate"), now.Date) ? I(me, "adCount") : 0;
-				if (watched >= ParseServer.AdsPerDay) return Ret("AdLimitReached");
+				if (watched >= AdsPerDay) return Ret("AdLimitReached");
 				if (name == "checkAd") return Ret("ok");
 				me["adDate"] = now.Date;
 				me["adCount"] = watched + 1;
 				var gems = ParseServer.FirstRow("DataCashItem", r => S(r, "dataId") == "gem_ad");
-				if (gems != null && (!p.ContainsKey("type") || S(p, "type") == "gem")) me["money"] = I(me, "money") + I(gems, "count");
+				if (gems != null) me["money"] = I(me, "money") + I(gems, "count");
 				return Ret("ok");
 			}
 			}

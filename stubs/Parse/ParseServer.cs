@@ -17,9 +17,6 @@ namespace Parse
 	{
 		public sealed record Pointer(string ClassName, string ObjectId);
 
-		public static int MinClientVersion;
-		public static int AdsPerDay = 10;
-
 		internal static readonly object Gate = new object();
 		static readonly Dictionary<string, List<Dictionary<string, object>>> classes = new Dictionary<string, List<Dictionary<string, object>>>();
 		static readonly Dictionary<string, Dictionary<string, object>> byId = new Dictionary<string, Dictionary<string, object>>();

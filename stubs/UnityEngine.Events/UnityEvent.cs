@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Events (UnityAction, UnityEvent, UnityEvent<T0>): runtime listeners plus
+// Stand-in for Unity's UnityEngine.Events (UnityAction, UnityEvent, UnityEvent<T0>): runtime listeners (UnityEvent) plus
 // persistent calls from views: "calls": [{"target": <component reference>, "method": "Name", "arg": "optional value"}].
 using System;
 using System.Collections.Generic;
@@ -10,7 +10,6 @@ using System.Runtime.ExceptionServices;
 namespace UnityEngine.Events
 {
 	public delegate void UnityAction();
-	public delegate void UnityAction<T0>(T0 arg0);
 
 	[Serializable]
 	public partial class PersistentCall
@@ -59,8 +58,6 @@ namespace UnityEngine.Events
 	[Serializable]
 	public partial class UnityEvent<T0> : UnityEventBase
 	{
-		readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
-		public void AddListener(UnityAction<T0> call) { listeners.Add(call); }
-		public void Invoke(T0 arg0) { InvokePersistent(arg0); foreach (var l in listeners.ToArray()) l(arg0); }
+		public void Invoke(T0 arg0) { InvokePersistent(arg0); }
 	}
 }

@@ -1,5 +1,5 @@
 // Stand-in for Unity's coroutines and timers: headless StartCoroutine/StopCoroutine, yield instructions (null, a number,
-// WaitForSeconds, WaitForEndOfFrame, nested IEnumerator/Coroutine, AsyncOperation, WWW) and Invoke timers.
+// WaitForSeconds, nested IEnumerator/Coroutine, AsyncOperation, WWW) and Invoke timers.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -9,7 +9,6 @@ namespace UnityEngine
 {
 	public partial class YieldInstruction { }
 	public sealed partial class WaitForSeconds : YieldInstruction { internal float seconds; public WaitForSeconds(float seconds) { this.seconds = seconds; } }
-	public sealed partial class WaitForEndOfFrame : YieldInstruction { }
 
 	public sealed partial class Coroutine : YieldInstruction
 	{
@@ -17,7 +16,7 @@ namespace UnityEngine
 		internal string method;
 		internal IEnumerator root;
 		internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
-		internal bool done, endOfFrame;
+		internal bool done;
 		internal int frame;
 		internal Func<bool> waitUntil;
 		internal Coroutine waiter;
@@ -88,7 +87,7 @@ namespace UnityEngine
 		// Runs the coroutine until its next yield and notes what it waits for.
 		static void Step(Coroutine co)
 		{
-			co.waitUntil = null; co.endOfFrame = false; co.frame = Time.frameCount;
+			co.waitUntil = null; co.frame = Time.frameCount;
 			while (!co.done)
 			{
 				var top = co.stack.Peek();
@@ -110,7 +109,6 @@ namespace UnityEngine
 				{
 					case IEnumerator nested: co.stack.Push(nested); continue;
 					case WaitForSeconds w: { float at = Time.time + w.seconds; co.waitUntil = () => Time.time >= at; break; }
-					case WaitForEndOfFrame _: co.endOfFrame = true; break;
 					case Coroutine c: c.waiter = co; co.waitUntil = () => c.done; break;
 					case AsyncOperation op: co.waitUntil = () => op.isDone; break;
 					case WWW www: co.waitUntil = () => www.isDone; break;
@@ -119,13 +117,13 @@ namespace UnityEngine
 			}
 		}
 
-		static void RunCoroutines(bool endOfFrame)
+		static void RunCoroutines()
 		{
 			foreach (var co in coroutines.ToArray())
 			{
 				if (co.done) continue;
 				if (co.owner.destroyed || !co.owner.go.activeInHierarchy) { co.done = true; coroutines.Remove(co); continue; }
-				if (co.endOfFrame != endOfFrame || (!endOfFrame && co.frame >= Time.frameCount)) continue;
+				if (co.frame >= Time.frameCount) continue;
 				if (co.waitUntil == null || co.waitUntil()) Step(co);
 			}
 		}

@@ -37,7 +37,7 @@ namespace UnityEngine
 			keysDown.Clear(); keysPressed.Clear(); mouseHeld = mouseWas = false; MousePosition = Vector3.zero;
 			Time.time = Time.deltaTime = Time.unscaledDeltaTime = 0; Time.timeScale = 1; Time.frameCount = 0;
 			PlayerPrefsPath = null; PlayerPrefs.Clear(); QuitRequested = false; guiPresses.Clear(); AudioSource.OneShots.Clear();
-			Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork; OpenedUrls.Clear(); Resources.cache.Clear(); Random.InitState(Environment.TickCount);
+			OpenedUrls.Clear(); Resources.cache.Clear(); Random.InitState(Environment.TickCount);
 			Physics.contacts.Clear(); MainScheduler.Instance.Clear();
 		}
 
@@ -87,11 +87,10 @@ namespace UnityEngine
 			CallStarted("Update");
 			MainScheduler.Instance.RunQueued();
 			RunInvokes();
-			RunCoroutines(false);
+			RunCoroutines();
 			Animator.Step();
 			CallStarted("LateUpdate");
 			CallStarted("OnGUI");
-			RunCoroutines(true);
 			foreach (var d in destroyQueue.ToArray())
 				if (d.at <= Time.time) { destroyQueue.Remove(d); DestroyNow(d.obj); }
 			mouseWas = mouseHeld;
@@ -214,9 +213,9 @@ namespace UnityEngine
 		public static int touchCount { get { return Headless.mouseHeld ? 1 : 0; } }
 	}
 
-	public enum KeyCode { None = 0, Backspace = 8, Return = 13, Escape = 27, Space = 32 }
+	public enum KeyCode { Escape, Space }
 
-	public enum LogType { Error, Assert, Warning, Log, Exception }
+	public enum LogType { Error, Log, Exception }
 
 	public static partial class Debug
 	{

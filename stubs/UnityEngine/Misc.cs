@@ -6,13 +6,13 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-	public enum SystemLanguage { Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian, Faroese, Finnish, French, German, Greek, Hebrew, Icelandic = 19, Indonesian, Italian, Japanese, Korean, Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian, Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown, Hungarian = 18 }
+	public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
+	public enum SystemLanguage { Arabic, Chinese, English, French, German, Indonesian, Italian, Japanese, Korean, Portuguese, Russian, Spanish, Thai, Turkish, Vietnamese }
 
 	public static partial class Application
 	{
-		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
-		public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
+		public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
+		public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
 		public static int targetFrameRate { get; set; } = -1;
 		public static string loadedLevelName { get; internal set; } = "";
 		public static void LoadLevel(string name) { Headless.pendingScene = name; }
@@ -36,7 +36,7 @@ namespace UnityEngine
 		public static int sleepTimeout { get; set; }
 	}
 
-	public static partial class SleepTimeout { public const int NeverSleep = -1, SystemSetting = -2; }
+	public static partial class SleepTimeout { public const int NeverSleep = -1; }
 
 	public sealed partial class Camera : Behaviour
 	{
@@ -70,7 +70,6 @@ namespace UnityEngine
 		public Material(Material source) { name = source.name; shader = source.shader; props = new Dictionary<string, object>(source.props); }
 		internal Material() { }
 		public void SetFloat(string name, float value) { props[name] = value; }
-		public float GetFloat(string name) { return props.TryGetValue(name, out var v) ? (float)v : 0; }
 		public void SetColor(string name, Color value) { props[name] = value; }
 		public void SetTexture(string name, Texture value) { props[name] = value; }
 		public bool HasProperty(string name) { return props.ContainsKey(name); }
@@ -89,13 +88,7 @@ namespace UnityEngine
 
 	public partial class Renderer : Component
 	{
-		public bool enabled = true;
 		public Material[] sharedMaterials = { new Material() };
-		public Material material
-		{
-			get { return materials.FirstOrDefault(); }
-			set { sharedMaterials = new[] { value }; instanced = true; }
-		}
 		[NonSerialized] bool instanced;
 		public Material[] materials
 		{
@@ -130,10 +123,7 @@ namespace UnityEngine
 		}
 	}
 
-	public sealed partial class AudioClip : Object
-	{
-		public float length;
-	}
+	public sealed partial class AudioClip : Object { }
 
 	public sealed partial class AudioSource : Behaviour
 	{
@@ -151,21 +141,19 @@ namespace UnityEngine
 		public void PlayOneShot(AudioClip clip, float volumeScale = 1) { OneShots.Add(clip); }
 	}
 
-	// The URL fetch of Unity's WWW. There is no network: it completes on the next frame with an error (and a blank texture);
+	// The URL fetch of Unity's WWW. There is no network: it completes on the next frame with a blank texture;
 	// its text is what Answer (set by an SDK stand-in for its own web API) gives for the URL, else empty.
 	public partial class WWW
 	{
 		public static Func<string, string> Answer;
 		public string url { get; private set; }
-		public string error { get { return "headless: no network"; } }
 		public string text { get { return Answer?.Invoke(url) ?? ""; } }
 		public Texture2D texture { get { return new Texture2D(2, 2) { name = url }; } }
 		readonly int frame = Time.frameCount;
 		public bool isDone { get { return Time.frameCount > frame; } }
-		public float progress { get { return isDone ? 1 : 0; } }
 		public WWW(string url) { this.url = url; }
 		public static string EscapeURL(string s) { return Uri.EscapeDataString(s ?? "").Replace("%20", "+"); }
 	}
 
-	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+	public enum TextAnchor { UpperLeft }
 }

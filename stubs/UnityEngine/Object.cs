@@ -24,9 +24,7 @@ namespace UnityEngine
 		public static bool operator !=(Object a, Object b) { return !(a == b); }
 		public static implicit operator bool(Object o) { return !Dead(o); }
 
-		public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Clone(original, null, false); }
-		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays = false) where T : Object { return (T)Cloner.Clone(original, parent, worldPositionStays); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Cloner.Clone(original, null, false, position, rotation); }
+		public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Clone(original); }
 
 		public static void Destroy(Object obj) { Destroy(obj, 0f); }
 		public static void Destroy(Object obj, float t) { if (obj) Headless.destroyQueue.Add((obj, Time.time + t)); }
@@ -69,7 +67,7 @@ namespace UnityEngine
 	// field values are copied deeply and references to objects inside the copied hierarchy point into the copy.
 	static class Cloner
 	{
-		public static Object Clone(Object original, Transform parent, bool worldStays, Vector3? pos = null, Quaternion? rot = null)
+		public static Object Clone(Object original)
 		{
 			if (!original) throw new ArgumentException("The Object you want to instantiate is null.");
 			var srcGo = original as GameObject ?? (original as Component)?.gameObject;
@@ -83,9 +81,6 @@ namespace UnityEngine
 					if (kv.Key is Component c && !(c is Transform)) CopyFields(c, kv.Value, map);
 			}
 			copyGo.name = srcGo.name + "(Clone)";
-			var t = copyGo.transform;
-			if (parent != null) t.SetParent(parent, worldStays);
-			if (pos.HasValue) { t.position = pos.Value; t.rotation = rot.Value; }
 			Headless.Activate(copyGo);
 			return map[original];
 		}

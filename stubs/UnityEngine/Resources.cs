@@ -38,7 +38,6 @@ namespace UnityEngine
 	{
 		public string text { get; private set; }
 		public byte[] bytes { get; private set; }
-		public TextAsset(string text) { this.text = text; bytes = System.Text.Encoding.UTF8.GetBytes(text); }
 		internal TextAsset(byte[] data) { bytes = data; text = System.Text.Encoding.UTF8.GetString(data).TrimStart('\uFEFF'); }
 		public override string ToString() { return text; }
 	}
@@ -47,7 +46,6 @@ namespace UnityEngine
 	{
 		internal static readonly Dictionary<(string, Type), Object> cache = new Dictionary<(string, Type), Object>();
 
-		public static Object Load(string path) { return Load(path, typeof(Object)); }
 		public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
 		public static Object Load(string path, Type type)
 		{

@@ -66,7 +66,6 @@ namespace UnityEngine
 			set { localRotation = parent_ == null ? value : Quaternion.Inverse(parent_.rotation) * value; }
 		}
 		public Vector3 lossyScale { get { return parent_ == null ? localScale : Vector3.Scale(parent_.lossyScale, localScale); } }
-		public Vector3 forward { get { return rotation * Vector3.forward; } }
 
 		static Vector3 Inv(Vector3 s) { return new Vector3(s.x == 0 ? 0 : 1 / s.x, s.y == 0 ? 0 : 1 / s.y, s.z == 0 ? 0 : 1 / s.z); }
 		public Vector3 TransformPoint(Vector3 p) { return rotation * Vector3.Scale(p, lossyScale) + position; }
@@ -81,7 +80,7 @@ namespace UnityEngine
 
 	public sealed partial class RectTransform : Transform
 	{
-		public enum Axis { Horizontal, Vertical }
+		public enum Axis { Vertical = 1 }
 		public Vector2 anchorMin = new Vector2(0.5f, 0.5f), anchorMax = new Vector2(0.5f, 0.5f), pivot = new Vector2(0.5f, 0.5f), sizeDelta = new Vector2(100, 100);
 		public Vector2 anchoredPosition { get { return localPosition; } set { localPosition = new Vector3(value.x, value.y, localPosition.z); } }
 		public Vector3 anchoredPosition3D { get { return localPosition; } set { localPosition = value; } }

@@ -5,7 +5,7 @@ using UnityEngine.Events;
 
 namespace uTools
 {
-	public enum PlayDirection { Reverse = -1, Toggle = 0, Forward = 1 }
+	public enum PlayDirection { Reverse = -1 }
 
 	public abstract partial class uTweener : MonoBehaviour
 	{
@@ -30,10 +30,10 @@ namespace uTools
 			}
 		}
 
-		// Plays on from where the tween stands, towards `to` (Forward) or `from` (Reverse).
+		// Plays on from where the tween stands, back towards `from` (Reverse, the direction the scripts ask for).
 		public void Play(PlayDirection dir)
 		{
-			direction_ = dir == PlayDirection.Toggle ? -direction_ : (int)dir;
+			direction_ = (int)dir;
 			wait_ = -1f;
 			enabled = true;
 		}
