@@ -1,182 +1,178 @@
+using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
+using static Stet;
+using Random = UnityEngine.Random;
 
-// J9/J10: a small stage from the test views in Views/Battle (Stage.prefab: managers, play field with five lines, a hero set,
-// skins with stats, gauges, timer, monster panel, line touch panels, Slime.prefab). The test makes the stage as GameStageMaker
-// does, starts play, summons monsters as the player does (monster panel, then a line panel), and runs the player loop.
-public class BattleTests : System.IDisposable
+// J9/J10/J11 in the game's own scenes: the booted game goes through the lobby into a stage of the shipped chapter
+// (LevelDesign's StageInfoList), its data edited first where a rule needs a particular line-up, and the player acts
+// through GameScene's views: a monster panel, then a line panel. The shared helpers below are used by JobsETests too.
+public class BattleTests
 {
-	const float Step = 1 / 30f;
-	readonly List<string> exceptions = new List<string>();
-	readonly string resourcesRoot = Headless.ResourcesRoot;
+	internal const float Step = 1 / 30f;
 
-	public void Dispose() { Headless.ResourcesRoot = resourcesRoot; }
-
-	void LoadStage() { LoadStage(exceptions); }
-
-	// A fresh loop with the stage (and the extra view, its monsters entering at the line's start), exceptions logged into faults.
-	internal static void LoadStage(List<string> faults, string extra = null)
+	// A fresh game with every tutorial played (none pauses play); exceptions the game logs go into the list returned.
+	internal static List<string> Boot()
 	{
-		Headless.Reset();
-		DataBank.InitializeHeroDatas();
-		Headless.ResourcesRoot = TestGame.ViewsDir();
+		TestGame.Boot();
+		foreach (TutorialManager.TutorialKind kind in Enum.GetValues(typeof(TutorialManager.TutorialKind)))
+			TutorialManager.SetTutorialPlayed(kind);
+		var faults = new List<string>();
 		Headless.Log += (type, text) => { if (type == LogType.Exception) faults.Add(text); };
-		Object.Instantiate(Resources.Load<GameObject>("Battle/Stage"));
-		if (extra != null) { Object.Instantiate(Resources.Load<GameObject>(extra)); PlayManager.SP.monsterSpawnRange = 0; }
-		Headless.Frame(Step);
+		return faults;
 	}
 
-	internal static T Skin<T>(string name) where T : Component { return GameObject.Find("Skins/" + name).GetComponent<T>(); }
-
-	// The hero of the hero set as GameStageMaker makes it (its own skin, or another's).
-	internal static GameHero MakeHero(string name, int lineNumber, string skill = null, int level = 5, string skin = null)
+	// From the lobby (stages 1..stage open) into the stage, its shipped data changed by edit if given, with a fixed random
+	// seed; the start popup's button starts play.
+	internal static void Enter(int stage, Func<StageInfoBundle, StageInfoBundle> edit = null)
 	{
-		var skillSkin = skill == null ? null : Skin<SkillSkin>(skill);
-		if (skillSkin) skillSkin.InitializeEffectList();
-		var info = new StageHeroInfo(new StageHeroInfo { heroSkin = Skin<HeroSkin>(skin ?? name), skillSkin = skillSkin, usable = true, level = level, lineNumber = lineNumber });
-		var hero = GameObject.Find("Heroes/" + name).GetComponent<GameHero>();
-		hero.cModel = new Hero(info);
-		hero.cLineIndex = lineNumber - 1;
-		if (info.cSkillInfo != null) hero.cSkill = new Skill(info.cSkillInfo);
-		hero.Initialize();
-		PlayManager.SP.RegisterLiveHero(hero);
-		return hero;
+		TestGame.ToLobby(stage);
+		Random.InitState(stage);
+		if (edit == null)
+			TestGame.ToStage(stage);
+		else
+		{
+			// as StageButton.LoadGameScene does, with the edited copy of the stage's data
+			if (StageInfoSender.SP == null) new GameObject("StageInfoSender").AddComponent<StageInfoSender>();
+			StageInfoSender.SP.SetStageInfoBundle(edit(StageInfoList.SP.GetStageInfo(stage).stageInfoBundle));
+			Singleton<GameManager>.instance.ChangeScene("GameScene");
+			TestGame.Wait(() => Singleton<PopupManager>.instance.FindPopup("PopupGameStart") != null);
+		}
+		TestGame.StartPlay();
 	}
 
-	// A monster as GameStageMaker makes it, with the weapon or potion it carries, in the monster panel.
-	internal static GameMonster AddMonster(string skin, int level = 5, string weapon = null, string potion = null)
+	internal static GameHero HeroOf(string name) { return GameObject.Find("Game/HeroSet/" + name).GetComponent<GameHero>(); }
+
+	// The player touches monster panel `panel`, then the line panel of `line`: the panel's next monster, sent.
+	internal static GameMonster Summon(int panel, int line)
 	{
-		var info = new StageMonsterInfo(new StageMonsterInfo { monsterSkin = Skin<MonsterSkin>(skin), usable = true, level = level, count = 1,
-			weaponSkin = weapon == null ? null : Skin<EquipmentSkin>(weapon), posionSkin = potion == null ? null : Skin<PosionSkin>(potion) });
-		var monster = ((GameObject)Object.Instantiate(info.cMonsterInfo.prefab)).GetComponent<GameMonster>();
-		monster.cModel = new Monster(info);
-		if (weapon != null) monster.cWeapon = new Weapon(info.cWeaponInfo);
-		if (potion != null) monster.cPosion = new Posion(info.cPosionInfo);
-		MonsterStatePanelGroup.SP.monsterStatePanelList[0].AddMonster(monster);
-		return monster;
+		var next = MonsterStatePanelGroup.SP.monsterStatePanelList[panel].GetMonsterList()[0];
+		TestGame.Tap("Game/Canvas/Panels/Panel" + panel);
+		TestGame.Tap("Game/Canvas/Lines/L" + line);
+		Assert.Contains(next, PlayManager.SP.GetLiveMonsterList(line));
+		return next;
 	}
 
-	// Play of stage 5 starts with the given counts and time.
-	internal static void StartPlay(int heroCount, int monsterCount, int time = 60)
+	internal static void Until(Func<bool> done, float seconds) { Assert.True(Headless.RunUntil(done, (int)(seconds * 30), Step)); }
+
+	internal static float Stat(GameCharacter character, StetType type) { return character.cModel.cStet.GetAdjustValue(type); }
+
+	// The character's HP right after a hit of `damage` from full: give or take the regeneration of the frame it landed in.
+	internal static void AssertHit(GameCharacter character, float damage)
 	{
-		PlayManager.SP.cHeroCount = heroCount;
-		PlayManager.SP.cMonsterCount = monsterCount;
-		ExpCalculator.InitForStageInfo(monsterCount, 5);
-		GameTimer.SP.SetTime(time);
-		PlayManager.SP.StartGamePlay();
-		Headless.Frame(Step);
+		float max = character.cHpGauge.cMaxHP, regen = max * Stat(character, StetType.HPRegen) * Step;
+		Assert.InRange(character.cHpGauge.cCurHP, max - damage - 0.001f, max - damage + regen + 0.001f);
 	}
 
-	// The player picks the monster panel, then touches a line.
-	internal static void Summon(int lineIndex)
-	{
-		MonsterStatePanelGroup.SP.monsterStatePanelList[0].onSelect();
-		TouchLine(lineIndex);
-	}
-
-	static void TouchLine(int lineIndex)
-	{
-		LineTouchManager.SP.OnPointDown(lineIndex);
-		Headless.Frame(Step);
-		LineTouchManager.SP.OnPointUp(lineIndex);
-	}
-
-	// J9: a summoned monster meets the hero of its line; the hero's hits lower its HP, the kill gives score and exp
+	// J9: a summoned monster meets the hero of its line; the hero's hit takes PhysAtk - PhysDef off its HP, the kill gives
+	// score and exp. Stage 1 as shipped: warrior Lv1 with weapon_0001, slimes (mon_0001) Lv1.
 	[Fact]
 	public void HeroAttackLowersMonsterHpAndTheKillGivesScoreAndExp()
 	{
-		LoadStage();
-		var warrior = MakeHero("Warrior", 3);
-		var slime = AddMonster("Slime");
-		AddMonster("Slime");
-		StartPlay(1, 2);
-		Summon(2);
+		var faults = Boot();
+		Enter(1);
+		var warrior = HeroOf("Warrior");
+		var slime = Summon(0, warrior.cLineIndex);
+		float max = slime.cHpGauge.cMaxHP;
+		Assert.Equal(Stat(slime, StetType.MaxHP), max);
 
-		Assert.Contains(slime, PlayManager.SP.GetLiveMonsterList(2));
-		Assert.True(Headless.RunUntil(() => slime.cHpGauge.cCurHP < slime.cHpGauge.cMaxHP, 30 * 20, Step));
-		// Warrior Lv5: PhysAtk 5*5*2 = 50; Slime Lv5: PhysDef 5*5 = 25, MaxHP 5*5*10 = 250; same Dex: no miss, no critical.
-		Assert.Equal(250f, slime.cHpGauge.cMaxHP);
-		Assert.Equal(225f, slime.cHpGauge.cCurHP);
+		Until(() => slime.cHpGauge.cCurHP < max, 20);
+		// same level, no penetration: the damage is PhysAtk - PhysDef (15 - 2 on 20 HP)
+		Assert.Equal(GameCharacter.HitType.Hit, slime.lastHitType);
+		AssertHit(slime, Stat(warrior, StetType.PhysAtk) - Stat(slime, StetType.PhysDef));
 		Assert.Equal("Warrior", slime.lastAttacker);
-		Assert.True(warrior.cHpGauge.cCurHP > 0);
 
-		Assert.True(Headless.RunUntil(() => slime.cHpGauge.cCurHP == 0, 30 * 30, Step));
+		Until(() => slime.cHpGauge.cCurHP == 0, 20);
 		Headless.Frame(Step);
-		Assert.DoesNotContain(slime, PlayManager.SP.GetLiveMonsterList(2));
+		Assert.DoesNotContain(slime, PlayManager.SP.GetLiveMonsterList(warrior.cLineIndex));
 		Assert.Equal(500, GameScorePanel.SP.GetScore());
-		Assert.Equal(ExpCalculator.GetKillExp(5, false), ((Hero)warrior.cModel).cGainExp, 3);
-		Assert.Empty(exceptions.FindAll(e => e.Contains("GameCharacter") || e.Contains("PlayManager") || e.Contains("Gauge")));
+		Assert.Equal(ExpCalculator.GetKillExp(warrior.cModel.cLevel, false), ((Hero)warrior.cModel).cGainExp, 3);
+		Assert.True(warrior.cHpGauge.cCurHP > 0);
+		Assert.Empty(faults);
 	}
 
-	// J10: the hero's full item gauge starts its skill, pausing the timer while it casts
+	// J10: the hero's full item gauge starts its skill on the first target, pausing the timer while it casts.
+	// Stage 5 as shipped: warrior Lv5 with skill_0001 (PhysicalAttack, 250% of PhysAtk), the tanker mon_0006 Lv5 of panel 2.
 	[Fact]
 	public void FullItemGaugeStartsTheHeroSkill()
 	{
-		LoadStage();
-		var warrior = MakeHero("Warrior", 1, "Bash");
-		var slime = AddMonster("Slime");
-		AddMonster("Slime");
-		StartPlay(1, 2);
-		Summon(0);
+		var faults = Boot();
+		Enter(5);
+		var warrior = HeroOf("Warrior");
+		Until(() => warrior.cItemGauge.cFillValue == 1f, warrior.cSkill.cCoolTime + 1);
+		var monster = Summon(2, warrior.cLineIndex);
+		float max = monster.cHpGauge.cMaxHP;
 
-		// Bash: cool time 2 s, casting 0.5 s, PhysicalAttack 200% of PhysAtk on the attack target: 50*2 - 25 = 75.
-		Assert.True(Headless.RunUntil(() => warrior.cState == GameCharacter.State.Skill, 30 * 5, Step));
+		Until(() => warrior.cState == GameCharacter.State.Skill, 10);
 		Assert.True(GameTimer.SP.cStopped);
 		Assert.Equal(0f, warrior.cItemGauge.cFillValue);
-		Assert.Equal(250f, slime.cHpGauge.cCurHP);
-		Assert.True(Headless.RunUntil(() => slime.cHpGauge.cCurHP < 250f, 30 * 2, Step));
-		Assert.Equal(175f, slime.cHpGauge.cCurHP);
+		Assert.Equal(max, monster.cHpGauge.cCurHP);
+		Until(() => monster.cHpGauge.cCurHP < max, warrior.cSkill.cCastingTime + 1);
+		var effect = warrior.cSkill.cSkillEffectList[0];
+		Assert.Equal(SkillEffect.EffectType.PhysicalAttack, effect.effectType);
+		AssertHit(monster, Stat(warrior, StetType.PhysAtk) * effect.rate / 100 - Stat(monster, StetType.PhysDef));
 		Headless.Frame(Step);
 		Assert.False(GameTimer.SP.cStopped);
 		Assert.NotEqual(GameCharacter.State.Skill, warrior.cState);
+		Assert.Empty(faults);
 	}
 
-	// J11: kill exp levels the hero up, remakes its stats and writes the hero data
+	// J11: kill exp levels the hero up, remakes its stats (HP refilled) and writes the hero data.
+	// Stage 5 with the player's warrior at Lv1 and two slimes (mon_0001) Lv1 as its only monsters.
 	[Fact]
 	public void KillExpLevelsTheHeroUpAndWritesHeroData()
 	{
-		LoadStage();
-		HeroData data = DataBank.MakeHeroData(Hero.ClassType.Warrior);
-		data.cLevelW = 1;
-		var warrior = MakeHero("Warrior", 1, null, 1);
-		var slime = AddMonster("Slime", 1);
-		AddMonster("Slime", 1);
-		StartPlay(1, 2);
-		Summon(0);
-
-		Assert.True(Headless.RunUntil(() => slime.cHpGauge.cCurHP == 0, 30 * 60, Step));
+		var faults = Boot();
+		Enter(5, b =>
+		{
+			DataBank.GetHeroData(Hero.ClassType.Warrior).cLevelW = 1; // the lobby saved it at stage 5's level
+			b.monster1Info = new StageMonsterInfo { monsterSkin = SkinManager.SP.GetMonsterSkin("mon_0001"), usable = true, level = 1, count = 2 };
+			b.monster2Info = b.monster3Info = b.monster4Info = default;
+			return b;
+		});
+		var warrior = HeroOf("Warrior");
+		var slime = Summon(0, warrior.cLineIndex);
+		Assert.Equal(1, warrior.cModel.cLevel);
+		Until(() => slime.cHpGauge.cCurHP == 0, 30);
 		Headless.Frame(Step);
-		// Stage 5 kill exp for a Lv1 hero: 50*1.1^4 * 0.4 / 2 monsters * 0.5^(1-5) + 0.01 = 234.26 -> Lv5 (50+55+60.5+66.55 = 232.05).
-		Assert.Equal(5, warrior.cModel.cLevel);
-		Assert.Equal(5, data.cLevelR);
-		Assert.Equal(ExpCalculator.GetKillExp(1, false) - 232.05, data.cExpR, 3);
-		// Level-up remakes the stats and fills the HP gauge: MaxHP 5 Vit * 5 Lv * 10.
-		Assert.Equal(250f, warrior.cHpGauge.cMaxHP);
-		Assert.Equal(250f, warrior.cHpGauge.cCurHP);
+
+		// stage 5's kill exp for a Lv1 hero, one of 2 monsters: 50*1.1^4 * 0.4 / 2 * 0.5^(1-5) + 0.01 = 234.26 -> Lv5
+		double exp = ExpCalculator.GetKillExp(1, false);
+		int level = 1;
+		for (; ExpCalculator.GetMaxExpForNextLevel(level) <= exp; level++) exp -= ExpCalculator.GetMaxExpForNextLevel(level);
+		Assert.Equal(5, level);
+		Assert.Equal(level, warrior.cModel.cLevel);
+		HeroData data = DataBank.GetHeroData(Hero.ClassType.Warrior);
+		Assert.Equal(level, data.cLevelR);
+		Assert.Equal(exp, data.cExpR, 3);
+		float maxHp = SkinManager.SP.GetHeroSkin("hero_0001").heroInfo.stetFactor.getMaxHP(level);
+		Assert.Equal(maxHp, warrior.cHpGauge.cMaxHP);
+		Assert.Equal(maxHp, warrior.cHpGauge.cCurHP);
+		Assert.Empty(faults);
 	}
 
-	// J9: a hit boss asks the player for a line and travels to the one touched
+	// J9: a hit boss asks the player for a line (play pauses) and travels to the one touched, to that line's hero.
+	// Stage 10 as shipped: the boss mon_1001 in panel 3, the five heroes.
 	[Fact]
 	public void HitBossTravelsToTheLineThePlayerTouches()
 	{
-		LoadStage();
-		MakeHero("Warrior", 3);
-		var archer = MakeHero("Archer", 4);
-		var boss = AddMonster("Boss");
-		AddMonster("Slime");
-		StartPlay(2, 2);
-		Summon(2);
+		var faults = Boot();
+		Enter(10);
+		var warrior = HeroOf("Warrior");
+		var archer = HeroOf("Archer");
+		var boss = Summon(3, warrior.cLineIndex);
+		Assert.Equal(Monster.ClassType.Boss, ((Monster)boss.cModel).classType);
 
-		// Losing a third of its HP, the boss asks the player for a line: the game pauses.
-		Assert.True(Headless.RunUntil(() => PlayManager.SP.isTravelSelectMode(), 30 * 30, Step));
+		Until(() => PlayManager.SP.isTravelSelectMode(), 30);
 		Assert.True(GameTimer.SP.cStopped);
 		Assert.True(boss.cHpGauge.cCurHP <= boss.cHpGauge.cMaxHP * 2 / 3);
 
-		TouchLine(3);
+		TestGame.Tap("Game/Canvas/Lines/L" + archer.cLineIndex);
 		Assert.False(PlayManager.SP.isTravelSelectMode());
-		Assert.True(Headless.RunUntil(() => boss.cLineIndex == 3 && boss.cTarget == archer, 30 * 20, Step));
-		Assert.Contains(boss, PlayManager.SP.GetLiveMonsterList(3));
-		Assert.DoesNotContain(boss, PlayManager.SP.GetLiveMonsterList(2));
+		Until(() => boss.cLineIndex == archer.cLineIndex && boss.cTarget == archer, 20);
+		Assert.Contains(boss, PlayManager.SP.GetLiveMonsterList(archer.cLineIndex));
+		Assert.DoesNotContain(boss, PlayManager.SP.GetLiveMonsterList(warrior.cLineIndex));
+		Assert.Empty(faults);
 	}
 }

@@ -12,9 +12,9 @@ public class DebugToolsTests
 	public void DebugToolsActOnTheServerAndTheOverlay()
 	{
 		TestGame.Boot();
-		var tools = Object.Instantiate(TestGame.View("JobsE/DebugTools"));
-		tools.AddComponent<ServerTester>();
+		Application.LoadLevel("ServerTester");
 		Headless.Frame(1 / 30f);
+		var tools = GameObject.Find("UIRoot/DebugTools");
 
 		var user = ParseServer.Find("_User").Single();
 		ParseServer.Set((string)user["objectId"], new Dictionary<string, object> { { "itemTime", 2 } });

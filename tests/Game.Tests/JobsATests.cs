@@ -1,5 +1,5 @@
 // J2 language, J3 settings, J4 sound, J5 popup stack and back key, J14 exit check in game, J24 review prompt.
-// J14 and J24 play in Views/JobsA/GameScene.prefab (exit button, line touch, result panel).
+// J14 and J24 play in the game's GameScene.
 using System.Linq;
 using TMPro;
 using UnityEngine;
@@ -28,15 +28,17 @@ public class JobsATests
 	public void ChosenLanguageRestartsTheGameInThatLanguage()
 	{
 		TestGame.Boot();
-		var korean = Popups.OpenSetting().GetComponentsInChildren<SettingLanguageItem>().Single(i => i.LanguageType == EnumClass.EnumLanguage.korean);
+		TestGame.ToLobby();
+		var korean = LobbyMenuTests.Open("Menu/SettingButton").GetComponentsInChildren<SettingLanguageItem>().Single(i => i.LanguageType == EnumClass.EnumLanguage.korean);
 		korean.GetComponent<Toggle>().OnPointerClick(null);
 		Assert.False(korean.GetComponent<Toggle>().isOn);
 		Assert.Equal("Change the language? The game will restart.", Text(Top, "Message"));
 		Click(Top, "RightButton");
 		Assert.True(Headless.RunUntil(() => Application.loadedLevelName == "Title", 300));
 		Assert.Equal("korean", PlayerPrefs.GetString("LANGUAGE"));
+		TestGame.Wait(() => Application.loadedLevelName == "StageScene");
 
-		var setting = Popups.OpenSetting();
+		var setting = LobbyMenuTests.Open("Menu/SettingButton");
 		Frames();
 		Assert.Equal("설정", Text(setting, "Title"));
 		Assert.Equal("NotoSansCJK", setting.transform.Find("Popup/Setting/LanguageText").GetComponent<TextMeshProUGUI>().font.name);
@@ -47,9 +49,9 @@ public class JobsATests
 	public void SettingsSwitchSoundMusicAndFacebook()
 	{
 		TestGame.Boot();
-		GoTo("StageScene");
+		TestGame.ToLobby();
 		var bgm = Singleton<SoundManager>.instance.GetComponent<AudioSource>();
-		var setting = Popups.OpenSetting();
+		var setting = LobbyMenuTests.Open("Menu/SettingButton");
 		Click(setting, "Setting/SFXButton");
 		Assert.Equal("False", PlayerPrefs.GetString("SFX"));
 		Assert.Equal("sound_off", setting.transform.Find("Popup/Setting/SFXButton").GetComponent<Image>().sprite.name);
@@ -66,7 +68,11 @@ public class JobsATests
 		Click(setting, "Setting/FacebookButton");
 		Assert.Equal("Log out", Text(Top, "OneButton/NoneText"));
 		Click(Top, "OneButton");
-		Assert.True(Headless.RunUntil(() => Text(setting, "Setting/FacebookButton/Text") == "Connect Facebook", 300));
+		// unlinked in the lobby, the game takes the server's progress back and opens the lobby again
+		Assert.True(Headless.RunUntil(() => setting == null && Popups.PopupCount == 0 && Application.loadedLevelName == "StageScene", 300));
+		TestGame.Wait(() => GameObject.Find("LobbyMenu") != null);
+		setting = LobbyMenuTests.Open("Menu/SettingButton");
+		Assert.Equal("Connect Facebook", Text(setting, "Setting/FacebookButton/Text"));
 
 		Click(setting, "Tab2");
 		Click(setting, "Information/Content/SettingItem(Clone)/Button");
@@ -79,13 +85,13 @@ public class JobsATests
 	{
 		TestGame.Boot();
 		var bgm = Singleton<SoundManager>.instance.GetComponent<AudioSource>();
-		GoTo("StageScene");
+		TestGame.ToLobby(2);
 		Assert.Equal("bgm_lobby", bgm.clip.name);
-		GoTo("GameScene");
-		Assert.True(bgm.isPlaying);
-		Assert.Equal("bgm_ingame", bgm.clip.name);
+		TestGame.ToStage(2);
+		TestGame.Wait(() => bgm.isPlaying && bgm.clip.name == "bgm_ingame");
 		Assert.True(Headless.RunUntil(() => bgm.volume == 1f, 60));
-		GoTo("Title");
+		Game.ChangeScene("Title");
+		Assert.True(Headless.RunUntil(() => Application.loadedLevelName == "Title", 300));
 		Assert.False(bgm.isPlaying);
 
 		int played = AudioSource.OneShots.Count;
@@ -141,8 +147,9 @@ public class JobsATests
 	public void BackKeyInAStagePausesAndAsksToLeave()
 	{
 		TestGame.Boot();
-		Headless.SceneHook = TestGame.SceneViews("JobsA");
-		GoTo("GameScene");
+		TestGame.ToLobby(2);
+		TestGame.ToStage(2);
+		TestGame.StartPlay();
 		var lineTouch = GameSceneUI.SP.lineTouchGroup;
 		Back();
 		Assert.Equal(0f, Time.timeScale);
@@ -153,7 +160,7 @@ public class JobsATests
 		Assert.True(lineTouch.activeSelf);
 		Assert.Equal(0, Popups.PopupCount);
 
-		GameObject.Find("GameSceneUI/ExitButton").GetComponent<Button>().OnPointerClick(null);
+		TestGame.Click("Game/Canvas/Exit");
 		Assert.Equal(0f, Time.timeScale);
 		Click(Top, "RightButton");
 		Assert.Equal(1f, Time.timeScale);
@@ -165,14 +172,10 @@ public class JobsATests
 	public void WinOnTheReviewStageAsksForAReview()
 	{
 		TestGame.Boot();
-		Headless.SceneHook = TestGame.SceneViews("JobsA");
-		GoTo("GameScene");
-		new GameObject("StageInfoSender").AddComponent<StageInfoSender>().SetStageInfoBundle(StageInfoList.SP.GetStageInfo(10).stageInfoBundle);
+		TestGame.ToLobby(10);
+		TestGame.ToStage(10);
+		TestGame.StartPlay();
 		var bundle = StageInfoSender.SP.GetStageInfoBundle();
-		var hero = GameObject.Find("HeroSet/Warrior").GetComponent<GameHero>();
-		hero.cModel = new Hero(bundle.warriorInfo);
-		PlayManager.SP.RegisterLiveHero(hero);
-		GameSceneUI.SP.resultPanel.Initialize(bundle);
 		System.Func<bool> win = () => { GameSceneUI.SP.ShowResultWindow(GameResultPanel.ResultType.Win); return Headless.RunUntil(() => Popups.PopupCount == 1, 60); };
 
 		Assert.True(win());

@@ -1,5 +1,5 @@
-// J6 hearts, J15 store, J23 rewarded ads, J26 local notifications: the managers from their views, then a GameScene made of
-// Views/JobsB/GameScene.prefab (heart panel, start popup, tutorial), entered through GameManager.ChangeScene.
+// J6 hearts, J15 store, J23 rewarded ads, J26 local notifications: the managers from their views, then stage 2's GameScene
+// entered from the lobby.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -29,10 +29,10 @@ public class JobsBTests
 		TestGame.Reset();
 		prefs();
 		Headless.Log += (type, text) => { if (type == LogType.Exception) exceptions.Add(text); };
-		Headless.SceneHook = TestGame.SceneViews("JobsB");
 		TestGame.Start();
 		if (!enterGame) return;
-		Singleton<GameManager>.instance.ChangeScene("GameScene");
+		ToLobby(2);
+		ToStage(2);
 		Wait(() => GameSceneUI.SP != null && Singleton<ServerManager>.instance.cWatchableAds == EnumClass.AdsWatchable.can);
 	}
 
@@ -44,12 +44,12 @@ public class JobsBTests
 		Assert.Equal(3f, PlayerPrefs.GetFloat("HEART_COUNT"));
 		Assert.Equal(3, GameHeartPanel.SP.GetComponentsInChildren<Image>().Count(i => i.enabled && i.name.StartsWith("Heart")));
 
-		Click("GameSceneUI/HeartPanel/PlusButton");
+		Click("Game/Canvas/Hearts/Plus");
 		Assert.Equal("3", Text("PopupHeartCharging/Popup/HeartCount"));
 		Assert.StartsWith("Next heart 07:", Text("PopupHeartCharging/Popup/HeartTimer"));
 		Click("PopupHeartCharging/Popup/ExitButton");
 
-		Click("GameSceneUI/PopupGameStart/OneButton");
+		Click(StartPopup + "OneButton");
 		Assert.Equal(2.5f, PlayerPrefs.GetFloat("HEART_COUNT"));
 		Assert.Empty(exceptions);
 	}
@@ -59,7 +59,7 @@ public class JobsBTests
 	public void StoreBuysGemsThroughBillingThenAPackageWithGems()
 	{
 		Boot(() => { PlayerPrefs.SetFloat("HEART_COUNT", 3); PlayerPrefs.SetString("HEART_TIME", Ticks(5)); });
-		Click("GameSceneUI/HeartPanel/PlusButton");
+		Click("Game/Canvas/Hearts/Plus");
 		Click("PopupHeartCharging/Popup/RightButton");
 		Click("PopupStore/Popup/Items/Content", 0);
 		Click("PopupStoreItemConfirm/Popup/OneButton");
@@ -91,7 +91,7 @@ public class JobsBTests
 	public void WatchedVideoGivesAHeart()
 	{
 		Boot(() => { PlayerPrefs.SetFloat("HEART_COUNT", 0); PlayerPrefs.SetString("HEART_TIME", Ticks(5)); });
-		Click("GameSceneUI/HeartPanel/PlusButton");
+		Click("Game/Canvas/Hearts/Plus");
 		Click("PopupHeartCharging2/Popup/AdsButton");
 		Click("PopupBenefitADS/Popup/OneButton");
 		Wait(() => GameObject.Find("PopupMessage") != null);

@@ -20,12 +20,12 @@ public class JobsCTests
 	static T Run<T>(Func<T> call) { T result = default; Headless.Run(() => result = call()); return result; }
 	static Row ServerRow(string className, string id) { return ParseServer.Find(className, r => (string)r["objectId"] == id).Single(); }
 
-	// a fresh start of the app, then until the answers to the start's requests are in
+	// a fresh start of the app into the lobby, then until the answers to the start's requests are in
 	static void Boot()
 	{
-		TestGame.Reset();
-		Start();
-		Wait(() => !Sm.syncingReward && !Sm.syncingNotice && !Sm.syncingAchieve);
+		TestGame.Boot();
+		ToLobby();
+		Wait(() => !Sm.SyncingDatas && !Sm.syncingReward && !Sm.syncingNotice && !Sm.syncingAchieve);
 	}
 
 	// the start of the app with the stage list of LevelDesign, until its data sync is done
@@ -57,7 +57,7 @@ public class JobsCTests
 		ParseServer.Add("Notice", new Row { { "status", 1 }, { "date", DateTime.UtcNow }, { "title", new Row { { "eng", "Hello" } } }, { "contents", new Row { { "eng", "Welcome" } } } });
 		Singleton<GameManager>.instance.ConsumeHeart(); Singleton<GameManager>.instance.ConsumeHeart();
 
-		var box = Run(Popups.OpenMailbox).GetComponentInChildren<PopupMailbox>();
+		var box = LobbyMenuTests.Open("MailButton").GetComponentInChildren<PopupMailbox>();
 		Wait(() => box.GetComponentsInChildren<MailRewardItem>(true).Length == 1 && box.GetComponentsInChildren<MailNoticeItem>(true).Length == 1);
 		var heart = box.GetComponentInChildren<MailHeartItem>();
 		Assert.Equal("Alice sent you a heart. (1)", Text(heart, "Message"));
@@ -108,7 +108,7 @@ public class JobsCTests
 	{
 		Boot();
 		var alice = FacebookFriends();
-		var box = Run(Popups.OpenMailbox).GetComponentInChildren<PopupMailbox>();
+		var box = LobbyMenuTests.Open("MailButton").GetComponentInChildren<PopupMailbox>();
 		Click(box, "Hearts/FacebookInterlocked/FacebookButton");
 		Wait(() => ParseServer.Find("Friend").Count == 1 && Sm.cFbFriends.Count == 1 && Sm.GetDDDFriendsList().Count == 1);
 		var friend = ParseServer.Find("Friend").Single();
@@ -133,7 +133,7 @@ public class JobsCTests
 		Wait(() => ParseServer.Find("Achieve").Count == 1);
 		Assert.Equal(1, PlayGamesPlatform.Instance.increments[AchievementList.achievementList[(int)slime]]);
 
-		var item = Run(Popups.OpenAchievement).transform.Find("Popup/Challenge/Content").GetChild(0);
+		var item = LobbyMenuTests.Open("Menu/AchievementButton").transform.Find("Popup/Challenge/Content").GetChild(0);
 		Assert.Equal("Slime Hunter I", Text(item, "Title"));
 		Assert.Equal("10/10", Text(item, "Count"));
 		Assert.Equal("5", Text(item, "Reward"));

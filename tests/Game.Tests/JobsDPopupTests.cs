@@ -1,45 +1,76 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
-using static JobsDTests;
 using static TestGame;
 
-// The first stage's opening and tutorial, and the hero and monster encyclopedias (scenes from Views/JobsD, see JobsDTests).
+// The first stage's opening and tutorial, and the hero and monster encyclopedias, in the game's own scenes.
 public class JobsDPopupTests
 {
-	// J13: a new player gets stage 1 with the opening cut scene; touching it through starts play with the summon tutorial,
-	// and touching the tutorial leads to its next step.
-	[Fact]
-	public void OpeningCutSceneLeadsToTheSummonTutorial()
+	const string Tutorial = "Game/Canvas/TutorialUIRoot/";
+
+	// The player touches the tutorial (or what it raised) once it takes touches.
+	static void TapTutorial(string path)
 	{
-		JobsDTests.Boot();
+		Wait(() => Time.time > GameTutorial.SP.touchEnableTime);
+		Tap(path);
+	}
+
+	// J13/J9/J12: a new player gets stage 1 with the opening cut scene; touching it through starts play with the summon tutorial,
+	// whose steps raise a monster panel and the hero's line; the monsters sent down that line lose to the hero, the result
+	// shows the clear, and the lobby it leads to has the chapter's ten stage buttons.
+	[Fact]
+	public void NewPlayerPlaysTheFirstStageThroughItsTutorialToTheLobby()
+	{
+		Boot();
 		Application.LoadLevel("LevelDesign");
-		Assert.True(Headless.RunUntil(() => GameObject.Find("PopupCutScene/Popup/Scenes/opening/Page1") != null, 600));
+		Wait(() => GameObject.Find("PopupCutScene/Popup/Scenes/opening/Page1") != null);
 		Assert.Equal(1, StageInfoSender.SP.GetStageNumber());
-		Assert.True(CutSceneManager.IsCutScenePlayed(EnumClass.EnumCutScene.opening));
 		Assert.Equal(0, PlayerPrefs.GetInt("tutorialPlayed0", -1));
 
-		Click("PopupCutScene/Popup/Screen");
-		Assert.True(Headless.RunUntil(() => GameTutorial.SP.IsTutorialShown() && GameObject.Find("Game/Canvas/Tutorial/Message") != null, 60));
+		Tap("PopupCutScene/Popup/Screen");
+		Wait(() => GameTutorial.SP.IsTutorialShown() && GameObject.Find(Tutorial + "Message") != null);
 		Assert.Null(GameObject.Find("PopupCutScene"));
-		Assert.Equal("Heroes are coming! Let's summon monsters to meet them.", Text("Game/Canvas/Tutorial/Message/Text"));
-		Assert.True(GameObject.Find("Game/Canvas/Tutorial/Black").activeSelf);
+		Assert.Equal("Heroes are coming! Let's summon monsters to meet them.", Text(Tutorial + "Message/Text"));
+		Assert.True(GameObject.Find(Tutorial + "Black").activeSelf && GameTimer.SP.cStopped);
 		Assert.True(PlayManager.SP.GetLiveHeroList(false).Count == 1 && GameObject.Find(StartPanel) == null);
 		Assert.Equal(5f, Singleton<GameManager>.instance.HeartCount);
 
-		Headless.RunUntil(() => Time.time > GameTutorial.SP.touchEnableTime, 30);
-		GameTutorial.SP.OnPointUpTutorials();
-		Headless.Frame(1 / 30f);
-		Assert.Equal("Touch a monster to select it.", Text("Game/Canvas/Tutorial/Message/Text"));
+		TapTutorial("Game/Canvas/TutorialUIRoot");
+		Wait(() => GameObject.Find(Tutorial + "Panel0") != null);
+		Assert.Equal("Touch a monster to select it.", Text(Tutorial + "Message/Text"));
+		TapTutorial(Tutorial + "Panel0");
+		Wait(() => GameObject.Find(Tutorial + "L2") != null);
+		Assert.Equal("Touch a line to send the monster there.", Text(Tutorial + "Message/Text"));
+		TapTutorial(Tutorial + "L2");
+		Assert.Single(PlayManager.SP.GetLiveMonsterList(2));
+		Assert.False(GameTimer.SP.cStopped);
+		Wait(() => GameObject.Find(Tutorial + "Message") != null);
+		Assert.Equal("The heroes fight the monsters on their line.", Text(Tutorial + "Message/Text"));
+
+		// the player keeps sending the first panel's monsters down the warrior's line until the panel is empty
+		var panel = MonsterStatePanelGroup.SP.monsterStatePanelList[0];
+		while (panel.GetMonsterCount() > 0 || PlayManager.SP.GetAllLiveMonsterCount(false) > 0)
+		{
+			if (GameTutorial.SP.IsTutorialShown()) TapTutorial("Game/Canvas/TutorialUIRoot");
+			else if (PlayManager.SP.GetLiveMonsterList(2).Count == 0 && panel.GetMonsterCount() > 0) { Tap("Game/Canvas/Panels/Panel0"); Tap("Game/Canvas/Lines/L2"); }
+			else Headless.Frame(1 / 30f);
+			Assert.NotNull(GameObject.Find("Game/HeroSet/Warrior"));
+		}
+		Wait(() => GameObject.Find("Game/Canvas/Result/Lobby") != null);
+		Assert.Equal("Stage 1 Clear!", Text("Game/Canvas/Result/Title"));
+		Tap("Game/Canvas/Result/Lobby");
+		Wait(() => Application.loadedLevelName == "StageScene" && GameObject.Find("LobbyMenu") != null);
+		Assert.Equal(10, Object.FindObjectsOfType<StageButton>().Length);
 	}
 
 	// J16: the lobby hero encyclopedia shows a seen hero's level, stats, skill and weapon; unseen heroes stay "???".
 	[Fact]
 	public void HeroEncyclopediaShowsSeenHeroesAndHidesUnseenOnes()
 	{
-		ToLobby(3);
+		Boot();
+		ToLobby(5);
 		CharacterManager.PrepareCharacterForLastStage();
-		Singleton<PopupManager>.instance.OpenHeroInformation(true);
+		LobbyMenuTests.Open("Menu/HeroButton");
 		const string P = "PopupHeroInfo/Popup/";
 		Assert.Equal(5, GameObject.Find(P + "Scroll/Content").transform.childCount);
 		Assert.Equal("Warrior", Text(P + "Name"));
@@ -50,7 +81,7 @@ public class JobsDPopupTests
 		Click(P + "Tab3");
 		Assert.Equal("Short Sword", Text(P + "Item/Name"));
 
-		Click(GameObject.Find(P + "Scroll/Content").transform.GetChild(1), "Button");
+		Click(GameObject.Find(P + "Scroll/Content").transform.GetChild(4), "Button");
 		Assert.Equal("???", Text(P + "Name"));
 		Assert.Equal("???", Text(P + "Stat/Str/Value"));
 	}
@@ -60,24 +91,25 @@ public class JobsDPopupTests
 	[Fact]
 	public void MonsterEncyclopediaListsAllInLobbyAndTheStagesInGame()
 	{
+		Boot();
 		ToLobby(3);
 		CharacterManager.PrepareCharacterForLastStage();
-		Singleton<PopupManager>.instance.OpenMonsterInformation(true);
+		LobbyMenuTests.Open("Menu/MonsterButton");
 		const string P = "PopupMonsterInfo/Popup/";
 		Assert.Equal(21, GameObject.Find(P + "Scroll/Content").transform.childCount);
 		Assert.Equal("Slime", Text(P + "Name"));
-		Assert.Equal("9", Text(P + "Str/Value"));
-		Click(GameObject.Find(P + "Scroll/Content").transform.GetChild(2), "Button");
+		Assert.Equal("6", Text(P + "Str/Value"));
+		Click(GameObject.Find(P + "Scroll/Content").transform.GetChild(3), "Button");
 		Assert.Equal("???", Text(P + "Name"));
 		Click(P + "ExitButton");
 
 		Click("Lobby/Canvas/Content/Buttons/Stage03");
 		Assert.True(Headless.RunUntil(() => GameObject.Find(StartPanel + "/Monster1") != null, 600));
 		Click(StartPanel + "/Monster1");
-		Assert.Equal(2, GameObject.Find(P + "Scroll/Content").transform.childCount);
-		Assert.Equal("Lizardman", Text(P + "Name"));
-		Assert.Equal("Lv.4", Text(P + "Type"));
-		Assert.Equal("16", Text(P + "Str/Value"));
-		Assert.Equal("A scaled lizardman that fights in the front line.", Text(P + "Explanation"));
+		Assert.Equal(3, GameObject.Find(P + "Scroll/Content").transform.childCount);
+		Assert.Equal("Slime", Text(P + "Name"));
+		Assert.Equal("Lv.3", Text(P + "Type"));
+		Assert.Equal("6", Text(P + "Str/Value"));
+		Assert.Equal("A soft slime that bounces at heroes.", Text(P + "Explanation"));
 	}
 }

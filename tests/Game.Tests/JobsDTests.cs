@@ -8,34 +8,17 @@ using UnityEngine.UI;
 using Xunit;
 using static TestGame;
 
-// Lobby, stage start, result, tutorials and the encyclopedias, on the booted game. The scenes LevelDesign (stage data and
-// skins), StageScene (lobby) and GameScene come from the test views in Views/JobsD (they reuse Views/Battle's monster and gauges).
+// Lobby, stage start and result on the booted game, in the game's own scenes.
 public class JobsDTests
 {
-	internal static void Boot()
-	{
-		TestGame.Boot();
-		Headless.SceneHook = SceneViews("JobsD");
-	}
-
-	// Boots with the opening seen and stages 1..open opened, and goes through LevelDesign to the lobby.
-	internal static void ToLobby(int open)
-	{
-		Boot();
-		CutSceneManager.SetCutScenePlayed(EnumClass.EnumCutScene.opening);
-		DataBank.GetSatageData(open - 1);
-		Application.LoadLevel("LevelDesign");
-		Assert.True(Headless.RunUntil(() => Application.loadedLevelName == "StageScene", 600));
-		Headless.Frame(1 / 30f);
-	}
-
 	// J7: the lobby opens the played stages, puts the profile on the highest, and touching an open stage starts it.
 	[Fact]
 	public void LobbyOpensPlayedStagesAndTouchingOneStartsIt()
 	{
+		Boot();
 		ToLobby(2);
 		var buttons = Object.FindObjectsOfType<StageButton>().OrderBy(b => b.name).ToArray();
-		Assert.Equal(new[] { true, true, false, false }, buttons.Select(b => b.selectable));
+		Assert.Equal(new[] { true, true }.Concat(Enumerable.Repeat(false, 8)), buttons.Select(b => b.selectable));
 		Assert.Equal("2", Text("Lobby/Canvas/Content/Buttons/Stage02/Number"));
 		Assert.True(GameObject.Find("Lobby/Canvas/Content/Buttons/Stage03/Lock").activeSelf);
 		Assert.Equal(buttons[1].transform.position, ProfileControl.SP.transform.position);
@@ -54,13 +37,11 @@ public class JobsDTests
 	// From the lobby (best score 6000: two stars) into the game scene of a stage; waits for the start popup.
 	static void StartStage(int stage)
 	{
+		Boot();
 		ToLobby(stage);
-		DataBank.GetSatageData(stage - 1).cBestScore = 6000;
-		Click(string.Format("Lobby/Canvas/Content/Buttons/Stage{0:00}", stage));
-		Assert.True(Headless.RunUntil(() => Singleton<PopupManager>.instance.FindPopup("PopupGameStart") != null, 600));
+		DataBank.GetSatageData(stage - 1).cBestScore = 45000;
+		ToStage(stage);
 	}
-
-	internal const string StartPanel = "Game/Canvas/StartPanel", StartPopup = "Game/Canvas/PopupRoot/PopupGameStart/Popup/";
 
 	static float Fill(string path) { return GameObject.Find(path).GetComponent<Image>().fillAmount; }
 
@@ -72,20 +53,19 @@ public class JobsDTests
 		Assert.True(Headless.RunUntil(() => Fill(StartPopup + "Star2") == 1, 60));
 		Assert.False(Headless.RunUntil(() => Fill(StartPopup + "Star3") == 1, 30));
 		Assert.Equal("Stage 3", Text(StartPopup + "Title"));
-		Assert.Equal("x2", Text("Game/Canvas/Panels/Panel0/Count"));
-		Assert.Equal(new[] { "Hero0", "Monster1", "MonsterNew0", "ItemNew1" },
+		Assert.Equal("x4", Text("Game/Canvas/Panels/Panel0/Count"));
+		Assert.Equal(new[] { "Hero1", "Hero2", "Monster1", "Monster2", "MonsterNew0", "ItemNew0" },
 			GameObject.Find(StartPanel).transform.Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t => t.name));
 
-		Click(StartPanel + "/Hero0");
+		Click(StartPanel + "/Hero2");
 		Assert.Equal("Heroes", Text("PopupHeroInfo/Popup/Title"));
 		Click("PopupHeroInfo/Popup/ExitButton");
 		Click(StartPanel + "/MonsterNew0");
-		Assert.Equal("Slime", Text("PopupMonsterInfo/Popup/Name"));
+		Assert.Equal("Goblin", Text("PopupMonsterInfo/Popup/Name"));
 		Click("PopupMonsterInfo/Popup/ExitButton");
 		Headless.Frame(1);
 
-		Click(StartPopup + "OneButton");
-		Assert.True(Headless.RunUntil(() => GameObject.Find(StartPanel) == null, 60));
+		StartPlay();
 		Assert.Equal(4f, Singleton<GameManager>.instance.HeartCount);
 		Assert.Contains(GameObject.Find("Game/HeroSet/Warrior").GetComponent<GameHero>(), PlayManager.SP.GetLiveHeroList(false));
 	}
@@ -95,13 +75,13 @@ public class JobsDTests
 	public void ItemButtonShowsTheDroppedItemsInformation()
 	{
 		StartStage(3);
-		Click(StartPanel + "/ItemNew1");
+		Click(StartPanel + "/ItemNew0");
 		const string P = "PopupItemInfo/Popup/";
 		Assert.Equal("Item Info", Text(P + "Title"));
-		Assert.Equal("Short Sword", Text(P + "Name"));
+		Assert.Equal("Long Sword", Text(P + "Name"));
 		Assert.Equal("Weapon", Text(P + "Kind"));
 		Assert.Equal("A weapon for the Warrior.", Text(P + "Description"));
-		Assert.Equal("weapon_0001", GameObject.Find(P + "Profile").GetComponent<Image>().sprite.name);
+		Assert.Equal("weapon_0002", GameObject.Find(P + "Profile").GetComponent<Image>().sprite.name);
 		Assert.Null(GameObject.Find(P + "AcquireBg"));
 		Click(P + "OneButton");
 		Assert.True(Headless.RunUntil(() => GameObject.Find("PopupItemInfo") == null, 30));
@@ -109,16 +89,17 @@ public class JobsDTests
 
 	const string Result = "Game/Canvas/Result";
 
-	// Starts the stage and sends a monster of the first panel down the warrior's line.
+	// Starts the stage and sends every monster, panel by panel, down the warrior's line (the third).
 	static void PlayStage(int stage)
 	{
 		StartStage(stage);
-		Click(StartPopup + "OneButton");
-		Assert.True(Headless.RunUntil(() => GameObject.Find(StartPanel) == null, 60));
-		MonsterStatePanelGroup.SP.monsterStatePanelList[0].onSelect();
-		LineTouchManager.SP.OnPointDown(0);
-		Headless.Frame(1 / 30f);
-		LineTouchManager.SP.OnPointUp(0);
+		StartPlay();
+		for (int i = 0; i < 6; i++)
+			while (MonsterStatePanelGroup.SP.monsterStatePanelList[i].GetMonsterCount() > 0) { Tap("Game/Canvas/Panels/Panel" + i); Tap("Game/Canvas/Lines/L2"); }
+		// then plays on to the result's buttons, touching OK on the popup of an item a hero picks up
+		for (int i = 0; i < 30 * 120 && GameObject.Find(Result + "/Retry") == null; i++)
+			if (GameObject.Find("PopupItemInfo/Popup/OneButton") != null) Click("PopupItemInfo/Popup/OneButton");
+			else Headless.Frame(1 / 30f);
 	}
 
 	// J12: a won stage shows the clear title, stars and exp, saves the stage, reports it to the server, ranks friends' scores
@@ -127,11 +108,11 @@ public class JobsDTests
 	public void WonStageShowsStarsSavesReportsRanksAndNextPlaysTheNextStage()
 	{
 		PlayStage(2);
-		Assert.True(Headless.RunUntil(() => GameObject.Find(Result + "/Next") != null, 30 * 60));
+		Assert.NotNull(GameObject.Find(Result + "/Next"));
 		Assert.Equal("Stage 2 Clear!", Text(Result + "/Title"));
-		int score = GameScorePanel.SP.GetScore();
+		int score = GameScorePanel.SP.GetScore(), stars = StageInfoSender.SP.GetStageInfoBundle().GetStarCount(score);
 		Assert.Equal(score.ToString(), Text(Result + "/Score"));
-		Assert.True(Headless.RunUntil(() => Fill(Result + "/WinStar/Star3/On") == 1, 60));
+		Assert.True(stars > 0 && Headless.RunUntil(() => Fill(Result + "/WinStar/Star" + stars + "/On") == 1, 90));
 		Assert.Equal("Lv " + DataBank.GetHeroData(Hero.ClassType.Warrior).cLevelR, Text(Result + "/Hero0/Level/Text"));
 		DataBank.LoadGameDatas();
 		Assert.True(DataBank.IsStageClear(1));
@@ -161,21 +142,21 @@ public class JobsDTests
 	[Fact]
 	public void LostStageCountsTheTryAndRetryStartsItAgain()
 	{
-		PlayStage(4);
-		Assert.True(Headless.RunUntil(() => GameObject.Find(Result + "/Revive") != null, 30 * 60));
+		PlayStage(3);
+		Assert.NotNull(GameObject.Find(Result + "/Revive"));
 		Assert.Equal(0, PlayManager.SP.GetLiveHeroCount());
 		Assert.False(GameObject.Find(Result).transform.Find("WinBg").gameObject.activeSelf);
-		Assert.Equal("Stage 4 Failed", Text(Result + "/Title"));
+		Assert.Equal("Stage 3 Failed", Text(Result + "/Title"));
 		Assert.Equal("Level up your heroes and try again.", Text(Result + "/LoseMessage"));
 		Assert.Null(GameObject.Find(Result + "/Next"));
 		Assert.Equal("200", Text(Result + "/Revive/Count"));
 		DataBank.LoadGameDatas();
-		Assert.False(DataBank.IsStageClear(3));
-		Assert.Equal(1, DataBank.stageDatas[3].cFirstClearCount);
-		Assert.Equal(1, ParseServer.Find("Score").Single(r => (int)r["stage"] == 4)["countTry"]);
+		Assert.False(DataBank.IsStageClear(2));
+		Assert.Equal(1, DataBank.stageDatas[2].cFirstClearCount);
+		Assert.Equal(1, ParseServer.Find("Score").Single(r => (int)r["stage"] == 3)["countTry"]);
 
 		Click(Result + "/Retry");
 		Assert.True(Headless.RunUntil(() => Singleton<PopupManager>.instance.FindPopup("PopupGameStart") != null, 300));
-		Assert.Equal("Stage 4", Text(StartPopup + "Title"));
+		Assert.Equal("Stage 3", Text(StartPopup + "Title"));
 	}
 }

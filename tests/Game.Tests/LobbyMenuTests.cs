@@ -17,11 +17,7 @@ public class LobbyMenuTests
 	public void MailIconShowsForAWaitingHeartAndEachButtonOpensItsPopup()
 	{
 		Boot();
-		Headless.SceneHook = SceneViews();
-		CutSceneManager.SetCutScenePlayed(EnumClass.EnumCutScene.opening);
-		Application.LoadLevel("LevelDesign");
-		Wait(() => Application.loadedLevelName == "StageScene");
-		Headless.Frame(1 / 30f);
+		ToLobby();
 		var mailIcon = GameObject.Find("LobbyMenu/MailButton/NewIcon").GetComponent<Image>();
 		Assert.False(mailIcon.enabled);
 

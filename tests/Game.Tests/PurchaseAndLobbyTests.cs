@@ -17,24 +17,15 @@ public class PurchaseAndLobbyTests
 		return text;
 	}
 
-	// A new player who saw the opening goes through LevelDesign to the lobby (the test views of JobsD).
-	static void ToLobby()
-	{
-		JobsDTests.Boot();
-		CutSceneManager.SetCutScenePlayed(EnumClass.EnumCutScene.opening);
-		Application.LoadLevel("LevelDesign");
-		Wait(() => Application.loadedLevelName == "StageScene");
-		Headless.Frame(1 / 30f);
-	}
-
 	// In the lobby's store, a made-up receipt sent as the game sends one is refused; the one billing issued for the gem row's paid
 	// purchase credits its gems.
 	[Fact]
 	public void OnlyAReceiptBillingIssuedBuysGems()
 	{
+		Boot();
 		ToLobby();
-		Singleton<PopupManager>.instance.OpenStore(PopupStore.EnumInitTabButton.gem);
-		Headless.Frame(1 / 30f);
+		LobbyMenuTests.Open("StoreButton");
+		Click("PopupStore/Popup/Tab3");
 		var row = GameObject.Find("PopupStore/Popup/Gems/Content").transform.GetChild(3);
 		Assert.Equal("$59.99", Text(row, "Button/Price"));
 
@@ -54,6 +45,7 @@ public class PurchaseAndLobbyTests
 	[Fact]
 	public void NewPlayersLobbyOpensOnTheFirstStage()
 	{
+		Boot();
 		ToLobby();
 		var first = Object.FindObjectsOfType<StageButton>().OrderBy(b => b.name).First();
 		Assert.Equal(first.transform.position, ProfileControl.SP.transform.position);

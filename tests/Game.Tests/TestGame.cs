@@ -2,8 +2,6 @@
 // no Facebook user, then the managers and the UI from their views, run until the server is initialized.
 using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Runtime.CompilerServices;
 using Facebook.Unity;
 using Newtonsoft.Json.Linq;
 using Parse;
@@ -19,6 +17,7 @@ public static class TestGame
 	public static void Reset()
 	{
 		Headless.Reset(); ParseServer.Reset(); ParseUser.LogOut(); FB.LogOut();
+		Headless.SceneHook = SceneViews();
 		FacebookAccount.User = null; FacebookAccount.Friends.Clear(); FacebookAccount.InvitableFriends.Clear();
 		var catalog = JObject.Parse(Resources.Load<TextAsset>("Data/ServerCatalog").text);
 		foreach (var table in catalog.Properties())
@@ -37,27 +36,42 @@ public static class TestGame
 		Assert.True(Headless.RunUntil(() => Singleton<ServerManager>.instance.Initialized(), 600));
 	}
 
+	// After Boot: the opening and the tutorials seen, stages 1..open opened (none: a new player), through LevelDesign to the lobby.
+	public static void ToLobby(int open = 0)
+	{
+		CutSceneManager.SetCutScenePlayed(EnumClass.EnumCutScene.opening);
+		foreach (TutorialManager.TutorialKind kind in Enum.GetValues(typeof(TutorialManager.TutorialKind))) TutorialManager.SetTutorialPlayed(kind);
+		if (open > 0) DataBank.GetSatageData(open - 1);
+		Application.LoadLevel("LevelDesign");
+		Wait(() => Application.loadedLevelName == "StageScene");
+		Headless.Frame(1 / 30f);
+	}
+
+	public const string StartPanel = "Game/Canvas/StartPanel", StartPopup = "Game/Canvas/PopupRoot/PopupGameStart/Popup/";
+
+	// From the lobby, the player touches an open stage and waits for its start popup.
+	public static void ToStage(int stage)
+	{
+		Click(string.Format("Lobby/Canvas/Content/Buttons/Stage{0:00}", stage));
+		Wait(() => Singleton<PopupManager>.instance.FindPopup("PopupGameStart") != null);
+	}
+
+	// The start popup's button starts play.
+	public static void StartPlay()
+	{
+		Click(StartPopup + "OneButton");
+		Wait(() => GameObject.Find(StartPanel) == null);
+	}
+
 	// Runs the player loop until done, failing after 900 frames.
 	public static void Wait(Func<bool> done) { Assert.True(Headless.RunUntil(done, 900)); }
 
-	public static string ViewsDir([CallerFilePath] string file = "") { return Path.Combine(Path.GetDirectoryName(file), "Views"); }
-
-	// A test view from Views (e.g. "JobsE/DebugTools"), or null.
-	public static GameObject View(string name)
-	{
-		string root = Headless.ResourcesRoot;
-		Headless.ResourcesRoot = ViewsDir();
-		var view = Resources.Load<GameObject>(name);
-		Headless.ResourcesRoot = root;
-		return view;
-	}
-
-	// A scene hook that makes each child of the view <dir>/<scene> a root of that scene (the game's own Scene/<scene> by default).
-	public static Action<string> SceneViews(string dir = null)
+	// A scene hook that makes each child of the game's view Scene/<scene> a root of that scene, as the host does.
+	public static Action<string> SceneViews()
 	{
 		return scene =>
 		{
-			var view = dir == null ? Resources.Load<GameObject>("Scene/" + scene) : View(dir + "/" + scene);
+			var view = Resources.Load<GameObject>("Scene/" + scene);
 			if (view != null)
 				foreach (Transform r in view.transform) Object.Instantiate(r.gameObject).name = r.name;
 		};

@@ -51,12 +51,12 @@ public class GameMovement : MonoBehaviour
 
     public void MoveForward(MoveType type, float speed)
     {
-        // 라인의 영웅 출발점과 몬스터 출발점 사이를 걷는다. (빠르게 가기는 몬스터 출발점 너머로 간다)
+        // 오른쪽으로 걷고, 왼쪽으로는 라인의 영웅 출발점까지 걷는다. (빠르게 가기는 fastRate배로 오른쪽으로 간다)
         Vector3 pos = transform.position;
         float dx = speed * GameTimer.cDeltaTime;
         if (type == MoveType.GoRight)
         {
-            pos.x = Mathf.Min(pos.x + dx, Mathf.Max(pos.x, PlayManager.SP.GetMonsterStartPosition(lineIndex).x));
+            pos.x += dx;
         }
         else if (type == MoveType.GoLeft)
         {
