@@ -28,11 +28,11 @@ public class JobsCTests
 		Wait(() => !Sm.SyncingDatas && !Sm.syncingReward && !Sm.syncingNotice && !Sm.syncingAchieve);
 	}
 
-	// the start of the app with the stage list of LevelDesign, until its data sync is done
+	// the start of the app and its LevelDesign scene (the stage list), until its data sync is done
 	static void Start()
 	{
-		new GameObject("StageInfoList").AddComponent<StageInfoList>();
 		TestGame.Start();
+		Application.LoadLevel("LevelDesign");
 		Wait(() => !Sm.SyncingDatas);
 	}
 
@@ -164,7 +164,7 @@ public class JobsCTests
 		Assert.Equal(3, ParseServer.Find("Character", r => (string)r["type"] == "Warrior").Single()["level"]);
 
 		string id = PlayerPrefs.GetString("user_id"), key = PlayerPrefs.GetString("user_key");
-		Headless.Reset(); ParseUser.LogOut();
+		Headless.Reset(); ParseUser.LogOut(); Headless.SceneHook = SceneViews();
 		PlayerPrefs.SetString("user_id", id); PlayerPrefs.SetString("user_key", key);
 		Start();
 		Assert.Equal(new[] { 100.0, 200, 300, 0 }, DataBank.stageDatas.Select(d => d.cBestScore));
