@@ -1,12 +1,10 @@
-// The player's hands and eyes: one command a line (README): tap, drag, key, wait, scene, gui, show. Touches reach the
-// touched object's handlers as Unity's event system sends them (to the nearest object, from it up, with a handler of the
-// kind) and Input's mouse at the object's screen point.
+// The player's hands and eyes: one command a line (README): tap, drag, key, wait, scene, gui, show. Touches go through
+// the event system stand-in (Headless.Tap, Headless.Drag).
 using System;
 using System.Globalization;
 using System.Linq;
 using TMPro;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 public static class Commands
@@ -22,10 +20,10 @@ public static class Commands
 		{
 			switch (words[0])
 			{
-			case "tap": if (Find(rest) is GameObject go) Tap(go); break;
+			case "tap": if (Find(rest) is GameObject go) Headless.Tap(go); break;
 			case "drag":
 				if (words.Length >= 4 && Find(string.Join(" ", words, 1, words.Length - 3)) is GameObject dragged)
-					Drag(dragged, Number(words[words.Length - 2]), Number(words[words.Length - 1]));
+					Headless.Drag(dragged, Number(words[words.Length - 2]), Number(words[words.Length - 1]));
 				break;
 			case "key":
 				if (Enum.TryParse<KeyCode>(rest, out var key)) { Headless.PressKey(key); Frame(); }
@@ -58,62 +56,6 @@ public static class Commands
 		var go = GameObject.Find(path);
 		if (go == null) Console.WriteLine("host: no active object " + path);
 		return go;
-	}
-
-	// A UI object's position is its screen point; a world object's goes through the main camera.
-	static Vector3 ScreenPoint(GameObject go)
-	{
-		var camera = Camera.main;
-		return go.transform is RectTransform || camera == null ? go.transform.position : camera.WorldToScreenPoint(go.transform.position);
-	}
-
-	// Unity's ExecuteHierarchy: the event goes to the nearest object, from go up, with an active handler of that kind;
-	// a handler's exception is logged.
-	static void Send<T>(GameObject go, Action<T> call)
-	{
-		for (var t = go.transform; t != null; t = t.parent)
-		{
-			var handlers = t.gameObject.GetComponents<T>().Where(h => !(h is Behaviour b) || b.isActiveAndEnabled).ToArray();
-			foreach (var h in handlers)
-				try { call(h); } catch (Exception e) { Debug.LogException(e); }
-			if (handlers.Length > 0) return;
-		}
-	}
-
-	// Pointer down and a frame with the mouse pressed; pointer up, click and a frame with it released.
-	static void Tap(GameObject go)
-	{
-		var e = new PointerEventData(EventSystem.current);
-		var at = ScreenPoint(go);
-		Send<IPointerDownHandler>(go, h => h.OnPointerDown(e));
-		Headless.Touch(at, true);
-		Frame();
-		Send<IPointerUpHandler>(go, h => h.OnPointerUp(e));
-		Send<IPointerClickHandler>(go, h => h.OnPointerClick(e));
-		Headless.Touch(at, false);
-		Frame();
-	}
-
-	// A touch that starts on the object and moves dx, dy screen units over five frames; no click.
-	static void Drag(GameObject go, float dx, float dy)
-	{
-		const int steps = 5;
-		var e = new PointerEventData(EventSystem.current) { delta = new Vector2(dx / steps, dy / steps) };
-		var at = ScreenPoint(go);
-		Send<IPointerDownHandler>(go, h => h.OnPointerDown(e));
-		Headless.Touch(at, true);
-		Frame();
-		Send<IBeginDragHandler>(go, h => h.OnBeginDrag(e));
-		for (int i = 1; i <= steps; i++)
-		{
-			Headless.Touch(at + (Vector3)e.delta * i, true);
-			Send<IDragHandler>(go, h => h.OnDrag(e));
-			Frame();
-		}
-		Send<IPointerUpHandler>(go, h => h.OnPointerUp(e));
-		Send<IEndDragHandler>(go, h => h.OnEndDrag(e));
-		Headless.Touch(at + new Vector3(dx, dy, 0), false);
-		Frame();
 	}
 
 	// What the screen shows below path, or below each UI root (a Canvas or the top RectTransform of a root object:

@@ -7,7 +7,6 @@ using Newtonsoft.Json.Linq;
 using Parse;
 using TMPro;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -82,19 +81,12 @@ public static class TestGame
 	public static void Click(Component under, string path) { Click(under.transform.Find(path)); }
 	static void Click(Transform t) { var button = t.GetComponent<Button>(); Headless.Run(() => button.OnPointerClick(null)); Headless.Frame(1 / 30f); }
 
-	// The player's touch on the active object at path: pointer down, up and click reach its handlers, then a frame runs.
+	// The player's touch on the active object at path, as the host's tap.
 	public static void Tap(string path)
 	{
 		var go = GameObject.Find(path);
 		Assert.True(go != null && go.activeInHierarchy, path);
-		var data = new PointerEventData(EventSystem.current);
-		Headless.Run(() =>
-		{
-			foreach (var h in go.GetComponents<IPointerDownHandler>()) h.OnPointerDown(data);
-			foreach (var h in go.GetComponents<IPointerUpHandler>()) h.OnPointerUp(data);
-			foreach (var h in go.GetComponents<IPointerClickHandler>()) h.OnPointerClick(data);
-		});
-		Headless.Frame(1 / 30f);
+		Headless.Tap(go);
 	}
 
 	public static string Text(string path) { return GameObject.Find(path).GetComponent<TextMeshProUGUI>().text; }
