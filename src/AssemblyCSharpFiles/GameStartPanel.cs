@@ -16,6 +16,7 @@ public class GameStartPanel : MonoBehaviour
 
     public void onHeroCharInfoButtonClick(int index)
     {
+        index = stageInfoBundle.GetStageHeroInfoList().FindIndex((heroInfo) => heroInfo.usable && heroInfo.lineNumber - 1 == index);
         if (0 <= index)
         {
             Singleton<PopupManager>.instance.OpenHeroInformation(false, index);

@@ -518,7 +518,7 @@ public class ServerManager : Singleton<ServerManager> {
 				sd = localStageDatas[i];
 				stageNumber = sd.cIndex + 1;
 				scoreMax = (int)sd.cBestScore;
-				if (0 == scoreMax) {
+				if (0 == scoreMax && (true == sd.cCleared || i < localStageDatas.Count-1)) {
 					StageInitialInfo sii = StageInfoList.SP.GetStageInfo(stageNumber);
 					if (null != sii) {
 						scoreMax = sii.stageInfoBundle.star3Value;

@@ -72,7 +72,11 @@ public static class DataBank
 	// 열린 스테이지 중 가장 높은 스테이지의 인덱스 (없으면 첫 스테이지 0; 호출하는 쪽은 -1을 모든 스테이지를 한 것으로 읽는다)
 	public static int GetPlayHighestStage()
 	{
-		return Mathf.Max(0, stageDatas.Count - 1);
+		int index = Mathf.Max(0, stageDatas.Count - 1);
+		// 마지막 스테이지 다음이 열려 있으면(동기화가 다음 스테이지를 연다) 모든 스테이지를 한 것
+		if (StageInfoList.SP != null && !StageInfoList.SP.isExistInfo(index + 1))
+			return -1;
+		return index;
 	}
 
 	public static bool IsStageClear(int index)

@@ -57,6 +57,9 @@ public class PopupGameStart : PopupNormal {
 		}
 
 		oneButtonAction_ = null;
+		// 쓰는 하트가 줄어들며 날아간다(GameSceneUI.StartPlayAction이 0.7초 기다린다).
+		if (Singleton<ModeManager>.instance.CurrentMode == ModeManager.PlayMode.General)
+			GameHeartPanel.SP.ConsumeHeart();
 		GameSceneUI.SP.StartPlay(true);
 	}
 

@@ -585,6 +585,7 @@ public class GameResultPanel : MonoBehaviour
                 if (existNextStage == true)
                 {
                     StageData nextStage = DataBank.GetSatageData(stageInfoBundle.stageNumber);
+                    CharacterManager.PrepareCharacterForLastStage();
                 }
             }
             else if (resultType == ResultType.Lose)
