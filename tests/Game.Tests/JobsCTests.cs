@@ -146,7 +146,8 @@ public class JobsCTests
 		Wait(() => Singleton<GameManager>.instance.GemCount == 5);
 	}
 
-	// J25: progress made on one device goes up at the start; a new device with the same account gets it back
+	// J25: progress made on one device goes up at the start (the open stage not cleared keeps its best score 0); a new device
+	// with the same account gets it back
 	[Fact]
 	public void ProgressSavedFromOneDeviceComesBackOnAnother()
 	{
@@ -161,6 +162,7 @@ public class JobsCTests
 		Start();
 		Wait(() => ParseServer.Find("Score", r => (int)r["countSuccess"] == 1).Count == 3);
 		Assert.Equal(new[] { 100, 200, 300 }, ParseServer.Find("Score").OrderBy(r => r["stage"]).Select(r => (int)r["scoreMax"]));
+		Assert.Equal(0, DataBank.stageDatas[3].cBestScore);
 		Assert.Equal(3, ParseServer.Find("Character", r => (string)r["type"] == "Warrior").Single()["level"]);
 
 		string id = PlayerPrefs.GetString("user_id"), key = PlayerPrefs.GetString("user_key");

@@ -17,7 +17,8 @@ public class JobsDPopupTests
 
 	// J13/J9/J12: a new player gets stage 1 with the opening cut scene; touching it through starts play with the summon tutorial,
 	// whose steps raise a monster panel and the hero's line; the monsters sent down that line lose to the hero, the result
-	// shows the clear, and the lobby it leads to has the chapter's ten stage buttons.
+	// shows the clear, and the lobby it leads to has the chapter's ten stage buttons. J16/J17: that first clear opened stage 2, so
+	// its heroes and monsters are seen: the encyclopedias show them with their levels, stats and items.
 	[Fact]
 	public void NewPlayerPlaysTheFirstStageThroughItsTutorialToTheLobby()
 	{
@@ -61,6 +62,17 @@ public class JobsDPopupTests
 		Tap("Game/Canvas/Result/Lobby");
 		Wait(() => Application.loadedLevelName == "StageScene" && GameObject.Find("LobbyMenu") != null);
 		Assert.Equal(10, Object.FindObjectsOfType<StageButton>().Length);
+
+		const string H = "PopupHeroInfo/Popup/", M = "PopupMonsterInfo/Popup/";
+		LobbyMenuTests.Open("Menu/HeroButton");
+		Click(GameObject.Find(H + "Scroll/Content").transform.GetChild(1), "Button");
+		Assert.Equal(("Wizard", "Lv.2", "2"), (Text(H + "Name"), Text(H + "Type"), Text(H + "Stat/Str/Value")));
+		Click(H + "Tab3");
+		Assert.Equal("Oak Staff", Text(H + "Item/Name"));
+		Click(H + "ExitButton");
+		LobbyMenuTests.Open("Menu/MonsterButton");
+		Click(GameObject.Find(M + "Scroll/Content").transform.GetChild(1), "Button");
+		Assert.Equal(("Lizardman", "4"), (Text(M + "Name"), Text(M + "Str/Value")));
 	}
 
 	// J16: the lobby hero encyclopedia shows a seen hero's level, stats, skill and weapon; unseen heroes stay "???".

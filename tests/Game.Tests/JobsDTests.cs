@@ -34,6 +34,17 @@ public class JobsDTests
 		Assert.Equal(2, StageInfoSender.SP.GetStageNumber());
 	}
 
+	// J7: after the chapter's last stage is cleared (the sync opens the one after it) the lobby puts the profile on stage 10.
+	[Fact]
+	public void LobbyAfterTheLastStageIsClearedPutsTheProfileOnIt()
+	{
+		Boot();
+		ToLobby(11);
+		var buttons = Object.FindObjectsOfType<StageButton>().OrderBy(b => b.name).Select(b => b.transform.position).ToArray();
+		Assert.Equal(buttons[9], ProfileControl.SP.transform.position);
+		Assert.NotEqual(buttons[8], buttons[9]);
+	}
+
 	// From the lobby (best score 6000: two stars) into the game scene of a stage; waits for the start popup.
 	static void StartStage(int stage)
 	{
@@ -45,7 +56,8 @@ public class JobsDTests
 
 	static float Fill(string path) { return GameObject.Find(path).GetComponent<Image>().fillAmount; }
 
-	// J8: the game scene builds the stage, the start popup shows the best score's stars, the info buttons open their popups.
+	// J8: the game scene builds the stage, the start popup shows the best score's stars, the info buttons open their popups (a
+	// hero's button its line's hero); J6: starting drains the spent heart.
 	[Fact]
 	public void StageBuildOpensTheStartPopupWithInfoButtons()
 	{
@@ -58,7 +70,7 @@ public class JobsDTests
 			GameObject.Find(StartPanel).transform.Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t => t.name));
 
 		Click(StartPanel + "/Hero2");
-		Assert.Equal("Heroes", Text("PopupHeroInfo/Popup/Title"));
+		Assert.Equal(("Heroes", "Warrior"), (Text("PopupHeroInfo/Popup/Title"), Text("PopupHeroInfo/Popup/Name")));
 		Click("PopupHeroInfo/Popup/ExitButton");
 		Click(StartPanel + "/MonsterNew0");
 		Assert.Equal("Goblin", Text("PopupMonsterInfo/Popup/Name"));
@@ -67,6 +79,7 @@ public class JobsDTests
 
 		StartPlay();
 		Assert.Equal(4f, Singleton<GameManager>.instance.HeartCount);
+		Assert.Equal(0f, GameHeartPanel.SP.transform.Find("Heart4").GetComponent<Image>().fillAmount);
 		Assert.Contains(GameObject.Find("Game/HeroSet/Warrior").GetComponent<GameHero>(), PlayManager.SP.GetLiveHeroList(false));
 	}
 
@@ -114,6 +127,7 @@ public class JobsDTests
 		Assert.Equal(score.ToString(), Text(Result + "/Score"));
 		Assert.True(stars > 0 && Headless.RunUntil(() => Fill(Result + "/WinStar/Star" + stars + "/On") == 1, 90));
 		Assert.Equal("Lv " + DataBank.GetHeroData(Hero.ClassType.Warrior).cLevelR, Text(Result + "/Hero0/Level/Text"));
+		Assert.Null(GameObject.Find(Result + "/Hero2/Level"));
 		DataBank.LoadGameDatas();
 		Assert.True(DataBank.IsStageClear(1));
 		Assert.Equal(score, DataBank.stageDatas[1].cBestScore);
@@ -128,6 +142,7 @@ public class JobsDTests
 		Click(Result + "/Facebook/Button");
 		var ranking = GameObject.Find(Result + "/Ranking").transform;
 		Assert.True(Headless.RunUntil(() => ranking.childCount == 2, 600));
+		Assert.All(ranking.Cast<Transform>(), r => Assert.True(r.gameObject.activeInHierarchy));
 		Assert.Equal(new[] { "Alice 99999", "Devil " + score }, ranking.Cast<Transform>()
 			.Select(r => r.Find("Name").GetComponent<TextMeshProUGUI>().text + " " + r.Find("Score").GetComponent<TextMeshProUGUI>().text).OrderBy(r => r));
 
