@@ -1,5 +1,5 @@
-// The player's hands and eyes: one command a line (README): tap, drag, key, wait, scene, gui, show. Touches go through
-// the event system stand-in (Headless.Tap, Headless.Drag).
+// The player's hands and eyes: one command a line (README): tap, drag, key, wait, scene, gui, type, show. Touches go through
+// the event system stand-in (Headless.Tap, Headless.Drag). A path's name may pick the nth of same-named siblings: Name#n.
 using System;
 using System.Globalization;
 using System.Linq;
@@ -20,7 +20,12 @@ public static class Commands
 		{
 			switch (words[0])
 			{
-			case "tap": if (Find(rest) is GameObject go) Headless.Tap(go); break;
+			case "tap":
+				// tap <path> [seconds]: a last word that is a number is the hold time, unless the whole line names the object
+				if (words.Length > 2 && FindQuiet(rest) == null && float.TryParse(words[words.Length - 1], NumberStyles.Float, CultureInfo.InvariantCulture, out var hold))
+				{ if (Find(rest.Substring(0, rest.LastIndexOf(' ')).Trim()) is GameObject held) Headless.Tap(held, hold); }
+				else if (Find(rest) is GameObject go) Headless.Tap(go);
+				break;
 			case "drag":
 				if (words.Length >= 4 && Find(string.Join(" ", words, 1, words.Length - 3)) is GameObject dragged)
 					Headless.Drag(dragged, Number(words[words.Length - 2]), Number(words[words.Length - 1]));
@@ -41,6 +46,13 @@ public static class Commands
 				Headless.PressGuiButton(rest);
 				Frame();
 				break;
+			case "type":
+				// type <n> <text>: the nth OnGUI text field (as show numbers them) holds text from the next frame
+				if (words.Length < 2 || !int.TryParse(words[1], out var field) || field < 1 || field > Headless.GuiDrawn.Count(d => d.StartsWith("{")))
+				{ Console.WriteLine("host: no OnGUI text field " + (words.Length > 1 ? words[1] : "")); break; }
+				Headless.TypeInGuiField(field, rest.Substring(words[1].Length).Trim());
+				Frame();
+				break;
 			case "show": Show(rest); break;
 			default: Console.WriteLine("host: unknown command " + line); break;
 			}
@@ -53,9 +65,26 @@ public static class Commands
 
 	static GameObject Find(string path)
 	{
-		var go = GameObject.Find(path);
+		var go = FindQuiet(path);
 		if (go == null) Console.WriteLine("host: no active object " + path);
 		return go;
+	}
+
+	// As GameObject.Find, but a name Name#n is the nth object of that name among its siblings (among the roots for the first).
+	static GameObject FindQuiet(string path)
+	{
+		if (!path.Contains('#')) return GameObject.Find(path);
+		Transform t = null;
+		foreach (var part in path.TrimStart('/').Split('/'))
+		{
+			var at = part.LastIndexOf('#');
+			var name = at < 0 ? part : part.Substring(0, at);
+			int n = 1;
+			if (at >= 0 && !int.TryParse(part.Substring(at + 1), out n)) return null;
+			var siblings = t == null ? UnityEngine.Object.FindObjectsOfType<Transform>().Where(r => r.parent == null) : t.Cast<Transform>();
+			if ((t = siblings.Where(s => s.name == name).Skip(n - 1).FirstOrDefault()) == null) return null;
+		}
+		return t.gameObject.activeInHierarchy ? t.gameObject : null;
 	}
 
 	// What the screen shows below path, or below each UI root (a Canvas or the top RectTransform of a root object:
@@ -64,7 +93,8 @@ public static class Commands
 	{
 		if (path != "") { if (Find(path) is GameObject go) Print(go.transform, 0, path); }
 		else foreach (var root in UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null)) ShowUi(root);
-		if (Headless.GuiDrawn.Count > 0) Console.WriteLine("OnGUI: " + string.Join(" | ", Headless.GuiDrawn));
+		int field = 0;
+		if (Headless.GuiDrawn.Count > 0) Console.WriteLine("OnGUI: " + string.Join(" | ", Headless.GuiDrawn.Select(d => d.StartsWith("{") ? "{" + ++field + ": " + d.Substring(1) : d)));
 	}
 
 	static void ShowUi(Transform t)
@@ -73,21 +103,38 @@ public static class Commands
 		else foreach (Transform child in t) if (child.gameObject.activeSelf) ShowUi(child);
 	}
 
-	static string PathOf(Transform t) { return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name; }
+	static string PathOf(Transform t) { return (t.parent == null ? "" : PathOf(t.parent) + "/") + Numbered(t); }
+
+	// The name, with #n when it is the nth (n > 1) of same-named siblings, as a path picks it.
+	static string Numbered(Transform t)
+	{
+		var siblings = t.parent == null ? UnityEngine.Object.FindObjectsOfType<Transform>().Where(r => r.parent == null) : t.parent.Cast<Transform>();
+		int n = siblings.TakeWhile(s => s != t).Count(s => s.name == t.name) + 1;
+		return n > 1 ? t.name + "#" + n : t.name;
+	}
 
 	static void Print(Transform t, int depth, string name)
 	{
 		var line = new string(' ', depth * 2) + name;
-		foreach (var c in t.GetComponents<Behaviour>().Where(b => b.enabled))
+		foreach (var c in t.GetComponents<Behaviour>())
 		{
-			if (c is Text text) line += " \"" + text.text.Replace("\n", "\\n") + "\"";
-			if (c is TMP_Text tmp) line += " \"" + tmp.text.Replace("\n", "\\n") + "\"";
+			// a disabled image or text is not drawn: it is marked (disabled)
+			if (!c.enabled) { if (c is Image || c is Text || c is TMP_Text) line += " " + What(c) + " (disabled)"; continue; }
+			if (c is Text || c is TMP_Text) line += " " + What(c);
 			if (c is Toggle toggle) line += toggle.isOn ? " [on]" : " [off]";
-			if (c is Image image && image.sprite != null) line += " <" + image.sprite.name + ">";
+			if (c is Image image && image.sprite != null) line += " " + What(c);
 			if (c is Image filled && filled.fillAmount < 1) line += " fill " + filled.fillAmount.ToString("0.##", CultureInfo.InvariantCulture);
 			if (c is Selectable s && !s.IsInteractable()) line += " (not interactable)";
 		}
 		Console.WriteLine(line);
-		foreach (Transform child in t) if (child.gameObject.activeSelf) Print(child, depth + 1, child.name);
+		foreach (Transform child in t) if (child.gameObject.activeSelf) Print(child, depth + 1, Numbered(child));
+	}
+
+	static string What(Behaviour c)
+	{
+		if (c is Text text) return "\"" + text.text.Replace("\n", "\\n") + "\"";
+		if (c is TMP_Text tmp) return "\"" + tmp.text.Replace("\n", "\\n") + "\"";
+		var sprite = ((Image)c).sprite;
+		return sprite != null ? "<" + sprite.name + ">" : "image";
 	}
 }

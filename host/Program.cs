@@ -1,9 +1,9 @@
 // The start: plays the Unity player's part for the game's scripts. It names the PlayerPrefs file, opens the Parse stand-in
 // on its file beside it (a new server is seeded with the catalog), reads the device's Facebook account from the file beside
-// it, supplies the scenes' root objects through the scene hook, loads Title and runs frames (Debug.Log lines, scene changes
-// and the server's events are printed) until the scene after LevelDesign has run 30 frames, Application.Quit is called, or
-// the frame limit (first argument, default 3000) passes. Then it runs the player's commands from standard input
-// (Commands.cs) and quits at the end of input.
+// it, supplies the scenes' root objects through the scene hook, loads Title (or the scene named by the first argument, alone,
+// as the editor plays one) and runs frames (Debug.Log lines, scene changes and the server's events are printed) until the
+// scene after LevelDesign (or the named scene) has run 30 frames, Application.Quit is called, or 3000 frames pass. Then it
+// runs the player's commands from standard input (Commands.cs) and quits at the end of input.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -25,12 +25,13 @@ public static class Program
 		ReadFacebookAccount(Path.Combine(dir, "Facebook.json"));
 		Headless.SceneHook = SceneRoots;
 		new GameObject("StartLog").AddComponent<StartLog>();
-		Application.LoadLevel("Title");
-		int limit = args.Length > 0 ? int.Parse(args[0]) : 3000, settled = 0;
-		for (int i = 0; i < limit && !Headless.QuitRequested && settled < 30; i++)
+		var scene = args.Length > 0 ? args[0] : "Title";
+		if (Resources.Load<GameObject>("Scene/" + scene) == null) { Console.WriteLine("host: no scene " + scene); return 1; }
+		Application.LoadLevel(scene);
+		for (int i = 0, settled = 0; i < 3000 && !Headless.QuitRequested && settled < 30; i++)
 		{
 			Headless.Frame(Commands.FrameTime);
-			if (Application.loadedLevelName != "Title" && Application.loadedLevelName != "LevelDesign") settled++;
+			if (scene != "Title" || Application.loadedLevelName != "Title" && Application.loadedLevelName != "LevelDesign") settled++;
 		}
 		string line;
 		while (!Headless.QuitRequested && (line = Console.ReadLine()) != null) Commands.Run(line.Trim());

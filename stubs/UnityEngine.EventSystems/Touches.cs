@@ -29,14 +29,15 @@ namespace UnityEngine
 			}
 		}
 
-		// Pointer down and a frame with the mouse pressed; pointer up, click and a frame with it released.
-		public static void Tap(GameObject go)
+		// Pointer down and the mouse pressed for a frame (or frames for hold seconds); pointer up, click and a frame with it released.
+		public static void Tap(GameObject go, float hold = 0)
 		{
 			var e = new PointerEventData(EventSystem.current);
 			var at = ScreenPoint(go);
 			Send<IPointerDownHandler>(go, h => h.OnPointerDown(e));
 			Touch(at, true);
-			Frame(TouchFrame);
+			var frames = Math.Max(1, (int)Math.Round(hold / TouchFrame));
+			for (int i = 0; i < frames; i++) Frame(TouchFrame);
 			Send<IPointerUpHandler>(go, h => h.OnPointerUp(e));
 			Send<IPointerClickHandler>(go, h => h.OnPointerClick(e));
 			Touch(at, false);

@@ -1,13 +1,17 @@
 // Stand-in for Unity's UnityEngine.UI selectables (Selectable, Button, Toggle). A click is
 // OnPointerClick, which the host or a test calls; it acts only on an interactable, active, enabled control.
+// As Unity's, a Selectable takes the pointer down and up itself: they go no further up.
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-	public partial class Selectable : UIBehaviour
+	public partial class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler
 	{
+		// Unity's turn the control to its pressed look and back, which nothing draws here.
+		public virtual void OnPointerDown(PointerEventData eventData) { }
+		public virtual void OnPointerUp(PointerEventData eventData) { }
 		public bool interactable = true;
 		public Graphic targetGraphic;
 		// The target graphic as an Image; without one, the Image on the control's own object (as the editor sets it up).

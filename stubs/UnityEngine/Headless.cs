@@ -36,7 +36,7 @@ namespace UnityEngine
 			sceneOrder.Clear(); pendingScene = null; Application.loadedLevelName = ""; SceneHook = null; Log = null;
 			keysDown.Clear(); keysPressed.Clear(); mouseHeld = mouseWas = false; MousePosition = Vector3.zero;
 			Time.time = Time.deltaTime = Time.unscaledDeltaTime = 0; Time.timeScale = 1; Time.frameCount = 0;
-			PlayerPrefsPath = null; PlayerPrefs.Clear(); QuitRequested = false; guiPresses.Clear(); AudioSource.OneShots.Clear();
+			PlayerPrefsPath = null; PlayerPrefs.Clear(); QuitRequested = false; guiPresses.Clear(); guiTyped.Clear(); AudioSource.OneShots.Clear();
 			OpenedUrls.Clear(); Resources.cache.Clear(); Random.InitState(Environment.TickCount);
 			Physics.contacts.Clear(); MainScheduler.Instance.Clear();
 		}

@@ -115,4 +115,23 @@ public class JobsBTests
 		Headless.ApplicationPause(false);
 		Assert.Empty(scheduled);
 	}
+
+	// J6 with J13: a new player out of hearts is led by the trial tutorial from the heart panel through the charging popup to a free refill in the store
+	[Fact]
+	public void TrialTutorialRefillsHeartsFreeInTheStore()
+	{
+		Boot(() => { PlayerPrefs.SetFloat("HEART_COUNT", 0); PlayerPrefs.SetString("HEART_TIME", Ticks(5)); }, false);
+		ToLobby(2);
+		PlayerPrefs.SetInt("tutorialPlayed" + (int)TutorialManager.TutorialKind.TrialHeart, 0);
+		ToStage(2);
+		Wait(() => GameTutorial.SP != null && GameTutorial.SP.IsTutorialShown() && Time.time > GameTutorial.SP.touchEnableTime);
+		Tap("Game/Canvas/Hearts/Plus");
+		Wait(() => GameObject.Find("Game/Canvas/TutorialUIRoot/ChargingButton") != null && Time.time > GameTutorial.SP.touchEnableTime);
+		Tap("Game/Canvas/TutorialUIRoot/ChargingButton");
+		Wait(() => GameObject.Find("Game/Canvas/TutorialUIRoot/Button/Price") != null && Time.time > GameTutorial.SP.touchEnableTime);
+		Assert.Equal("0", Text("Game/Canvas/TutorialUIRoot/Button/Price"));
+		Tap("Game/Canvas/TutorialUIRoot/Button");
+		Assert.Equal(5f, PlayerPrefs.GetFloat("HEART_COUNT"));
+		Assert.Empty(exceptions);
+	}
 }
