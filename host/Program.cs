@@ -1,9 +1,10 @@
 // The start: plays the Unity player's part for the game's scripts. It names the PlayerPrefs file, opens the Parse stand-in
 // on its file beside it (a new server is seeded with the catalog), reads the device's Facebook account from the file beside
-// it, supplies the scenes' root objects through the scene hook, loads Title (or the scene named by the first argument, alone,
-// as the editor plays one) and runs frames (Debug.Log lines, scene changes and the server's events are printed) until the
-// scene after LevelDesign (or the named scene) has run 30 frames, Application.Quit is called, or 3000 frames pass. Then it
-// runs the player's commands from standard input (Commands.cs) and quits at the end of input.
+// it and keeps its Facebook login in another (until logout), supplies the scenes' root objects through the scene hook,
+// loads Title (or the scene named by the first argument, alone, as the editor plays one) and runs frames (Debug.Log lines,
+// scene changes and the server's events are printed) until the scene after LevelDesign (or the named scene) has run 30
+// frames, Application.Quit is called, or 3000 frames pass. Then it runs the player's commands from standard input
+// (Commands.cs) and quits at the end of input.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -23,6 +24,7 @@ public static class Program
 			foreach (var table in JObject.Parse(Resources.Load<TextAsset>("Data/ServerCatalog").text).Properties())
 				foreach (JObject row in table.Value) ParseServer.Add(table.Name, row.ToObject<Dictionary<string, object>>());
 		ReadFacebookAccount(Path.Combine(dir, "Facebook.json"));
+		FacebookAccount.LoginPath = Path.Combine(dir, "FacebookLogin.json");
 		Headless.SceneHook = SceneRoots;
 		new GameObject("StartLog").AddComponent<StartLog>();
 		var scene = args.Length > 0 ? args[0] : "Title";

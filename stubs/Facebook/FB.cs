@@ -1,9 +1,12 @@
 // Stands in for the Facebook SDK for Unity (Facebook.Unity): init, log in/out, Graph API queries (the picture query through WWW too) and app requests,
-// answered from the account the host or a test puts in FacebookAccount (no account = login cancelled).
+// answered from the account the host or a test puts in FacebookAccount (no account = login cancelled). As the SDK keeps its
+// login on the device until logout, a login is kept in the file FacebookAccount.LoginPath names (if any) and Init takes it back.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using Newtonsoft.Json.Linq;
 
 namespace Facebook.Unity
 {
@@ -45,6 +48,8 @@ namespace Facebook.Unity
 		public static (string id, string name)? User;
 		public static List<(string id, string name)> Friends = new List<(string id, string name)>();
 		public static List<(string id, string name)> InvitableFriends = new List<(string id, string name)>();
+		// the device's file that keeps the login between starts: {"userId": ..., "token": ...}
+		public static string LoginPath;
 	}
 
 	public static class FB
@@ -54,6 +59,11 @@ namespace Facebook.Unity
 		public static void Init(InitDelegate onInitComplete)
 		{
 			UnityEngine.WWW.Answer = PictureAddress;
+			if (FacebookAccount.LoginPath != null && File.Exists(FacebookAccount.LoginPath))
+			{
+				var kept = JObject.Parse(File.ReadAllText(FacebookAccount.LoginPath));
+				AccessToken.CurrentAccessToken = new AccessToken { UserId = (string)kept["userId"], TokenString = (string)kept["token"] };
+			}
 			onInitComplete?.Invoke();
 		}
 
@@ -69,11 +79,20 @@ namespace Facebook.Unity
 		public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
 		{
 			var user = FacebookAccount.User;
-			if (user != null) AccessToken.CurrentAccessToken = new AccessToken { UserId = user.Value.id, TokenString = "token-" + user.Value.id };
+			if (user != null)
+			{
+				AccessToken.CurrentAccessToken = new AccessToken { UserId = user.Value.id, TokenString = "token-" + user.Value.id };
+				if (FacebookAccount.LoginPath != null)
+					File.WriteAllText(FacebookAccount.LoginPath, new JObject { { "userId", user.Value.id }, { "token", AccessToken.CurrentAccessToken.TokenString } }.ToString());
+			}
 			callback?.Invoke(new Result());
 		}
 
-		public static void LogOut() { AccessToken.CurrentAccessToken = null; }
+		public static void LogOut()
+		{
+			AccessToken.CurrentAccessToken = null;
+			if (FacebookAccount.LoginPath != null) File.Delete(FacebookAccount.LoginPath);
+		}
 
 		// A query that is not logged in, or of a path the scripts don't query, answers an empty result.
 		public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null)

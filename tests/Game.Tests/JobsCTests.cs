@@ -186,4 +186,22 @@ public class JobsCTests
 		googlePlay.Logout();
 		Assert.False(googlePlay.IsLogin || googlePlay.GetName() != null);
 	}
+
+	// J21: the device keeps the Facebook login, so the next start of a linked player links again by itself and finds the friends
+	[Fact]
+	public void KeptFacebookLoginLinksAgainAtTheNextStart()
+	{
+		Boot();
+		FacebookFriends();
+		var box = LobbyMenuTests.Open("MailButton").GetComponentInChildren<PopupMailbox>();
+		Click(box, "Hearts/FacebookInterlocked/FacebookButton");
+		Wait(() => Sm.GetDDDFriendsList().Count == 1);
+
+		string id = PlayerPrefs.GetString("user_id"), key = PlayerPrefs.GetString("user_key");
+		Headless.Reset(); ParseUser.LogOut(); Headless.SceneHook = SceneViews();
+		PlayerPrefs.SetString("user_id", id); PlayerPrefs.SetString("user_key", key);
+		Start();
+		Wait(() => Sm.GetDDDFriendsList().Count == 1 && Sm.cFbFriends.Count == 1);
+		Assert.Equal("Alice", Sm.GetDDDFriendsList().Single().friendee.name);
+	}
 }
