@@ -17,6 +17,9 @@ public class StartLog : MonoBehaviour
 	void onScoreSync(Server.Response.SyncScore sync) { Print("sync: " + sync.scores.Count + " stage scores on the server"); }
 	void onCharacterSync(Server.Response.SyncCharacter sync) { Print("sync: " + sync.characters.Count + " heroes on the server"); }
 	void errorProgressSync() { Print("sync error"); }
+	void onAchieveComplete(object id) { Print("achievement " + id + " completed"); }
+	void errorAchieveComplete(object[] data) { Print("achievement " + data[0] + " not completed: " + data[1]); }
+	void errorAchieveClaim(object error) { Print("achievement not claimed: " + error); }
 	void OnLevelWasLoaded()
 	{
 		var scene = Application.loadedLevelName;

@@ -109,6 +109,8 @@ namespace Parse
 			case "claimAchieve":
 			{
 				var id = S(p, "achieveId");
+				var data = ParseServer.FirstRow("DataRewardItem", r => S(r, "dataId") == id);	// the server's achievements
+				if (data == null) return Ret("AchieveInvalid");
 				var achieve = ParseServer.FirstRow("Achieve", r => ParseServer.Same(r.GetValueOrDefault("player"), me["player"]) && S(r, "achieveId") == id);
 				if (name == "completeAchieve")
 				{
@@ -120,7 +122,7 @@ namespace Parse
 				if (achieve == null || I(achieve, "status") == 0) return Ret("AchieveNotCompleted");
 				if (I(achieve, "status") == 2) return Ret("AchieveAlreadyClaimed");
 				achieve["status"] = 2;
-				me["money"] = I(me, "money") + I(ParseServer.FirstRow("DataRewardItem", r => S(r, "dataId") == id) ?? new Row(), "count");	// the server's reward per step
+				me["money"] = I(me, "money") + I(data, "count");	// the server's reward per step
 				return Ret("ok");
 			}
 			case "purchaseApple":
