@@ -29,14 +29,14 @@ namespace UnityEngine
 			}
 		}
 
-		// Pointer down and the mouse pressed for a frame (or frames for hold seconds); pointer up, click and a frame with it released.
+		// Pointer down and the mouse pressed for a frame (or for hold seconds and the frame after); pointer up, click and a frame with it released.
 		public static void Tap(GameObject go, float hold = 0)
 		{
 			var e = new PointerEventData(EventSystem.current);
 			var at = ScreenPoint(go);
 			Send<IPointerDownHandler>(go, h => h.OnPointerDown(e));
 			Touch(at, true);
-			var frames = Math.Max(1, (int)Math.Round(hold / TouchFrame));
+			var frames = hold > 0 ? (int)Math.Round(hold / TouchFrame) + 1 : 1;
 			for (int i = 0; i < frames; i++) Frame(TouchFrame);
 			Send<IPointerUpHandler>(go, h => h.OnPointerUp(e));
 			Send<IPointerClickHandler>(go, h => h.OnPointerClick(e));
