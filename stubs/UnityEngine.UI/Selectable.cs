@@ -9,11 +9,11 @@ namespace UnityEngine.UI
 {
 	public partial class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler
 	{
-		// Unity's turn the control to its pressed look and back, which nothing draws here.
-		public virtual void OnPointerDown(PointerEventData eventData) { }
-		public virtual void OnPointerUp(PointerEventData eventData) { }
 		public bool interactable = true;
 		public Graphic targetGraphic;
+		// Unity's show the control pressed and released, which nothing draws here.
+		public virtual void OnPointerDown(PointerEventData eventData) { }
+		public virtual void OnPointerUp(PointerEventData eventData) { }
 		// The target graphic as an Image; without one, the Image on the control's own object (as the editor sets it up).
 		public Image image { get { return targetGraphic as Image ?? GetComponent<Image>(); } set { targetGraphic = value; } }
 		// A CanvasGroup above that lets no touch through shuts the control too.

@@ -50,7 +50,7 @@ namespace UnityEngine
 		// Types text into the nth (from 1) text field that a script's OnGUI draws next.
 		public static void TypeInGuiField(int n, string text) { guiTyped[n] = text; }
 		internal static int GuiFieldsDrawn() { return guiDrawn.Count(d => d.StartsWith("{")); }
-		// What OnGUI drew in the last frame: labels as their text, buttons as "[label]".
+		// What OnGUI drew in the last frame: labels as their text, buttons as "[label]", text fields as "{text}".
 		public static IReadOnlyList<string> GuiDrawn { get { return guiFrame == Time.frameCount ? guiDrawn : new List<string>(); } }
 		internal static void Drew(string text)
 		{
