@@ -88,13 +88,14 @@ public static class Commands
 	}
 
 	// What the screen shows below path, or below each UI root (a Canvas or the top RectTransform of a root object:
-	// the scene's canvases, the popups): each active object on a line, then what OnGUI drew.
+	// the scene's canvases, the popups): each active object on a line, then what OnGUI drew and the URLs the game opened.
 	static void Show(string path)
 	{
 		if (path != "") { if (Find(path) is GameObject go) Print(go.transform, 0, path); }
 		else foreach (var root in UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null)) ShowUi(root);
 		int field = 0;
 		if (Headless.GuiDrawn.Count > 0) Console.WriteLine("OnGUI: " + string.Join(" | ", Headless.GuiDrawn.Select(d => d.StartsWith("{") ? "{" + ++field + ": " + d.Substring(1) : d)));
+		if (Headless.OpenedUrls.Count > 0) Console.WriteLine("opened: " + string.Join(" | ", Headless.OpenedUrls));
 	}
 
 	static void ShowUi(Transform t)

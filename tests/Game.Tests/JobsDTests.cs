@@ -102,13 +102,13 @@ public class JobsDTests
 
 	const string Result = "Game/Canvas/Result";
 
-	// Starts the stage and sends every monster, panel by panel, down the warrior's line (the third).
-	static void PlayStage(int stage)
+	// Starts the stage and sends every monster, panel by panel, down one line (the warrior's, the third, unless given).
+	static void PlayStage(int stage, int line = 2)
 	{
 		StartStage(stage);
 		StartPlay();
 		for (int i = 0; i < 6; i++)
-			while (MonsterStatePanelGroup.SP.monsterStatePanelList[i].GetMonsterCount() > 0) { Tap("Game/Canvas/Panels/Panel" + i); Tap("Game/Canvas/Lines/L2"); }
+			while (MonsterStatePanelGroup.SP.monsterStatePanelList[i].GetMonsterCount() > 0) { Tap("Game/Canvas/Panels/Panel" + i); Tap("Game/Canvas/Lines/L" + line); }
 		// then plays on to the result's buttons, touching OK on the popup of an item a hero picks up
 		for (int i = 0; i < 30 * 120 && GameObject.Find(Result + "/Retry") == null; i++)
 			if (GameObject.Find("PopupItemInfo/Popup/OneButton") != null) Click("PopupItemInfo/Popup/OneButton");
@@ -152,12 +152,12 @@ public class JobsDTests
 		Assert.Equal(3, StageInfoSender.SP.GetStageNumber());
 	}
 
-	// J9/J12: the last hero killed loses the stage: the result says so, counts the try on the device and on the server, prices
-	// the revive, and "retry" starts the stage again.
+	// J9/J12: the last hero killed loses the stage (stage 3, every monster sent down the wizard's line): the result says so,
+	// counts the try on the device and on the server, prices the revive, and "retry" starts the stage again.
 	[Fact]
 	public void LostStageCountsTheTryAndRetryStartsItAgain()
 	{
-		PlayStage(3);
+		PlayStage(3, 1);
 		Assert.NotNull(GameObject.Find(Result + "/Revive"));
 		Assert.Equal(0, PlayManager.SP.GetLiveHeroCount());
 		Assert.False(GameObject.Find(Result).transform.Find("WinBg").gameObject.activeSelf);

@@ -228,7 +228,7 @@ public class JobsETests
 
 		Until(() => golem.cVisible, 15);
 		Assert.Equal(druid.cLineIndex, golem.cLineIndex);
-		Until(() => golem.cHpGauge.cCurHP < golem.cHpGauge.cMaxHP, 5);
+		Until(() => golem.cHpGauge.cCurHP < golem.cHpGauge.cMaxHP, druid.cSkill.cSkillEffectList[0].seconds);
 		Assert.Same(golem, monster.cTarget);
 		Until(() => !golem.cVisible, druid.cSkill.cSkillEffectList[0].seconds + 1);
 		Assert.Empty(faults);

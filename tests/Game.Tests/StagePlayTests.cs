@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 using static TestGame;
 
-// J13: stages played on from their item tutorials, in the game's own scenes (GameScene's views).
+// J9/J10/J13: stages played on from their item tutorials to their end, in the game's own scenes (GameScene's views).
 public class StagePlayTests
 {
 	const string Tutorial = "Game/Canvas/TutorialUIRoot/";
@@ -28,5 +28,28 @@ public class StagePlayTests
 		string time = Text("Game/Canvas/Timer/Text");
 		Headless.RunUntil(() => false, 45);
 		Assert.True(int.Parse(Text("Game/Canvas/Timer/Text")) < int.Parse(time));
+	}
+
+	// J9/J10: a won stage ends in its result once the drop it threw is gone. Stage 2 with only its potion monster, sent
+	// down the wizard's line once the heroes have walked on: it falls ahead of the wizard, who walks on to the potion.
+	[Fact]
+	public void WinWithADropThrownEndsInTheResult()
+	{
+		var faults = BattleTests.Boot();
+		BattleTests.Enter(2, b =>
+		{
+			b.monster1Info.count = b.monster1Info.minCount = b.monster1Info.maxCount = 1;
+			b.monster2Info = default;
+			return b;
+		});
+		Headless.RunUntil(() => false, 15 * 30);
+		var monster = BattleTests.Summon(0, BattleTests.HeroOf("Wizard").cLineIndex);
+		Assert.NotNull(monster.cPosion);
+
+		BattleTests.Until(() => DropItemSpawner.GetDropItemTotalCount() == 1, 30);
+		BattleTests.Until(() => GameObject.Find("Game/Canvas/Result") != null, 30);
+		Assert.Equal(0, DropItemSpawner.GetDropItemTotalCount());
+		Assert.Equal("Stage 2 Clear!", Text("Game/Canvas/Result/Title"));
+		Assert.Empty(faults);
 	}
 }

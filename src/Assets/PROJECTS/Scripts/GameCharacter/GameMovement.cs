@@ -15,7 +15,7 @@ public class GameMovement : MonoBehaviour
     [SerializeField]
     protected Transform anchor;
     public float rotateSpeed = 10f;
-    public float fastRate = 3f;
+    public float fastRate = 10f;
 
     protected bool moveable = false;
     protected int lineIndex;
