@@ -1,6 +1,7 @@
 // The player's hands and eyes: one command a line (README): tap, drag, key, wait, scene, gui, type, show. Touches go through
 // the event system stand-in (Headless.Tap, Headless.Drag). A path's name may pick the nth of same-named siblings: Name#n.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using TMPro;
@@ -81,8 +82,7 @@ public static class Commands
 			var name = at < 0 ? part : part.Substring(0, at);
 			int n = 1;
 			if (at >= 0 && !int.TryParse(part.Substring(at + 1), out n)) return null;
-			var siblings = t == null ? UnityEngine.Object.FindObjectsOfType<Transform>().Where(r => r.parent == null) : t.Cast<Transform>();
-			if ((t = siblings.Where(s => s.name == name).Skip(n - 1).FirstOrDefault()) == null) return null;
+			if ((t = Children(t).Where(s => s.name == name).Skip(n - 1).FirstOrDefault()) == null) return null;
 		}
 		return t.gameObject.activeInHierarchy ? t.gameObject : null;
 	}
@@ -92,7 +92,7 @@ public static class Commands
 	static void Show(string path)
 	{
 		if (path != "") { if (Find(path) is GameObject go) Print(go.transform, 0, path); }
-		else foreach (var root in UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null)) ShowUi(root);
+		else foreach (var root in Children(null)) ShowUi(root);
 		int field = 0;
 		if (Headless.GuiDrawn.Count > 0) Console.WriteLine("OnGUI: " + string.Join(" | ", Headless.GuiDrawn.Select(d => d.StartsWith("{") ? "{" + ++field + ": " + d.Substring(1) : d)));
 		if (Headless.OpenedUrls.Count > 0) Console.WriteLine("opened: " + string.Join(" | ", Headless.OpenedUrls));
@@ -104,13 +104,18 @@ public static class Commands
 		else foreach (Transform child in t) if (child.gameObject.activeSelf) ShowUi(child);
 	}
 
+	// The children of parent, or the root objects for none.
+	static IEnumerable<Transform> Children(Transform parent)
+	{
+		return parent == null ? UnityEngine.Object.FindObjectsOfType<Transform>().Where(r => r.parent == null) : parent.Cast<Transform>();
+	}
+
 	static string PathOf(Transform t) { return (t.parent == null ? "" : PathOf(t.parent) + "/") + Numbered(t); }
 
 	// The name, with #n when it is the nth (n > 1) of same-named siblings, as a path picks it.
 	static string Numbered(Transform t)
 	{
-		var siblings = t.parent == null ? UnityEngine.Object.FindObjectsOfType<Transform>().Where(r => r.parent == null) : t.parent.Cast<Transform>();
-		int n = siblings.TakeWhile(s => s != t).Count(s => s.name == t.name) + 1;
+		int n = Children(t.parent).TakeWhile(s => s != t).Count(s => s.name == t.name) + 1;
 		return n > 1 ? t.name + "#" + n : t.name;
 	}
 
