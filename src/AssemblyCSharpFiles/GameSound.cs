@@ -22,7 +22,7 @@ public class GameSound : MonoBehaviour {
             return;
         }
 
-        bgmSource.Stop();
+        bgmSource.Play();
     }
 
     public void StopBgm()
@@ -42,7 +42,7 @@ public class GameSound : MonoBehaviour {
             return;
         }
 
-        effectSource.Stop();
+        effectSource.Play();
     }
 
     public void StopEffect()
@@ -76,5 +76,6 @@ public class GameSound : MonoBehaviour {
         }
         
         effectSource.clip = clip;
+        effectSource.Play();
     }
 }

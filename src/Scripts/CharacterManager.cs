@@ -332,7 +332,6 @@ public static class CharacterManager
                 index = str.IndexOf(infoId, index);
                 string tag = str.Substring(index, 8);
                 int effectIndex = Convert.ToInt16(tag.Substring(6, 2));
-                index += 8;
 
                 if (effectInfoList.Count <= effectIndex)
                 {

@@ -9,16 +9,16 @@ public class DataManager : Singleton<DataManager>
     private TextAsset keywordData;
     private Dictionary<string, Array> keywordDataContainer_;
 
-    private string kvHistory = string.Empty;
+    private StringBuilder kvHistory = new StringBuilder();
     public string KVHistory
     {
         get
         {
-            return kvHistory;
+            return kvHistory.ToString();
         }
         set
         {
-            kvHistory = value;
+            kvHistory = new StringBuilder(value);
         }
     }
 
@@ -56,7 +56,7 @@ public class DataManager : Singleton<DataManager>
         }
 
         string ret = keywordDataContainer_[key].GetValue(nIndexLanguage).ToString();
-        kvHistory += string.Format("{0} == {1}\n", key, ret);
+        kvHistory.AppendFormat("{0} == {1}\n", key, ret);
         return ret;
     }
 
@@ -112,11 +112,11 @@ public class DataManager : Singleton<DataManager>
             {
                 char[] arrCharTemp = dic[etor.Current.Key].ToArray();
                 Array.Reverse(arrCharTemp);
-                stringBuilder.Append(arrCharTemp);
+                stringBuilder.Insert(0, arrCharTemp);
             }
             else
             {
-                stringBuilder.Append(dic[etor.Current.Key].ToArray());
+                stringBuilder.Insert(0, dic[etor.Current.Key].ToArray());
             }
         }
 

@@ -86,6 +86,18 @@ public class JobsBTests
 		Assert.Empty(exceptions);
 	}
 
+	// J6: a fever item bought alone (both deadlines saved at the same tick) keeps its fixed term; a half-heart item bought during the fever runs on after it
+	[Fact]
+	public void FeverAloneKeepsItsFixedTermForAHalfHeartItemBoughtDuringIt()
+	{
+		string fever = Ticks(15);
+		Boot(() => { PlayerPrefs.SetString("FEVEVTIME", fever); PlayerPrefs.SetString("FIXEDTERM", fever); }, false);
+		Assert.Equal(fever, PlayerPrefs.GetString("FIXEDTERM"));
+		Singleton<GameManager>.instance.AddFixedTermItem(TimeSpan.FromHours(24).Ticks);
+		Assert.Equal(long.Parse(fever) + TimeSpan.FromHours(24).Ticks, long.Parse(PlayerPrefs.GetString("FIXEDTERM")));
+		Assert.Empty(exceptions);
+	}
+
 	// J23: out of hearts, the charging popup offers a video; the watched video is reported to the server and gives a heart
 	[Fact]
 	public void WatchedVideoGivesAHeart()

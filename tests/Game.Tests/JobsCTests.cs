@@ -78,6 +78,20 @@ public class JobsCTests
 		Assert.Equal(0, Singleton<GameManager>.instance.CurrentRewardMailCount);
 	}
 
+	// J19 in Arabic: a notice with a number amid its words reads right to left, the number kept whole
+	[Fact]
+	public void ArabicNoticeReadsRightToLeftAroundANumber()
+	{
+		TestGame.Reset();
+		PlayerPrefs.SetString("LANGUAGE", "arabic");
+		TestGame.Start();
+		ToLobby();
+		ParseServer.Add("Notice", new Row { { "status", 1 }, { "date", DateTime.UtcNow }, { "title", new Row { { "ara", "المرحلة 10 مفتوحة" } } }, { "contents", new Row { { "ara", "العب الآن" } } } });
+		var box = LobbyMenuTests.Open("MailButton").GetComponentInChildren<PopupMailbox>();
+		Wait(() => box.GetComponentsInChildren<MailNoticeItem>(true).Length == 1);
+		Assert.Equal("ةحوتفم 10 ةلحرملا", Text(box.GetComponentInChildren<MailNoticeItem>(true), "Title"));
+	}
+
 	// J20: the heart request popup lists the friends; "Request" sends a heart request to the friend who plays, once
 	[Fact]
 	public void AskingFriendsForHeartsMailsTheFriendWhoPlays()
@@ -144,6 +158,19 @@ public class JobsCTests
 		var achieve = ParseServer.Find("Achieve").Single();
 		Assert.Equal(("warriorKillSlime_1", 2), ((string)achieve["achieveId"], (int)achieve["status"]));
 		Wait(() => Singleton<GameManager>.instance.GemCount == 5);
+	}
+
+	// J22: achievements saved before one was added to the list: the start adds the missing one, which then counts and is reported
+	[Fact]
+	public void AchievementMissingFromOlderSaveDataCounts()
+	{
+		TestGame.Reset();
+		PlayerPrefs.SetString("ACHIEVEMENT", "{}");
+		TestGame.Start();
+		var slime = EnumClass.AchievementType.warriorKillSlime;
+		Headless.Run(() => Singleton<AchievementManger>.instance.AddMultiTypeCount(new Dictionary<EnumClass.AchievementType, int> { { slime, 12 } }));
+		Wait(() => ParseServer.Find("Achieve").Count == 1);
+		Assert.Contains("\"warriorKillSlime\":{", PlayerPrefs.GetString("ACHIEVEMENT"));
 	}
 
 	// J25: progress made on one device goes up at the start (the open stage not cleared keeps its best score 0); a new device

@@ -1044,7 +1044,7 @@ public class GameManager : Singleton<GameManager>
 					if ( FixedTerm > 0 )
 					{
 						time = FixedTerm - currentTime - time;
-						if ( time > 0 )
+						if ( time >= 0 )
 							fixedTermRemainingTime_ = new DateTime(time);
 						else
 							FixedTerm = 0;

@@ -38,6 +38,7 @@ public class AchievementManger : Singleton<AchievementManger>
         {
             string json = PlayerPrefs.GetString(KEY_ACHIEVEMENT);
             AchievementSaveDataContainer = JsonManager.JsonDeserialize<Dictionary<string, AchievementSaveData>>(json);
+            instance.InitSaveData();
         }
     }
     public void Clear()
