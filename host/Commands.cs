@@ -39,7 +39,7 @@ public static class Commands
 			case "scene":
 				if (Resources.Load<GameObject>("Scene/" + rest) == null) { Console.WriteLine("host: no scene " + rest); break; }
 				Application.LoadLevel(rest);
-				Headless.RunUntil(() => Application.loadedLevelName == rest && !Headless.QuitRequested, 100, FrameTime);
+				Headless.RunUntil(() => Application.loadedLevelName == rest || Headless.QuitRequested, 100, FrameTime);
 				Frame();
 				break;
 			case "gui":

@@ -42,7 +42,7 @@ public class AchievementSaveData
 		sb.Append( "AchievementType : " + achievementType_.ToString() + System.Environment.NewLine );
 		sb.Append( "AchievementGroup : " + achievementGroup_.ToString() + System.Environment.NewLine );
 		sb.Append( "Total Count : " + totalCount_ + System.Environment.NewLine );
-		for( int i = 0; i < rewarded_.Length; ++ i ) {
+		for( int i = 0; rewarded_ != null && i < rewarded_.Length; ++ i ) {
 			sb.Append( "rewarded_[" + i + "] : " +rewarded_[i].ToString() + System.Environment.NewLine );
 		}
 		return sb.ToString();

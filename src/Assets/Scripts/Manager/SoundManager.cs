@@ -197,9 +197,9 @@ public class SoundManager : Singleton<SoundManager> {
         }
 
         AudioClip clip = audioClipContainer[name];
-        audioSourceEffects[(int)channel].PlayOneShot(clip);
+        audioSourceEffects[(int)channel].PlayOneShot(clip, volume);
 
-        return null;
+        return audioSourceEffects[(int)channel];
     }
 
     public void StopSound() {
