@@ -4,8 +4,8 @@ using System.Text;
 using UnityEngine;
 
 public class ServerTester : MonoBehaviour {
-    private string mUserId;
-    private string mUserKey;
+    private string mUserId = string.Empty;
+    private string mUserKey = string.Empty;
     // Stage
     private string mStage = "stage";
     private string mPlayKey = "play key";
@@ -34,8 +34,8 @@ public class ServerTester : MonoBehaviour {
             Server.Request.checkClient(1);
         }
         if( !Server.System.inst.isLoginned() ) {
-            GUILayout.TextField( mUserId );
-            GUILayout.TextField( mUserKey );
+            mUserId = GUILayout.TextField( mUserId );
+            mUserKey = GUILayout.TextField( mUserKey );
             if (GUILayout.Button("Login", GUILayout.MinHeight(30))) {
 				Server.Request.login( mUserId, mUserKey );
 			}
@@ -86,28 +86,30 @@ public class ServerTester : MonoBehaviour {
 		GUILayout.BeginArea( new Rect(430, 10, 200, Screen.height - 20) );
 		GUILayout.BeginVertical();
 		
-		if (GUILayout.Button ("Get Stage Info", GUILayout.MinHeight(30))) {
-			Server.Request.getStageInfo( Convert.ToInt32( mStage ));
+		int stage, score, time;
+		if (GUILayout.Button ("Get Stage Info", GUILayout.MinHeight(30)) && int.TryParse( mStage, out stage )) {
+			Server.Request.getStageInfo( stage );
 		}
 		
-		if (GUILayout.Button ("Start Stage", GUILayout.MinHeight(30))) {
-			Server.Request.startStage( Convert.ToInt32( mStage ));
+		if (GUILayout.Button ("Start Stage", GUILayout.MinHeight(30)) && int.TryParse( mStage, out stage )) {
+			Server.Request.startStage( stage );
 		}
 		
-		if (GUILayout.Button ("Complete Stage", GUILayout.MinHeight(30))) {
+		if (GUILayout.Button ("Complete Stage", GUILayout.MinHeight(30))
+			&& int.TryParse( mStage, out stage ) && int.TryParse( mScore, out score ) && int.TryParse( mTime, out time )) {
 			Server.Character[] chars = {
 					new Server.Character() { owner = Server.System.inst.currentUser.player, type = "knight", level = 1,
 						weapon = "w", armor = "a", skill = "s" }
 			};
-            Server.Request.completeStage( mPlayKey, Convert.ToInt32( mStage ), Convert.ToInt32( mScore ), Convert.ToInt32( mTime ), chars);
+            Server.Request.completeStage( mPlayKey, stage, score, time, chars);
 		}
 		
-		if (GUILayout.Button ("Fail Stage", GUILayout.MinHeight(30))) {
-			Server.Request.failStage( mPlayKey, Convert.ToInt32( mStage ), Convert.ToInt32( mTime ));
+		if (GUILayout.Button ("Fail Stage", GUILayout.MinHeight(30)) && int.TryParse( mStage, out stage ) && int.TryParse( mTime, out time )) {
+			Server.Request.failStage( mPlayKey, stage, time );
 		}
 		
-		if (GUILayout.Button ("Get Difficulty", GUILayout.MinHeight(30))) {
-			Server.Request.getDifficulty( Convert.ToInt32( mStage ));
+		if (GUILayout.Button ("Get Difficulty", GUILayout.MinHeight(30)) && int.TryParse( mStage, out stage )) {
+			Server.Request.getDifficulty( stage );
 		}
 		
 		if (GUILayout.Button ("Use Revive", GUILayout.MinHeight(30))) {
@@ -155,6 +157,7 @@ public class ServerTester : MonoBehaviour {
                 Server.Request.claimMail( m );
             }
         }
+        GUI.enabled = true;
         if( GUILayout.Button ("Get Reward", GUILayout.MinHeight(30))) {
             Server.Request.getReward();
         }
@@ -165,6 +168,7 @@ public class ServerTester : MonoBehaviour {
                 Server.Request.claimReward( r );
             }
         }
+        GUI.enabled = true;
         if( GUILayout.Button ("Get Achieves", GUILayout.MinHeight(30))) {
             Server.Request.getAchieves();
         }
@@ -209,7 +213,7 @@ public class ServerTester : MonoBehaviour {
 			PlayerPrefs.SetString("user_key", mUserKey);
 		}
 		
-		if( Server.System.inst.isLoginned() ) {
+		if( !Server.System.inst.isLoginned() ) {
 			Server.Request.login( mUserId, mUserKey );
 		}
         

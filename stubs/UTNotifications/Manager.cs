@@ -1,5 +1,6 @@
 // Stand-in for the UTNotifications plugin: local notifications are kept in `scheduled` (one per id) instead of handed
-// to the device; cancelling removes them. The badge number is kept.
+// to the device; cancelling removes them. The badge number is kept. There is no device to deliver notifications, so
+// nothing raises the events for notifications received or tapped (a test raises them as the device would).
 using System.Collections.Generic;
 
 namespace UTNotifications
@@ -17,6 +18,12 @@ namespace UTNotifications
 		public static Manager Instance { get { return instance_ ?? (instance_ = new Manager()); } }
 
 		public readonly List<ReceivedNotification> scheduled = new List<ReceivedNotification>();
+		public delegate void OnNotificationsReceivedHandler(IList<ReceivedNotification> receivedNotifications);
+		public delegate void OnNotificationClickHandler(ReceivedNotification notification);
+#pragma warning disable CS0067	// raised by the device only
+		public event OnNotificationsReceivedHandler OnNotificationsReceived;
+		public event OnNotificationClickHandler OnNotificationClicked;
+#pragma warning restore CS0067
 		int badge_;
 
 		public bool Initialize(bool willHandleReceivedNotifications, int startId = 0, bool incrementalId = false) { return true; }

@@ -34,4 +34,30 @@ public class DebugToolsTests
 		Assert.False(FPSDisplay.SP.enable);
 		Assert.False(Singleton<GameManager>.instance.visibleDummy);
 	}
+
+	// J28: ServerTester's stage buttons take no request while the stage field holds no number; a claimed mail leaves Get Reward usable
+	[Fact]
+	public void ServerTesterButtonsStayUsable()
+	{
+		TestGame.Boot();
+		var exceptions = new List<string>();
+		Headless.Log += (type, text) => { if (type == LogType.Exception) exceptions.Add(text); };
+		Application.LoadLevel("ServerTester");
+		Headless.Frame(1 / 30f);
+		Headless.PressGuiButton("Get Stage Info");
+		Headless.Frame(1 / 30f);
+		Assert.Empty(exceptions);
+		Assert.Contains("[Get Notice]", Headless.GuiDrawn);
+
+		var me = Server.System.inst.currentUser.player;
+		var alice = ParseServer.Add("Player", new Dictionary<string, object> { { "name", "Alice" } });
+		ParseServer.Add("Mail", new Dictionary<string, object> { { "owner", me }, { "sender", new ParseServer.Pointer("Player", alice) }, { "type", 1 }, { "status", 0 } });
+		ParseServer.Add("Reward", new Dictionary<string, object> { { "owner", me }, { "type", "daily" }, { "money", 5 }, { "status", 0 } });
+		Headless.PressGuiButton("Get Mail");
+		Assert.True(Headless.RunUntil(() => Headless.GuiDrawn.Contains("[Snd Alice]"), 60));
+		Headless.PressGuiButton("Snd Alice");
+		Assert.True(Headless.RunUntil(() => (int)ParseServer.Find("Mail").Single()["status"] == 1, 60));
+		Headless.PressGuiButton("Get Reward");
+		Assert.True(Headless.RunUntil(() => Headless.GuiDrawn.Contains("[daily 5]"), 60));
+	}
 }

@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Newtonsoft.Json;
 using Parse;
 using UnityEngine;
@@ -114,6 +115,23 @@ public class JobsBTests
 		Assert.Equal("Your 24-hour heart item ends in 1 hour.", scheduled.Single(n => n.id == 21).text);
 		Headless.ApplicationPause(false);
 		Assert.Empty(scheduled);
+	}
+
+	// J26: notifications that arrive while the game runs count on the badge; tapping one opens the mailbox
+	[Fact]
+	public void ArrivedNotificationsCountOnTheBadgeAndATapOpensTheMailbox()
+	{
+		Boot(() => { }, false);
+		ToLobby();
+		var manager = UTNotifications.Manager.Instance;
+		manager.SetBadge(0);
+		// the device raises the plugin's events
+		void Raise(string name, object arg) { ((Delegate)typeof(UTNotifications.Manager).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(manager))?.DynamicInvoke(arg); }
+		Raise("OnNotificationsReceived", new List<UTNotifications.ReceivedNotification> { new UTNotifications.ReceivedNotification { id = 11 }, new UTNotifications.ReceivedNotification { id = 21 } });
+		Assert.Equal(2, manager.GetBadge());
+		Raise("OnNotificationClicked", new UTNotifications.ReceivedNotification { id = 21 });
+		Assert.Equal("PopupMailbox", Singleton<PopupManager>.instance.LastPopup.name);
+		Assert.Empty(exceptions);
 	}
 
 	// J6 with J13: a new player out of hearts is led by the trial tutorial from the heart panel through the charging popup to a free refill in the store

@@ -78,6 +78,25 @@ public class JobsCTests
 		Assert.Equal(0, Singleton<GameManager>.instance.CurrentRewardMailCount);
 	}
 
+	// J19: mail and rewards that fail to come (a sender gone from the server) are reported, so the mailbox asks again when opened next
+	[Fact]
+	public void FailedMailAndRewardQueriesAreAskedAgainAtTheNextOpening()
+	{
+		Boot();
+		var alice = FacebookFriends();
+		FB.LogInWithReadPermissions();
+		var gone = new ParseServer.Pointer("Player", "gone");
+		var mail = ParseServer.Add("Mail", new Row { { "owner", Me }, { "sender", gone }, { "type", 1 }, { "status", 0 } });
+		var reward = ParseServer.Add("Reward", new Row { { "owner", Me }, { "sender", gone }, { "type", "daily" }, { "money", 5 }, { "status", 0 } });
+		Click(LobbyMenuTests.Open("MailButton").transform, "Popup/ExitButton");
+		Wait(() => !Sm.syncingMail && !Sm.syncingReward);
+
+		ParseServer.Set(mail, new Row { { "sender", new ParseServer.Pointer("Player", alice) } });
+		ParseServer.Set(reward, new Row { { "sender", new ParseServer.Pointer("Player", alice) } });
+		var box = LobbyMenuTests.Open("MailButton").GetComponentInChildren<PopupMailbox>();
+		Wait(() => box.GetComponentsInChildren<MailHeartItem>(true).Length == 1 && box.GetComponentsInChildren<MailRewardItem>(true).Length == 1);
+	}
+
 	// J20: the heart request popup lists the friends; "Request" sends a heart request to the friend who plays, once
 	[Fact]
 	public void AskingFriendsForHeartsMailsTheFriendWhoPlays()

@@ -1359,9 +1359,15 @@ public class ServerManager : Singleton<ServerManager> {
 			this.fetchTextureCount--;
 			yield break;
 		}
-		var dict = JsonReader.Deserialize<Dictionary<string, object>>(www.text);
-		var dataDict = dict["data"] as Dictionary<string, object>;
-		string directUrl = (string)dataDict["url"];
+		string directUrl;
+		try {
+			var dict = JsonReader.Deserialize<Dictionary<string, object>>(www.text);
+			var dataDict = dict["data"] as Dictionary<string, object>;
+			directUrl = (string)dataDict["url"];
+		} catch(Exception) {
+			this.fetchTextureCount--;
+			yield break;
+		}
 
 		www = new WWW(directUrl);
 		yield return www;

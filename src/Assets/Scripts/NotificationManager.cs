@@ -33,7 +33,16 @@ public class NotificationManager : MonoBehaviour
     {
         UTNotifications.Manager unManager = UTNotifications.Manager.Instance;
         // 시작 설정
-        unManager.Initialize(false, 0, false);
+        unManager.Initialize(true, 0, false);
+        unManager.OnNotificationsReceived += onNotificationsReceived;
+        unManager.OnNotificationClicked += onNotificationClicked;
+    }
+
+    void OnDestroy()
+    {
+        UTNotifications.Manager unManager = UTNotifications.Manager.Instance;
+        unManager.OnNotificationsReceived -= onNotificationsReceived;
+        unManager.OnNotificationClicked -= onNotificationClicked;
     }
 
     void onNotificationsReceived(System.Collections.Generic.IList<UTNotifications.ReceivedNotification> receivedNotifications)

@@ -48,6 +48,9 @@ namespace Server
 								{
 									user.player.FetchAsync().ContinueWith (t3 =>
 									{
+										if (t3.IsFaulted || t3.IsCanceled)
+										{ System.inst.broadcast(Event.errorLogin); return; }
+
 										System.inst.broadcast(Event.onLoginComplete);
 									});
 								}

@@ -1,6 +1,7 @@
 using UnityEngine;
 using Parse;
 using Facebook.Unity;
+using System.Threading.Tasks;
 
 namespace Server {
 
@@ -68,6 +69,10 @@ namespace Server {
 
         static void linkCallback(IGraphResult result) {
             var accessToken = AccessToken.CurrentAccessToken;
+            if(result.ResultDictionary == null || !result.ResultDictionary.ContainsKey("name")) {
+                System.inst.broadcast(Event.errorLinkFacebook, new object[] { result.Error == null ? "Unknown" : result.Error });
+                return;
+            }
             string name = result.ResultDictionary["name"].ToString();
             var parameters = new global::System.Collections.Generic.Dictionary<string, object>() {
                 { "facebookId", accessToken.UserId },
@@ -86,8 +91,12 @@ namespace Server {
                 if(string.Compare(ret["ret"].ToString(), "ok") == 0) {
                     var user = System.inst.currentUser;
                     user.FetchAsync()
-                        .ContinueWith(t2 => user.player.FetchAsync())
+                        .ContinueWith(t2 => user.player.FetchAsync(), TaskContinuationOptions.OnlyOnRanToCompletion).Unwrap()
                         .ContinueWith(t2 => {
+                            if(t2.IsFaulted || t2.IsCanceled) {
+                                System.inst.broadcast(Event.errorLinkFacebook, new object[] { "Unknown" });
+                                return;
+                            }
                             System.inst.broadcast(Event.onUserUpdate);
                             System.inst.broadcast(Event.onLinkFacebook);
                         });
@@ -293,7 +302,7 @@ namespace Server {
                 .Include("sender");
 
             query.FindAsync().ContinueWith(t => {
-                if(!t.IsCompleted) {
+                if(t.IsFaulted || t.IsCanceled) {
                     System.inst.broadcast(Event.errorMailGet, new object[] { Error.Unknown });
                     return;
                 }
@@ -306,7 +315,7 @@ namespace Server {
 
         public static void getReward() {
             if(System.inst.isLoginned() == false) {
-                System.inst.broadcast(Event.errorMailGet, new object[] { Error.LoginRequired });
+                System.inst.broadcast(Event.errorRewardGet, new object[] { Error.LoginRequired });
                 return;
             }
 
@@ -317,7 +326,7 @@ namespace Server {
                 .Include("sender");
 
             query.FindAsync().ContinueWith(t => {
-                if(!t.IsCompleted) {
+                if(t.IsFaulted || t.IsCanceled) {
                     System.inst.broadcast(Event.errorRewardGet, new object[] { Error.Unknown });
                     return;
                 }
@@ -333,7 +342,7 @@ namespace Server {
 
         public static void claimMail(Mail mail) {
             if(System.inst.isLoginned() == false) {
-                System.inst.broadcast(Event.errorMailGet, new object[] { Error.LoginRequired });
+                System.inst.broadcast(Event.errorMailClaim, new object[] { mail.ObjectId, Error.LoginRequired });
                 return;
             }
 
@@ -724,7 +733,7 @@ namespace Server {
         public static void requestShopItem() {
             var shopItemQuery = new ParseQuery<DataShopItem>();
             shopItemQuery.FindAsync().ContinueWith(t => {
-                if(!t.IsCompleted)
+                if(t.IsFaulted || t.IsCanceled)
                     return;
                 
                 System.inst.updateData(t.Result);
@@ -732,7 +741,7 @@ namespace Server {
 
             var cashItemQuery = new ParseQuery<DataCashItem>();
             cashItemQuery.FindAsync().ContinueWith(t => {
-                if(!t.IsCompleted)
+                if(t.IsFaulted || t.IsCanceled)
                     return;
 
                 System.inst.updateData(t.Result);
@@ -740,7 +749,7 @@ namespace Server {
 
             var funcItemQuery = new ParseQuery<DataFuncItem>();
             funcItemQuery.FindAsync().ContinueWith(t => {
-                if(!t.IsCompleted)
+                if(t.IsFaulted || t.IsCanceled)
                     return;
                 System.inst.updateData(t.Result);
             });

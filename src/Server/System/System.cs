@@ -68,17 +68,17 @@ namespace Server
 				while(mEvents.Count > 0) {
 					EventData	evtData = mEvents.Dequeue();
 
-					try {
-						GameObject[] gos = (GameObject[]) FindObjectsOfType(typeof(GameObject));
-						foreach (GameObject go in gos) {
+					GameObject[] gos = (GameObject[]) FindObjectsOfType(typeof(GameObject));
+					foreach (GameObject go in gos) {
+						try {
 							if (go.transform.parent == null) {
 								if (evtData.datas.Length == 1)
 									go.BroadcastMessage(evtData.evt.ToString(), evtData.datas[0], SendMessageOptions.DontRequireReceiver);
 								else
 									go.BroadcastMessage(evtData.evt.ToString(), evtData.datas, SendMessageOptions.DontRequireReceiver);
 							}
-						}			  
-					} catch(Exception) {}
+						} catch(Exception e) { Debug.LogException(e); }
+					}			  
 				}
 			}
 

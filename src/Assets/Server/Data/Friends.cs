@@ -65,6 +65,7 @@ namespace Server.Data
 			{
 				// 페이스북 유저 리스트를 큐에 등록
 				lock (mFBFriends)
+				lock (mFriendMap)
 				{
 					foreach (object friend in (List<object>)data )
 					{ mFBFriends.Enqueue(new FBFriend(friend)); }
@@ -139,7 +140,8 @@ namespace Server.Data
 					var friend = new Friend(player, friendee);
 					friend.SaveAsync().ContinueWith(t2 =>
 					{
-						addFriend(friend);
+						if (!t2.IsFaulted && !t2.IsCanceled)
+						{ addFriend(friend); }
 
 						// 다음 친구 동기화 처리
 						syncFBFriendOne();
@@ -177,10 +179,14 @@ namespace Server.Data
 
 		public void unsync()
 		{
-			mFBFriends.Clear();
-			mFriends.Clear();
-			mFriendMap.Clear();
-			mIsDirty = false;
+			lock (mFBFriends)
+			{ mFBFriends.Clear(); }
+			lock (mFriendMap)
+			{
+				mFriends.Clear();
+				mFriendMap.Clear();
+				mIsDirty = false;
+			}
 		}
 	}
 }
