@@ -61,7 +61,7 @@ namespace Server.Data
 		{
 			IDictionary<string,object> responce = result.ResultDictionary;
 			object data;
-			if (responce.TryGetValue("data", out data))
+			if (responce != null && responce.TryGetValue("data", out data))
 			{
 				// 페이스북 유저 리스트를 큐에 등록
 				lock (mFBFriends)
@@ -92,7 +92,7 @@ namespace Server.Data
 		{
 			IDictionary<string,object> responce = result.ResultDictionary;
 			object data;
-			if (responce.TryGetValue("data", out data))
+			if (responce != null && responce.TryGetValue("data", out data))
 			{
 				foreach (object friend in (List<object>)data )
 				{ Singleton<ServerManager>.instance.cFbFriends.Add(new FBFriend(friend)); }
