@@ -118,6 +118,10 @@ public class GameScorePanel : MonoBehaviour {
 					int second = textScore - first * 1000;
 					scoreCount.text = $"{first},{second:000}";
 				}
+				else
+				{
+					scoreCount.text = $"{textScore / 1000000},{textScore / 1000 % 1000:000},{textScore % 1000:000}";
+				}
 
 				if(MaxScore != 0 && textScore < MaxScore)
 				{

@@ -154,21 +154,23 @@ public class GameStageMaker : MonoBehaviour {
         targetHero.cLineIndex = index;
         
         #region item copy process
-        if (stageHeroInfo.cAromorInfo == null) return 0;
-
-		Armor r_armor = new Armor(stageHeroInfo.cAromorInfo);
-		targetHero.cArmor = r_armor;
-		if (stageHeroInfo.cAromorInfo.prefab != null)
+		if (stageHeroInfo.cAromorInfo != null)
 		{
-			GameObject armor = Instantiate(stageHeroInfo.cAromorInfo.prefab) as GameObject;
-			targetHero.SetArmor(armor);
+			Armor r_armor = new Armor(stageHeroInfo.cAromorInfo);
+			targetHero.cArmor = r_armor;
+			if (stageHeroInfo.cAromorInfo.prefab != null)
+			{
+				GameObject armor = Instantiate(stageHeroInfo.cAromorInfo.prefab) as GameObject;
+				targetHero.SetArmor(armor);
+			}
 		}
 
 		if (stageHeroInfo.cWeaponInfo != null)
 		{
 			Weapon r_weapon = new Weapon(stageHeroInfo.cWeaponInfo);
 			targetHero.cWeapon = r_weapon;
-			if (stageHeroInfo.cWeaponInfo.prefab != null)
+			// 무기 슬롯은 갑옷에 있다.
+			if (stageHeroInfo.cWeaponInfo.prefab != null && targetHero.cWeaponSlot != null)
 			{
 				GameObject weapon = Instantiate(stageHeroInfo.cWeaponInfo.prefab) as GameObject;
 				targetHero.cWeaponSlot.SetWeapon(weapon);

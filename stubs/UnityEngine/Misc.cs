@@ -110,7 +110,7 @@ namespace UnityEngine
 		public Vector2[] uv = new Vector2[0];
 		public int[] triangles = new int[0];
 	}
-	public sealed partial class MeshFilter : Component { public Mesh mesh; }
+	public sealed partial class MeshFilter : Component { public Mesh mesh; public Mesh sharedMesh { get { return mesh; } set { mesh = value; } } }
 
 	public sealed partial class ParticleSystem : Component
 	{

@@ -175,4 +175,24 @@ public class BattleTests
 		Assert.DoesNotContain(boss, PlayManager.SP.GetLiveMonsterList(warrior.cLineIndex));
 		Assert.Empty(faults);
 	}
+
+	// A usable hero without armor takes its line like the others. Stage 2 with the player's wizard unarmored.
+	[Fact]
+	public void HeroWithoutArmorIsPlacedAndCounted()
+	{
+		var faults = Boot();
+		Enter(2, b =>
+		{
+			b.wizardInfo.armorSkin = null;
+			DataBank.GetHeroData(Hero.ClassType.Wizard).cArmor = null;
+			return b;
+		});
+		var wizard = HeroOf("Wizard");
+		Assert.Null(wizard.cArmor);
+		Assert.Equal(2, PlayManager.SP.cHeroCount);
+		Assert.Same(wizard, PlayManager.SP.GetLiveHeroInLine(wizard.cLineIndex));
+		Assert.Equal(Stat(wizard, StetType.MaxHP), wizard.cHpGauge.cMaxHP);
+		Headless.RunUntil(() => false, 30);
+		Assert.Empty(faults);
+	}
 }

@@ -34,4 +34,21 @@ public class DebugToolsTests
 		Assert.False(FPSDisplay.SP.enable);
 		Assert.False(Singleton<GameManager>.instance.visibleDummy);
 	}
+
+	// J28: MeshTest's tile, built flat at a constant height, has its normals along its faces' normal: up.
+	[Fact]
+	public void MeshTestTileNormalsPointUp()
+	{
+		TestGame.Boot();
+		TestGame.ToLobby(1);
+		TestGame.ToStage(1);
+		var mesh = GameObject.Find("Game/Field/Mesh").GetComponent<MeshFilter>().mesh;
+		var v = mesh.vertices;
+		for (int t = 0; t < mesh.triangles.Length; t += 3)
+		{
+			int a = mesh.triangles[t], b = mesh.triangles[t + 1], c = mesh.triangles[t + 2];
+			Assert.Equal(Vector3.up, Vector3.Cross(v[b] - v[a], v[c] - v[a]).normalized);
+		}
+		Assert.All(mesh.normals, n => Assert.Equal(Vector3.up, n));
+	}
 }

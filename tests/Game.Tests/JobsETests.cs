@@ -168,6 +168,31 @@ public class JobsETests
 		Assert.Empty(faults);
 	}
 
+	// J10: a speed potion speeds up the hero that picks it up for its seconds. Stage 7 as the potion above, its effect made
+	// FastMove (+5 for 3 s).
+	[Fact]
+	public void DroppedSpeedPotionSpeedsTheHeroUpForItsSeconds()
+	{
+		var faults = Boot();
+		Enter(7, b => { b.monster5Info.count = 2; return b; });
+		var thief = HeroOf("Thief");
+		var carrier = MonsterStatePanelGroup.SP.monsterStatePanelList[4].cItemMonster;
+		var effect = carrier.cPosion.cPosionEffectList.Single();
+		effect.effectType = PosionEffect.EffectType.FastMove;
+		effect.increase = 5;
+		effect.seconds = 3;
+		WaitForColleagues(thief);
+		Summon(4, thief.cLineIndex);
+		Summon(4, thief.cLineIndex);
+
+		Until(() => DropItemSpawner.GetDropItemCount(thief.cLineIndex) == 1, 30);
+		Until(() => thief.cEffector.moveFastValue == 5, 10);
+		float start = GameTimer.cTime;
+		Until(() => thief.cEffector.moveFastValue == 0, 5);
+		Assert.InRange(GameTimer.cTime - start, 2.8f, 3.2f);
+		Assert.Empty(faults);
+	}
+
 	// J10: a tile speeds up the hero walking over it, until the hero steps off it. Stage 8 as shipped (tile_fast, tile_slow).
 	[Fact]
 	public void TileSpeedsTheHeroUpWhileItIsOnIt()
@@ -210,6 +235,37 @@ public class JobsETests
 		Until(() => monster.cEffector.faintingCount == 0, faint.periodSecondX + 2);
 		Assert.InRange(GameTimer.cTime - start, faint.periodSecondX, faint.periodSecondX + 0.2f);
 		Assert.True(monster.cHpGauge.cCurHP > 0);
+		Assert.Empty(faults);
+	}
+
+	// J10: a range-shortening skill cast again while its effect lasts keeps the shortened range. Stage 5 with its warrior
+	// given skill_0002, its faint made a 30 s MakeShort (distance 2) and its cool time 2 s, the tanker mon_0006 of panel 2.
+	[Fact]
+	public void ShortRangeSkillCastAgainKeepsTheRangeShort()
+	{
+		var faults = Boot();
+		Enter(5, b =>
+		{
+			var skin = SkinManager.SP.GetSkillSkin("skill_0002");
+			skin.skillInfo.coolTime = 2;
+			var effect = skin.GetComponents<SkillEffectSkin>().Single(e => e.skillEffect.effectType == SkillEffect.EffectType.Faint).skillEffect;
+			effect.effectType = SkillEffect.EffectType.MakeShort;
+			effect.periodSecondX = 30;
+			effect.distance = 2;
+			skin.InitializeEffectList();
+			DataBank.GetHeroData(Hero.ClassType.Warrior).cSkill = skin.skillInfo.keyword;
+			return b;
+		});
+		var warrior = HeroOf("Warrior");
+		Until(() => warrior.cItemGauge.cFillValue == 1f, warrior.cSkill.cCoolTime + 1);
+		var monster = Summon(2, warrior.cLineIndex);
+
+		Until(() => monster.cEffector.targetRangeValue == 2, 15);
+		Until(() => warrior.cItemGauge.cFillValue == 1f, 5);
+		Until(() => warrior.cState == GameCharacter.State.Skill, 5);
+		Until(() => warrior.cState != GameCharacter.State.Skill, 5);
+		Headless.RunUntil(() => false, 15);
+		Assert.Equal(2, monster.cEffector.targetRangeValue);
 		Assert.Empty(faults);
 	}
 

@@ -52,4 +52,29 @@ public class StagePlayTests
 		Assert.Equal("Stage 2 Clear!", Text("Game/Canvas/Result/Title"));
 		Assert.Empty(faults);
 	}
+
+	// J9: a hero falling after the last monster, while the end of play waits for the drop, ends play once. Stage 2 with
+	// only its potion monster, sent down the wizard's line; the warrior then takes a deadly hit.
+	[Fact]
+	public void HeroDyingAfterTheWinEndsPlayOnce()
+	{
+		var faults = BattleTests.Boot();
+		BattleTests.Enter(2, b =>
+		{
+			b.monster1Info.count = b.monster1Info.minCount = b.monster1Info.maxCount = 1;
+			b.monster2Info = default;
+			return b;
+		});
+		Headless.RunUntil(() => false, 15 * 30);
+		BattleTests.Summon(0, BattleTests.HeroOf("Wizard").cLineIndex);
+		BattleTests.Until(() => DropItemSpawner.GetDropItemTotalCount() == 1, 30);
+
+		var warrior = BattleTests.HeroOf("Warrior");
+		warrior.SetDirectDamage(warrior.cHpGauge.cMaxHP);
+		BattleTests.Until(() => GameObject.Find("Game/Canvas/Result") != null, 30);
+		Assert.Equal(1, PlayManager.SP.GetLiveHeroCount());
+		Headless.RunUntil(() => false, 4 * 30);
+		Assert.Equal(1, PlayerPrefs.GetInt("IAP_PLAY_COUNT"));
+		Assert.Empty(faults);
+	}
 }

@@ -63,6 +63,15 @@ public class MonsterStatePanel : MonoBehaviour, IDragHandler, IPointerUpHandler,
         }
     }
 
+    // Start에서 만든 머티리얼을 지운다.
+    void OnDestroy()
+    {
+        Destroy(bgImage.material);
+        Destroy(profileImage.material);
+        Destroy(itemImage.material);
+        Destroy(itemHeroImage.material);
+    }
+
     // Update is called once per frame
     void Update()
     {

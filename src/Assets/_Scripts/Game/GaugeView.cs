@@ -98,7 +98,7 @@ public class GaugeView : MonoBehaviour
     {
         for(int i=0; i<followList.Count; ++i)
         {
-            if(characterList[i].cHpGauge.IsInvisible() && characterList[i].cItemGauge.itemImage.sprite == null)
+            if(characterList[i].cHpGauge.IsInvisible() && (characterList[i].cItemGauge == null || characterList[i].cItemGauge.itemImage == null || characterList[i].cItemGauge.itemImage.sprite == null))
                 continue;
             
             RectTransform gauge_rect = characterList[i].cHpGauge.transform as RectTransform;
@@ -116,7 +116,7 @@ public class GaugeView : MonoBehaviour
             Vector3 gp = gauge_rect.anchoredPosition3D;
 
             // 둘다 보이지 않을 경우 화면 밖으로 이동후 패스한다.
-            if (characterList[i].cHpGauge.IsInvisible () && characterList[i].cItemGauge.itemImage.sprite == null)
+            if (characterList[i].cHpGauge.IsInvisible () && (characterList[i].cItemGauge == null || characterList[i].cItemGauge.itemImage == null || characterList[i].cItemGauge.itemImage.sprite == null))
             {
                 gauge_rect.anchoredPosition3D = new Vector3(-3000f, -3000f, 0.0f);
                 continue;

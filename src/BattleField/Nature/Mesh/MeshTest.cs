@@ -10,6 +10,8 @@ public class MeshTest : MonoBehaviour {
 	// Use this for initialization
 	private void Start () {
 		MeshFilter mesh_filter = GetComponent<MeshFilter> ();
+		if (mesh_filter.sharedMesh != null && mesh_filter.sharedMesh.name == "TileMesh")
+			DestroyImmediate (mesh_filter.sharedMesh);
 		Mesh mesh = new Mesh ();
 		mesh.name = "TileMesh";
 		mesh_filter.mesh = mesh;
@@ -33,10 +35,10 @@ public class MeshTest : MonoBehaviour {
 
 		Vector3[] normals = new Vector3[4]
 		{
-			-Vector3.forward,
-			-Vector3.forward,
-			-Vector3.forward,
-			-Vector3.forward
+			Vector3.up,
+			Vector3.up,
+			Vector3.up,
+			Vector3.up
 		};
 
 		Vector2[] uv = new Vector2[4]

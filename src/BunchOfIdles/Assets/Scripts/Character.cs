@@ -83,7 +83,7 @@ public class Character
 		stet.SetValue(Stet.StetType.MagAtk		, (float)(stetFactor.getMagAtk(level) * realRate));
 		stet.SetValue(Stet.StetType.MagDef		, (float)(stetFactor.getMagDef(level) * realRate));
 		stet.SetValue(Stet.StetType.PhysMiss	, (float)(stetFactor.getPhysMiss(level) * realRate));
-		stet.SetValue(Stet.StetType.PhysCrt		, stetFactor.getPhysCrt(level));
+		stet.SetValue(Stet.StetType.PhysCrt		, (float)(stetFactor.getPhysCrt(level) * realRate));
 		stet.SetValue(Stet.StetType.PhysHitRate	, (float)(stetFactor.getPhysHitRate(level) * realRate));
 		stet.SetValue(Stet.StetType.MagMiss		, (float)(stetFactor.getMagMiss(level) * realRate));
 		stet.SetValue(Stet.StetType.MagCrt		, (float)(stetFactor.getMagCrt(level) * realRate));

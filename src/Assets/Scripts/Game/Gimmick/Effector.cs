@@ -489,7 +489,7 @@ public class Effector : MonoBehaviour
                 throughProjectileCount--;
             }
 
-            if (throughProjectileCount < 0)
+            if (throughProjectileCount <= 0)
             {
                 throughProjectileCount = 0;
                 throughProjectileObject = null;
@@ -967,7 +967,8 @@ public class Effector : MonoBehaviour
         else if (SE.effectType == SkillEffect.EffectType.MakeShort)
         {
             et = new EffectTimer(SE, EffectTimer.EffectType.TypeShort);
-            RemoveTypedEffect(EffectTimer.EffectType.TypeShort);
+            // 前の効果はすぐ外す（時間切れ処理で新しい値が0に戻らないように）
+            effectTimerList.RemoveAll(t => t.effectType == EffectTimer.EffectType.TypeShort);
         }
         else if (SE.effectType == SkillEffect.EffectType.RecoverHP)
         {
@@ -1141,6 +1142,9 @@ public class Effector : MonoBehaviour
         if (et != null)
         {
             CastingTimer(et);
+            // 移動速度、クールタイム、回避は効果時間の間かける
+            OnOffTimer(et, true);
+            effectTimerList.Add(et);
             return true;
         }
         else

@@ -289,7 +289,9 @@ public class PlayManager : MonoBehaviour {
         }
 
 
-        if (monsterCount == 0 || heroCount == 0) {
+        //먼저 0이 된 쪽에서 한 번만 종료 처리..
+        bool heroDied = character.cModel.cEgoType == Character.EgoType.Hero;
+        if (heroDied ? heroCount == 0 && monsterCount != 0 : monsterCount == 0 && heroCount != 0) {
            	StartCoroutine(CheckEndOfPlay());
 		}
     }
@@ -917,7 +919,7 @@ public class PlayManager : MonoBehaviour {
             AddAchievementCount(AchievementType.clearWithTime30);
         }
 
-        if (GetLiveHeroCount() == 5 && 0 < MonsterStatePanelGroup.SP.cBossMonsterIndex) {
+        if (GetLiveHeroCount() == 5 && MonsterStatePanelGroup.SP.cBossMonsterIndex != -1) {
             AddAchievementCount(AchievementType.clearWithAllHero);
         }
 
