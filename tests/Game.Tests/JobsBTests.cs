@@ -54,6 +54,19 @@ public class JobsBTests
 		Assert.Empty(exceptions);
 	}
 
+	// J6: at full hearts the charging popup grays its refill button alone, not the lobby's images that share its material
+	[Fact]
+	public void FullHeartsGrayTheRefillButtonAlone()
+	{
+		Boot(() => PlayerPrefs.SetFloat("HEART_COUNT", 5), false);
+		ToLobby();
+		Click("LobbyMenu/Hearts/Plus");
+		var refill = GameObject.Find("PopupHeartCharging/Popup/RightButton");
+		Assert.False(refill.GetComponent<Button>().interactable);
+		Assert.NotSame(GameObject.Find("LobbyMenu/Hearts/Plus").GetComponent<Image>().material, refill.GetComponent<Image>().material);
+		Assert.Empty(exceptions);
+	}
+
 	// J15: buying without gems leads to the gem tab; gems bought through billing (paid only by the test) reach the server; a package is bought with them
 	[Fact]
 	public void StoreBuysGemsThroughBillingThenAPackageWithGems()

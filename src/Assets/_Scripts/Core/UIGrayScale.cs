@@ -7,6 +7,7 @@ public class UIGrayScale : MonoBehaviour {
 
 	void Start () {
         Image img = GetComponent<Image>();
+        img.material = new Material(img.material);
         img.material.SetFloat("_GrayscaleAmount", grayscaleAmount_);
 	}
 }

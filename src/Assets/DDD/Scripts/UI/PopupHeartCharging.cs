@@ -25,6 +25,11 @@ public class PopupHeartCharging : PopupNormal
         return true;
     }
 
+    void Awake()
+    {
+        heartChargingButtonImage_.material = new Material(heartChargingButtonImage_.material);
+    }
+
     void OnEnable()
     {
         UpdateDisplay(); 
@@ -69,6 +74,7 @@ public class PopupHeartCharging : PopupNormal
         {
             Singleton<UIManager>.instance.RemoveUpdateDisplay(UpdateDisplay);
         }
+        Destroy(heartChargingButtonImage_.material);
     }
 
     void Update()

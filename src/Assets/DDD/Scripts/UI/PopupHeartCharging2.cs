@@ -27,6 +27,12 @@ public class PopupHeartCharging2 : PopupNormal
         return true;
     }
 
+    void Awake()
+    {
+        showAdsButtonImage_.material = new Material(showAdsButtonImage_.material);
+        heartChargingButtonImage_.material = new Material(heartChargingButtonImage_.material);
+    }
+
     void OnEnable()
     {
         UpdateDisplay(); 
@@ -35,9 +41,6 @@ public class PopupHeartCharging2 : PopupNormal
     void Start()
     {
         Singleton<UIManager>.instance.AddUpdateDisplay(UpdateDisplay);
-
-        showAdsButtonImage_.material = new Material(showAdsButtonImage_.material);
-        heartChargingButtonImage_.material = new Material(heartChargingButtonImage_.material);
 
         if (Singleton<GameManager>.instance.IsHeartCountMax)
         {
@@ -94,6 +97,8 @@ public class PopupHeartCharging2 : PopupNormal
         {
             Singleton<UIManager>.instance.RemoveUpdateDisplay(UpdateDisplay);
         }
+        Destroy(showAdsButtonImage_.material);
+        Destroy(heartChargingButtonImage_.material);
     }
 
     public override void UpdateDisplay()
