@@ -143,7 +143,8 @@ public class PopupStore : PopupNormal
 		{
 			if (GameManager.instance.CurrentScene == GameManager.instance.SCENE_NAME_GAME_SCENE &&
 				GameTutorial.SP.IsTutorialShown() &&
-				!TutorialManager.IsTutorialPlayed(TutorialManager.TutorialKind.TrialHeart))
+				!TutorialManager.IsTutorialPlayed(TutorialManager.TutorialKind.TrialHeart) &&
+				itemItemList[0].ItemList == EnumClass.EnumStoreItemList.heartAdd)
 			{
                 GameTutorial.SP.HideTutorial();
 				Invoke("ShowTrialTutorial", 0.5f);
@@ -548,13 +549,13 @@ public class PopupStore : PopupNormal
 		if (bonusTime.gameObject.activeInHierarchy)
 		{
 			var discountTime = InAppPurchase.instance.GetDiscountRemainTime();
-			bonusTime.text = string.Format("{0:D2}:{1:D2}", discountTime.Hours, discountTime.Minutes);
+			bonusTime.text = string.Format("{0:D2}:{1:D2}", (int)discountTime.TotalHours, discountTime.Minutes);
 		}
 
 		if (tabButtonLongBonusTime.gameObject.activeInHierarchy)
 		{
 			var discountTime = InAppPurchase.instance.GetDiscountRemainTime();
-			tabButtonLongBonusTime.text = string.Format("{0:D2}:{1:D2}", discountTime.Hours, discountTime.Minutes);
+			tabButtonLongBonusTime.text = string.Format("{0:D2}:{1:D2}", (int)discountTime.TotalHours, discountTime.Minutes);
 		}
 	}
 	#endregion

@@ -461,8 +461,14 @@ public class PopupHeroInfo : PopupNormal
         if(Singleton<ModeManager>.instance.CurrentMode == ModeManager.PlayMode.DesignTest && !isLobby_ && item.IsAppearance)
         {
             StageHeroInfo temp = StageInfoSender.SP.GetStageInfoBundle().GetStageHeroInfoList()[selectItemIndex_];
-            modelName = temp.cAromorInfo.keyword;
-            weaponName = temp.cWeaponInfo.keyword;
+            if (temp.cAromorInfo != null)
+            {
+                modelName = temp.cAromorInfo.keyword;
+            }
+            if (temp.cWeaponInfo != null)
+            {
+                weaponName = temp.cWeaponInfo.keyword;
+            }
         }
         else
         {

@@ -18,10 +18,7 @@ public class ListSizeCalculator : MonoBehaviour {
 			size += ((RectTransform)child).sizeDelta.y;
 			count++;
 		}
-		if (count == 0)
-			return;
-
-		MinSize = size + spacing_ * (count - 1);
+		MinSize = size + spacing_ * Mathf.Max(count - 1, 0);
 		var rectTransform = (RectTransform)transform;
 		rectTransform.sizeDelta = new Vector2(rectTransform.sizeDelta.x, MinSize);
 	}

@@ -355,7 +355,7 @@ public class PopupHeartsRequest : PopupNormal
 
     void FacebookRequestCallback(IAppRequestResult result)
     {
-        if (result.Cancelled != true)
+        if (result.Cancelled != true && string.IsNullOrEmpty(result.Error))
         {
             // Facebook을 통해서 요청한 친구들을 ServerRequestList에 저장
             List<Server.Friend> agreeFriends_ = Singleton<ServerManager>.instance.GetDDDFriendsList();

@@ -358,7 +358,7 @@ public class PopupMailbox : PopupNormal
     {
         mailList = respMail.mails;
 
-        if (mailList == null) return;
+        if (mailHeartList_ == null || mailList == null) return;
         mailHeartList_.ForEach(obj => Destroy(obj.gameObject));
         mailHeartList_.Clear();
 
@@ -476,7 +476,7 @@ public class PopupMailbox : PopupNormal
     {
         rewardList = respReward.rewards;
 
-        if (rewardList == null)
+        if (mailRewardList_ == null || rewardList == null)
             return;
         mailRewardList_.ForEach(obj => Destroy(obj.gameObject));
         mailRewardList_.Clear();
