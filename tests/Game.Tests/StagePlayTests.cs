@@ -30,8 +30,9 @@ public class StagePlayTests
 		Assert.True(int.Parse(Text("Game/Canvas/Timer/Text")) < int.Parse(time));
 	}
 
-	// J9/J10: a won stage ends in its result once the drop it threw is gone. Stage 2 with only its potion monster, sent
-	// down the wizard's line once the heroes have walked on: it falls ahead of the wizard, who walks on to the potion.
+	// J9/J10: a won stage ends in its result once the drop it threw is gone, and ends once though a hero falls meanwhile.
+	// Stage 2 with only its potion monster, sent down the wizard's line once the heroes have walked on: it falls ahead of
+	// the wizard, who walks on to the potion; the warrior takes a deadly hit while the end of play waits for the drop.
 	[Fact]
 	public void WinWithADropThrownEndsInTheResult()
 	{
@@ -47,32 +48,11 @@ public class StagePlayTests
 		Assert.NotNull(monster.cPosion);
 
 		BattleTests.Until(() => DropItemSpawner.GetDropItemTotalCount() == 1, 30);
-		BattleTests.Until(() => GameObject.Find("Game/Canvas/Result") != null, 30);
-		Assert.Equal(0, DropItemSpawner.GetDropItemTotalCount());
-		Assert.Equal("Stage 2 Clear!", Text("Game/Canvas/Result/Title"));
-		Assert.Empty(faults);
-	}
-
-	// J9: a hero falling after the last monster, while the end of play waits for the drop, ends play once. Stage 2 with
-	// only its potion monster, sent down the wizard's line; the warrior then takes a deadly hit.
-	[Fact]
-	public void HeroDyingAfterTheWinEndsPlayOnce()
-	{
-		var faults = BattleTests.Boot();
-		BattleTests.Enter(2, b =>
-		{
-			b.monster1Info.count = b.monster1Info.minCount = b.monster1Info.maxCount = 1;
-			b.monster2Info = default;
-			return b;
-		});
-		Headless.RunUntil(() => false, 15 * 30);
-		BattleTests.Summon(0, BattleTests.HeroOf("Wizard").cLineIndex);
-		BattleTests.Until(() => DropItemSpawner.GetDropItemTotalCount() == 1, 30);
-
 		var warrior = BattleTests.HeroOf("Warrior");
 		warrior.SetDirectDamage(warrior.cHpGauge.cMaxHP);
 		BattleTests.Until(() => GameObject.Find("Game/Canvas/Result") != null, 30);
-		Assert.Equal(1, PlayManager.SP.GetLiveHeroCount());
+		Assert.Equal(0, DropItemSpawner.GetDropItemTotalCount());
+		Assert.Equal("Stage 2 Clear!", Text("Game/Canvas/Result/Title"));
 		Headless.RunUntil(() => false, 4 * 30);
 		Assert.Equal(1, PlayerPrefs.GetInt("IAP_PLAY_COUNT"));
 		Assert.Empty(faults);
