@@ -119,11 +119,11 @@ public class TutorialManager : Singleton<TutorialManager> {
 
     public static void CheckAchievmentForTutorial(int index)
     {
-        if (9 <= index) {
+        if ((int)TutorialKind.TrialHeart <= index) {
             return;
         }
 
-        EnumClass.AchievementType type = (EnumClass.AchievementType)(32 + index);
+        EnumClass.AchievementType type = (EnumClass.AchievementType)((int)EnumClass.AchievementType.tutorialSummon + index);
         Singleton<AchievementManger>.instance.AddCountAndSaveData(type, 1);
     }
 
