@@ -47,7 +47,7 @@ public class TutorialManager : Singleton<TutorialManager> {
             return false;
         }
 
-        bool ShowResult = GameTutorial.SP.ShowTutorial(string.Format("{0}_{1}", bundle.ToString(), orderIndex+1).ToString(), position, highlightUi);
+        bool ShowResult = GameTutorial.SP.ShowTutorial(string.Format("{0}_{1}", bundle.ToString(), orderIndex+1), position, highlightUi);
         if (ShowResult == false) {
             return ShowResult;
         }
