@@ -40,11 +40,11 @@ public static class CharacterManager
         cCharInfo.charName = Singleton<DataManager>.instance.GetVaule("name_" + cHeroInfo.keyword);
         cCharInfo.charStory = Singleton<DataManager>.instance.GetVaule("story_" + cHeroInfo.keyword);
 
-        int index1 = ((int)cHeroInfo.attackType * 2) + (int)cHeroInfo.dealType + 1;
-        var v1 = Singleton<DataManager>.instance.GetVaule("atktype" + index1);
-        int index2 = (int)cHeroInfo.roleType + 1;
-        var v2 = Singleton<DataManager>.instance.GetVaule("position" + index2);
-        cCharInfo.charType = string.Format("{0}, {1}", v1, v2);
+        int attackTypeIndex = ((int)cHeroInfo.attackType * 2) + (int)cHeroInfo.dealType + 1;
+        var attackTypeName = Singleton<DataManager>.instance.GetVaule("atktype" + attackTypeIndex);
+        int positionIndex = (int)cHeroInfo.roleType + 1;
+        var positionName = Singleton<DataManager>.instance.GetVaule("position" + positionIndex);
+        cCharInfo.charType = string.Format("{0}, {1}", attackTypeName, positionName);
 
         if (cHeroData == null)
         {
@@ -128,11 +128,11 @@ public static class CharacterManager
         cCharInfo.charName = Singleton<DataManager>.instance.GetVaule("name_" + cMonsterInfo.keyword);
         cCharInfo.charStory = Singleton<DataManager>.instance.GetVaule("story_" + cMonsterInfo.keyword);
 
-        int index1 = ((int)cMonsterInfo.attackType * 2) + (int)cMonsterInfo.dealType + 1;
-        var v1 = Singleton<DataManager>.instance.GetVaule("atktype" + index1);
-        int index2 = (int)cMonsterInfo.roleType + 1;
-        var v2 = Singleton<DataManager>.instance.GetVaule("position" + index2);
-        cCharInfo.charType = string.Format("{0}, {1}", v1, v2);
+        int attackTypeIndex = ((int)cMonsterInfo.attackType * 2) + (int)cMonsterInfo.dealType + 1;
+        var attackTypeName = Singleton<DataManager>.instance.GetVaule("atktype" + attackTypeIndex);
+        int positionIndex = (int)cMonsterInfo.roleType + 1;
+        var positionName = Singleton<DataManager>.instance.GetVaule("position" + positionIndex);
+        cCharInfo.charType = string.Format("{0}, {1}", attackTypeName, positionName);
 
         cCharInfo.level = DataBank.stageDatas.Count;
         cCharInfo.stetFactorVit = (int)(cMonsterInfo.stetFactor.incVit);
