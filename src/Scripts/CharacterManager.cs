@@ -202,14 +202,12 @@ public static class CharacterManager
 
     public static bool IsHeroAppearance(int index)
     {
-        bool ret = false;
         if (!PlayerPrefs.HasKey(HERO_APPEARANCE_KEY + index))
         {
-            return false; ;
+            return false;
         }
 
-        ret = Convert.ToBoolean(PlayerPrefs.GetInt(HERO_APPEARANCE_KEY + index));
-        return ret;
+        return Convert.ToBoolean(PlayerPrefs.GetInt(HERO_APPEARANCE_KEY + index));
     }
 
     public static void CheckAchievementForAppear(int index)
@@ -248,14 +246,12 @@ public static class CharacterManager
 
     public static bool IsMonsterAppearance(int index)
     {
-        bool ret = false;
         if (!PlayerPrefs.HasKey(MONSTER_APPEARANCE_KEY + index))
         {
-            return false; ;
+            return false;
         }
 
-        ret = Convert.ToBoolean(PlayerPrefs.GetInt(MONSTER_APPEARANCE_KEY + index));
-        return ret;
+        return Convert.ToBoolean(PlayerPrefs.GetInt(MONSTER_APPEARANCE_KEY + index));
     }
 
     public static void SetWeaponAppearance(int index)
@@ -265,14 +261,12 @@ public static class CharacterManager
 
     public static bool IsWeaponAppearance(int index)
     {
-        bool ret = false;
         if (!PlayerPrefs.HasKey(WEAPON_APPEARANCE_KEY + index))
         {
-            return false; ;
+            return false;
         }
 
-        ret = Convert.ToBoolean(PlayerPrefs.GetInt(WEAPON_APPEARANCE_KEY + index));
-        return ret;
+        return Convert.ToBoolean(PlayerPrefs.GetInt(WEAPON_APPEARANCE_KEY + index));
     }
 
     public static void SetArmorAppearance(int index)
@@ -282,14 +276,12 @@ public static class CharacterManager
 
     public static bool IsArmorAppearance(int index)
     {
-        bool ret = false;
         if (!PlayerPrefs.HasKey(ARMOR_APPEARANCE_KEY + index))
         {
-            return false; ;
+            return false;
         }
 
-        ret = Convert.ToBoolean(PlayerPrefs.GetInt(ARMOR_APPEARANCE_KEY + index));
-        return ret;
+        return Convert.ToBoolean(PlayerPrefs.GetInt(ARMOR_APPEARANCE_KEY + index));
     }
 
     public static void SetSkillAppearance(int index)
@@ -299,14 +291,12 @@ public static class CharacterManager
 
     public static bool IsSkillAppearance(int index)
     {
-        bool ret = false;
         if (!PlayerPrefs.HasKey(SKILL_APPEARANCE_KEY + index))
         {
-            return false; ;
+            return false;
         }
 
-        ret = Convert.ToBoolean(PlayerPrefs.GetInt(SKILL_APPEARANCE_KEY + index));
-        return ret;
+        return Convert.ToBoolean(PlayerPrefs.GetInt(SKILL_APPEARANCE_KEY + index));
     }
 
     public static string MakeSkillEffect(SkillInfo skillInfo)
