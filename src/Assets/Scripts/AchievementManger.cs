@@ -333,9 +333,7 @@ public class AchievementManger : Singleton<AchievementManger>
     #region Google Play Services
     bool IsLogin()
     {
-        bool isLogin = false;
-        isLogin = Singleton<GooglePlayGameServiceManager>.instance.IsLogin;
-        return isLogin;
+        return Singleton<GooglePlayGameServiceManager>.instance.IsLogin;
     }
     void SendAchievementService(int index, EnumClass.AchievementGroup achievementGroup, int step)
     {
