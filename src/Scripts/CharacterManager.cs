@@ -40,11 +40,11 @@ public static class CharacterManager
         cCharInfo.charName = Singleton<DataManager>.instance.GetVaule("name_" + cHeroInfo.keyword);
         cCharInfo.charStory = Singleton<DataManager>.instance.GetVaule("story_" + cHeroInfo.keyword);
 
-        int index1 = ((int)cHeroInfo.attackType * 2) + (int)cHeroInfo.dealType + 1;
-        var v1 = Singleton<DataManager>.instance.GetVaule("atktype" + index1);
-        int index2 = (int)cHeroInfo.roleType + 1;
-        var v2 = Singleton<DataManager>.instance.GetVaule("position" + index2);
-        cCharInfo.charType = string.Format("{0}, {1}", v1, v2);
+        int attackTypeIndex = ((int)cHeroInfo.attackType * 2) + (int)cHeroInfo.dealType + 1;
+        var attackTypeName = Singleton<DataManager>.instance.GetVaule("atktype" + attackTypeIndex);
+        int positionIndex = (int)cHeroInfo.roleType + 1;
+        var positionName = Singleton<DataManager>.instance.GetVaule("position" + positionIndex);
+        cCharInfo.charType = string.Format("{0}, {1}", attackTypeName, positionName);
 
         if (cHeroData == null)
         {
@@ -128,11 +128,11 @@ public static class CharacterManager
         cCharInfo.charName = Singleton<DataManager>.instance.GetVaule("name_" + cMonsterInfo.keyword);
         cCharInfo.charStory = Singleton<DataManager>.instance.GetVaule("story_" + cMonsterInfo.keyword);
 
-        int index1 = ((int)cMonsterInfo.attackType * 2) + (int)cMonsterInfo.dealType + 1;
-        var v1 = Singleton<DataManager>.instance.GetVaule("atktype" + index1);
-        int index2 = (int)cMonsterInfo.roleType + 1;
-        var v2 = Singleton<DataManager>.instance.GetVaule("position" + index2);
-        cCharInfo.charType = string.Format("{0}, {1}", v1, v2);
+        int attackTypeIndex = ((int)cMonsterInfo.attackType * 2) + (int)cMonsterInfo.dealType + 1;
+        var attackTypeName = Singleton<DataManager>.instance.GetVaule("atktype" + attackTypeIndex);
+        int positionIndex = (int)cMonsterInfo.roleType + 1;
+        var positionName = Singleton<DataManager>.instance.GetVaule("position" + positionIndex);
+        cCharInfo.charType = string.Format("{0}, {1}", attackTypeName, positionName);
 
         cCharInfo.level = DataBank.stageDatas.Count;
         cCharInfo.stetFactorVit = (int)(cMonsterInfo.stetFactor.incVit);
@@ -202,14 +202,12 @@ public static class CharacterManager
 
     public static bool IsHeroAppearance(int index)
     {
-        bool ret = false;
         if (!PlayerPrefs.HasKey(HERO_APPEARANCE_KEY + index))
         {
-            return false; ;
+            return false;
         }
 
-        ret = Convert.ToBoolean(PlayerPrefs.GetInt(HERO_APPEARANCE_KEY + index));
-        return ret;
+        return Convert.ToBoolean(PlayerPrefs.GetInt(HERO_APPEARANCE_KEY + index));
     }
 
     public static void CheckAchievementForAppear(int index)
@@ -248,14 +246,12 @@ public static class CharacterManager
 
     public static bool IsMonsterAppearance(int index)
     {
-        bool ret = false;
         if (!PlayerPrefs.HasKey(MONSTER_APPEARANCE_KEY + index))
         {
-            return false; ;
+            return false;
         }
 
-        ret = Convert.ToBoolean(PlayerPrefs.GetInt(MONSTER_APPEARANCE_KEY + index));
-        return ret;
+        return Convert.ToBoolean(PlayerPrefs.GetInt(MONSTER_APPEARANCE_KEY + index));
     }
 
     public static void SetWeaponAppearance(int index)
@@ -265,14 +261,12 @@ public static class CharacterManager
 
     public static bool IsWeaponAppearance(int index)
     {
-        bool ret = false;
         if (!PlayerPrefs.HasKey(WEAPON_APPEARANCE_KEY + index))
         {
-            return false; ;
+            return false;
         }
 
-        ret = Convert.ToBoolean(PlayerPrefs.GetInt(WEAPON_APPEARANCE_KEY + index));
-        return ret;
+        return Convert.ToBoolean(PlayerPrefs.GetInt(WEAPON_APPEARANCE_KEY + index));
     }
 
     public static void SetArmorAppearance(int index)
@@ -282,14 +276,12 @@ public static class CharacterManager
 
     public static bool IsArmorAppearance(int index)
     {
-        bool ret = false;
         if (!PlayerPrefs.HasKey(ARMOR_APPEARANCE_KEY + index))
         {
-            return false; ;
+            return false;
         }
 
-        ret = Convert.ToBoolean(PlayerPrefs.GetInt(ARMOR_APPEARANCE_KEY + index));
-        return ret;
+        return Convert.ToBoolean(PlayerPrefs.GetInt(ARMOR_APPEARANCE_KEY + index));
     }
 
     public static void SetSkillAppearance(int index)
@@ -299,14 +291,12 @@ public static class CharacterManager
 
     public static bool IsSkillAppearance(int index)
     {
-        bool ret = false;
         if (!PlayerPrefs.HasKey(SKILL_APPEARANCE_KEY + index))
         {
-            return false; ;
+            return false;
         }
 
-        ret = Convert.ToBoolean(PlayerPrefs.GetInt(SKILL_APPEARANCE_KEY + index));
-        return ret;
+        return Convert.ToBoolean(PlayerPrefs.GetInt(SKILL_APPEARANCE_KEY + index));
     }
 
     public static string MakeSkillEffect(SkillInfo skillInfo)
