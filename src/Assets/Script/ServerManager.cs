@@ -913,25 +913,25 @@ public class ServerManager : Singleton<ServerManager> {
 		syncingAchieve = false;
 		for(int i=0;i<respAchieve.achieves.Count;i++) {
 			var achieve  = respAchieve.achieves[i];
-			string au = achieve.achieveId;
-			int ld = 0;
-			if(au.Contains("_")) {
-				ld = System.Convert.ToInt32(new string(au[au.Length-1], 1))-1;
-				au = au.Substring(0, au.Length-2);
+			string typeName = achieve.achieveId;
+			int step = 0;
+			if(typeName.Contains("_")) {
+				step = System.Convert.ToInt32(new string(typeName[typeName.Length-1], 1))-1;
+				typeName = typeName.Substring(0, typeName.Length-2);
 			}
-			EnumClass.AchievementType at = (EnumClass.AchievementType)Enum.Parse(typeof(EnumClass.AchievementType), au);
+			EnumClass.AchievementType achievementType = (EnumClass.AchievementType)Enum.Parse(typeof(EnumClass.AchievementType), typeName);
 			if(1 == achieve.status || 2 == achieve.status) {
-				if(false == Singleton<AchievementManger>.instance.IsStepComplete(at, ld)) {
-					Singleton<AchievementManger>.instance.SyncComplete(at, ld, achieve.status);
+				if(false == Singleton<AchievementManger>.instance.IsStepComplete(achievementType, step)) {
+					Singleton<AchievementManger>.instance.SyncComplete(achievementType, step, achieve.status);
 				}
 			}
 		}
-		for(int i=0;i<41;i++) {
-			EnumClass.AchievementType at = (EnumClass.AchievementType)i;
-			int ld = 0;
-			bool deep = false;
-			if(true == Singleton<AchievementManger>.instance.IsRewardable(at, out ld, out deep)) {
-				string achieveId = deep==true ? string.Format("{0}_{1}", at.ToString(), ld+1) : at.ToString();
+		for(int i=0;i<(int)EnumClass.AchievementType.max;i++) {
+			EnumClass.AchievementType achievementType = (EnumClass.AchievementType)i;
+			int step = 0;
+			bool isChallenge = false;
+			if(true == Singleton<AchievementManger>.instance.IsRewardable(achievementType, out step, out isChallenge)) {
+				string achieveId = isChallenge==true ? string.Format("{0}_{1}", achievementType.ToString(), step+1) : achievementType.ToString();
 				var item = respAchieve.achieves.Find(delegate(Server.Achieve obj) {
 					return obj.achieveId == achieveId;	
 				});
@@ -969,13 +969,13 @@ public class ServerManager : Singleton<ServerManager> {
 
 	public void onAchieveClaim(object data) {
 		string id = data.ToString();
-		int ld = 0;
+		int step = 0;
 		if(id.Contains("_")) {
-			ld = System.Convert.ToInt32(new string(id[id.Length-1], 1))-1;
+			step = System.Convert.ToInt32(new string(id[id.Length-1], 1))-1;
 			id = id.Substring(0, id.Length-2);
 		}
 		EnumClass.AchievementType type = (EnumClass.AchievementType)Enum.Parse(typeof(EnumClass.AchievementType), id);
-		Singleton<AchievementManger>.instance.CompleteRewarded(type, ld);
+		Singleton<AchievementManger>.instance.CompleteRewarded(type, step);
 		this.EndWaitingServer();
 	}
 	
