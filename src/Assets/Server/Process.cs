@@ -74,15 +74,15 @@ namespace Server
 				return;
 			}
 
-			var users = new List<ParseObject>();
-			users.Add(user.player);
+			var players = new List<ParseObject>();
+			players.Add(user.player);
 			foreach (Friend f in System.friends.list)
 			{
-				users.Add(f.friendee);
+				players.Add(f.friendee);
 			}
 
 			var query = new ParseQuery<Score>()
-				.WhereContainedIn("player", users)
+				.WhereContainedIn("player", players)
 					.WhereEqualTo("stage", stage).Include("player")
 				.OrderByDescending("scoreMax").Limit(6);
 			query.FindAsync().ContinueWith(t =>

@@ -173,8 +173,8 @@ namespace Server {
             }
 
             var player = System.inst.currentUser.player;
-            var sysScore = new ParseQuery<Score>().WhereEqualTo("player", player);
-            sysScore.FindAsync().ContinueWith(t => {
+            var scoreQuery = new ParseQuery<Score>().WhereEqualTo("player", player);
+            scoreQuery.FindAsync().ContinueWith(t => {
                 if(t.IsFaulted || t.IsCanceled) {
                     System.inst.broadcast(Event.errorProgressSync, new object[] { "Unknown" });
                     return;
@@ -182,8 +182,8 @@ namespace Server {
                     
                 System.inst.broadcast(Event.onScoreSync, new object[] { new Response.SyncScore(t.Result) });
             });
-            var sysChar = new ParseQuery<Character>().WhereEqualTo("owner", player);
-            sysChar.FindAsync().ContinueWith(t => {
+            var characterQuery = new ParseQuery<Character>().WhereEqualTo("owner", player);
+            characterQuery.FindAsync().ContinueWith(t => {
                 if(t.IsFaulted || t.IsCanceled) {
                     System.inst.broadcast(Event.errorProgressSync, new object[] { "Unknown" });
                     return;
@@ -295,9 +295,9 @@ namespace Server {
                 return;
             }
 
-            var player = System.inst.currentUser;
+            var user = System.inst.currentUser;
             ParseQuery<Mail> query = new ParseQuery<Mail>()
-                .WhereEqualTo("owner", player.player)
+                .WhereEqualTo("owner", user.player)
                 .WhereEqualTo("status", (int)MailStatus.Unclaimed)
                 .Include("sender");
 
@@ -319,9 +319,9 @@ namespace Server {
                 return;
             }
 
-            var player = System.inst.currentUser;
+            var user = System.inst.currentUser;
             ParseQuery<Reward> query = new ParseQuery<Reward>()
-                .WhereEqualTo("owner", player.player)
+                .WhereEqualTo("owner", user.player)
                 .WhereEqualTo("status", (int)MailStatus.Unclaimed)
                 .Include("sender");
 
@@ -407,8 +407,8 @@ namespace Server {
                 return;
             }
 
-            var player = System.inst.currentUser;
-            ParseQuery<Achieve> query = new ParseQuery<Achieve>().WhereEqualTo("player", player.player);
+            var user = System.inst.currentUser;
+            ParseQuery<Achieve> query = new ParseQuery<Achieve>().WhereEqualTo("player", user.player);
 
             query.FindAsync().ContinueWith(t => {
                 if(t.IsFaulted || t.IsCanceled) {
@@ -510,7 +510,7 @@ namespace Server {
                 return;
             }
 
-            var player = System.inst.currentUser;
+            var user = System.inst.currentUser;
 
             var query = new ParseQuery<DataCashItem>().WhereEqualTo("dataId", cashId);
             query.FirstAsync().ContinueWith(t => {
@@ -521,8 +521,8 @@ namespace Server {
 
                 var item = t.Result;
 
-                player.Increment("money", item.count);
-                player.SaveAsync().ContinueWith(t2 => {
+                user.Increment("money", item.count);
+                user.SaveAsync().ContinueWith(t2 => {
                     if(!t2.IsCompleted) {
                         System.inst.broadcast(Event.errorPurchase, new object[] { Error.Unknown });
                         return;
