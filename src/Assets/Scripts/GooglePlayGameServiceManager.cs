@@ -40,7 +40,7 @@ public class GooglePlayGameServiceManager : Singleton<GooglePlayGameServiceManag
     {
         if(Social.localUser.authenticated)
         {
-            (((PlayGamesPlatform)Social.Active)).SignOut ();
+            ((PlayGamesPlatform)Social.Active).SignOut();
             IsLogin = false;
         }
     }

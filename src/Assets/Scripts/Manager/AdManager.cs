@@ -78,8 +78,7 @@ public class AdManager : Singleton<AdManager>
     {
         Debug.Log(type);
         benefitType = type;
-        bool isAd = CheckAdType();
-        if (isAd == false)
+        if (CheckAdType() == false)
         {
             return;
         }
