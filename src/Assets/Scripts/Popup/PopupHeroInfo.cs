@@ -283,8 +283,7 @@ public class PopupHeroInfo : PopupNormal
     /// </summary>
     private void Awake()
     {
-        GameObject temp = GameObject.Find("CharacterCamera");
-        characterCamera_ = temp.GetComponent<Camera>();
+        characterCamera_ = GameObject.Find("CharacterCamera").GetComponent<Camera>();
         characterCamera_.enabled = true;
         characterCamera_.transform.position = cameraPosition_;
         characterCamera_.orthographicSize = cameraSize_;
@@ -393,8 +392,7 @@ public class PopupHeroInfo : PopupNormal
     {
         if (Singleton<ModeManager>.instance.CurrentMode == ModeManager.PlayMode.DesignTest && !isLobby_)
         {
-            StageInfoBundle temp = StageInfoSender.SP.GetStageInfoBundle();
-            List<StageHeroInfo> heroInfoList = temp.GetStageHeroInfoList();
+            List<StageHeroInfo> heroInfoList = StageInfoSender.SP.GetStageInfoBundle().GetStageHeroInfoList();
 
             for (int i = 0; i < heroInfoList.Count; i++)
             {
@@ -408,7 +406,7 @@ public class PopupHeroInfo : PopupNormal
                 item.Index = i;
                 item.UpdateNewIcon();
                 item.IsAppearance = heroInfoList[i].usable;
-                item.SelectAction = new Action<CharacterInfoItem, bool>(SelectItem);
+                item.SelectAction = SelectItem;
                 item.IconSprite = characterSrpties_[i];
                 item.SetSelected(false, false);
 
@@ -432,7 +430,7 @@ public class PopupHeroInfo : PopupNormal
             item.Index = i;
             item.UpdateNewIcon();
             item.IsAppearance = CharacterManager.IsHeroAppearance(i);
-            item.SelectAction = new Action<CharacterInfoItem, bool>(SelectItem);
+            item.SelectAction = SelectItem;
             item.IconSprite = characterSrpties_[i];
             item.SetSelected(false, false);
 
@@ -460,14 +458,14 @@ public class PopupHeroInfo : PopupNormal
 
         if(Singleton<ModeManager>.instance.CurrentMode == ModeManager.PlayMode.DesignTest && !isLobby_ && item.IsAppearance)
         {
-            StageHeroInfo temp = StageInfoSender.SP.GetStageInfoBundle().GetStageHeroInfoList()[selectItemIndex_];
-            if (temp.cAromorInfo != null)
+            StageHeroInfo hero = StageInfoSender.SP.GetStageInfoBundle().GetStageHeroInfoList()[selectItemIndex_];
+            if (hero.cAromorInfo != null)
             {
-                modelName = temp.cAromorInfo.keyword;
+                modelName = hero.cAromorInfo.keyword;
             }
-            if (temp.cWeaponInfo != null)
+            if (hero.cWeaponInfo != null)
             {
-                weaponName = temp.cWeaponInfo.keyword;
+                weaponName = hero.cWeaponInfo.keyword;
             }
         }
         else
@@ -494,8 +492,7 @@ public class PopupHeroInfo : PopupNormal
         WeaponSlot weaponSlot = model_.GetComponent<WeaponSlot>();
         if (weaponSlot != null)
         {
-            GameObject temp1 = Instantiate(Resources.Load<GameObject>(modelParent_ + weaponName));
-            weaponSlot.SetWeapon(temp1);
+            weaponSlot.SetWeapon(Instantiate(Resources.Load<GameObject>(modelParent_ + weaponName)));
         }
 
         if (!item.IsAppearance)
@@ -535,7 +532,7 @@ public class PopupHeroInfo : PopupNormal
             characterIcon_.color = Color.white;
         }
 
-        CharacterInfoSet temp = characterInfoSet_;
+        CharacterInfoSet info = characterInfoSet_;
         skillIcon_.enabled = false;
         weaponIcon_.enabled = false;
         armorIcon_.enabled = false;
@@ -563,17 +560,17 @@ public class PopupHeroInfo : PopupNormal
             return;
         }
 
-        if (!string.IsNullOrEmpty(temp.skillName))
+        if (!string.IsNullOrEmpty(info.skillName))
         {
             skillIcon_.enabled = true;
         }
 
-        if (!string.IsNullOrEmpty(temp.weaponName))
+        if (!string.IsNullOrEmpty(info.weaponName))
         {
             weaponIcon_.enabled = true;
         }
 
-        if (!string.IsNullOrEmpty(temp.armorName))
+        if (!string.IsNullOrEmpty(info.armorName))
         {
             armorIcon_.enabled = true;
         }
@@ -584,18 +581,18 @@ public class PopupHeroInfo : PopupNormal
     /// </summary>
     private void SetStatInfo(bool isAppearance)
     {
-        CharacterInfoSet temp = characterInfoSet_;
+        CharacterInfoSet info = characterInfoSet_;
 
         if(Singleton<ModeManager>.instance.CurrentMode == ModeManager.PlayMode.DesignTest && !isLobby_ && isAppearance)
         {
             StageHeroInfo hero = StageInfoSender.SP.GetStageInfoBundle().GetStageHeroInfoList()[selectItemIndex_];
 
-            name_.text = temp.charName;
+            name_.text = info.charName;
             bgGray_.enabled = false;
             bgYellow_.enabled = true;
             name_.color = nameAppearanceColor_;
             type_.text = string.Format("{0}.{1}", Singleton<DataManager>.instance.GetVaule("character_level"), hero.level);
-            pcStory_.text = temp.charStory;
+            pcStory_.text = info.charStory;
 
             int strValue = (int)hero.cHeroInfo.stetFactor.getStr(hero.level);
             strValue_.text = strValue.ToString();
@@ -626,10 +623,10 @@ public class PopupHeroInfo : PopupNormal
                 armorIcon_.sprite = hero.cAromorInfo.profileSprite;
             }
 
-            SetGauge(strGauge_, temp.stetFactorStr);
-            SetGauge(agiGauge_, temp.stetFactorDex);
-            SetGauge(intGauge_, temp.stetFactorInt);
-            SetGauge(enduGauge_, temp.stetFactorVit);
+            SetGauge(strGauge_, info.stetFactorStr);
+            SetGauge(agiGauge_, info.stetFactorDex);
+            SetGauge(intGauge_, info.stetFactorInt);
+            SetGauge(enduGauge_, info.stetFactorVit);
 
             return;
         }
@@ -638,27 +635,27 @@ public class PopupHeroInfo : PopupNormal
         {
             bgGray_.enabled = false;
             bgYellow_.enabled = true;
-            name_.text = temp.charName;
+            name_.text = info.charName;
             name_.color = nameAppearanceColor_;
-            type_.text = string.Format("{0}.{1}", Singleton<DataManager>.instance.GetVaule("character_level"), temp.level);
-            pcStory_.text = temp.charStory;
+            type_.text = string.Format("{0}.{1}", Singleton<DataManager>.instance.GetVaule("character_level"), info.level);
+            pcStory_.text = info.charStory;
 
-            strValue_.text = temp.stetStr.ToString();
+            strValue_.text = info.stetStr.ToString();
             strValue_.color = statAppearanceBlueColor_;
-            intValue_.text = temp.stetInt.ToString();
+            intValue_.text = info.stetInt.ToString();
             intValue_.color = statAppearanceBlueColor_;
-            agiValue_.text = temp.stetDex.ToString();
+            agiValue_.text = info.stetDex.ToString();
             agiValue_.color = statAppearanceBlueColor_;
-            enduValue_.text = temp.stetVit.ToString();
+            enduValue_.text = info.stetVit.ToString();
             enduValue_.color = statAppearanceBlueColor_;
 
-            skillIcon_.sprite = temp.skillSprite;
-            weaponIcon_.sprite = temp.weaponSprite;
-            armorIcon_.sprite = temp.armorSprite;
-            SetGauge(strGauge_, temp.stetFactorStr);
-            SetGauge(agiGauge_, temp.stetFactorDex);
-            SetGauge(intGauge_, temp.stetFactorInt);
-            SetGauge(enduGauge_, temp.stetFactorVit);
+            skillIcon_.sprite = info.skillSprite;
+            weaponIcon_.sprite = info.weaponSprite;
+            armorIcon_.sprite = info.armorSprite;
+            SetGauge(strGauge_, info.stetFactorStr);
+            SetGauge(agiGauge_, info.stetFactorDex);
+            SetGauge(intGauge_, info.stetFactorInt);
+            SetGauge(enduGauge_, info.stetFactorVit);
         }
         else
         {
