@@ -81,8 +81,7 @@ public class PopupMonsterInfo : PopupNormal {
 	private bool isLobby_ = true;
 
 	void Awake() {
-		var c = GameObject.Find("CharacterCamera");
-		characterCamera_				= c.GetComponent<Camera>();
+		characterCamera_				= GameObject.Find("CharacterCamera").GetComponent<Camera>();
 		characterCamera_.enabled		= true;
 		characterCamera_.transform.position		= cameraPosition_;
 		characterCamera_.orthographicSize		= cameraSize_;
@@ -144,7 +143,7 @@ public class PopupMonsterInfo : PopupNormal {
 				item.localScale = Vector3.one;
 				item.localPosition = Vector3.zero;
 
-				CharacterInfoItem itemScript = item.GetComponent<CharacterInfoItem>() as CharacterInfoItem;
+				CharacterInfoItem itemScript = item.GetComponent<CharacterInfoItem>();
 				itemScript.Index = indexMapping_[i];
 				itemScript.CharacterType = CharacterInfoItem.EnumCharacterType.monster;
 				itemScript.UpdateNewIcon();
@@ -173,7 +172,7 @@ public class PopupMonsterInfo : PopupNormal {
 				item.localScale = Vector3.one;
 				item.localPosition = Vector3.zero;
 
-				CharacterInfoItem itemScript = item.GetComponent<CharacterInfoItem>() as CharacterInfoItem;
+				CharacterInfoItem itemScript = item.GetComponent<CharacterInfoItem>();
 
 				itemScript.CharacterType = CharacterInfoItem.EnumCharacterType.monster;
 				itemScript.Index = monsterIndex;
@@ -329,7 +328,7 @@ public class PopupMonsterInfo : PopupNormal {
 				var parentSize = parentRectTransform.sizeDelta;
 
 				var yMinPosition	= parentSize.y - scrollRoot_.sizeDelta.y;
-				var yPosition		= parentSize.y / (float)(characterInfoItemList_.Count) * (selectIndex_);
+				var yPosition		= parentSize.y / characterInfoItemList_.Count * (selectIndex_);
 				if (yPosition > yMinPosition)
 					yPosition = yMinPosition;
 				parentRectTransform.anchoredPosition	= new Vector2(0, yPosition);
