@@ -150,11 +150,11 @@ public class PopupSetting : PopupNormal
     {
         for (int i = 0; i < 15; i++)
         {
-            Transform temp = Instantiate(contentLanguageItem_).transform;
-            temp.SetParent(contentLanguageParent_);
-            temp.localScale = Vector3.one;
-            temp.localPosition = Vector3.zero;
-            SettingLanguageItem settingLanguageItem = temp.GetComponent<SettingLanguageItem>();
+            Transform contentItem = Instantiate(contentLanguageItem_).transform;
+            contentItem.SetParent(contentLanguageParent_);
+            contentItem.localScale = Vector3.one;
+            contentItem.localPosition = Vector3.zero;
+            SettingLanguageItem settingLanguageItem = contentItem.GetComponent<SettingLanguageItem>();
             settingLanguageItem.Language = languageSpriteList_[i];
             settingLanguageItem.LanguageType = (EnumClass.EnumLanguage)i;
             settingLanguageItem.ToggleOnAction = LanguageButton;
@@ -174,11 +174,11 @@ public class PopupSetting : PopupNormal
     {
         for (int i = 0; i <= 1; i++)
         {
-            Transform temp = Instantiate(contentSettingItem_).transform;
-            temp.SetParent(contentInformationParent_);
-            temp.localScale = Vector3.one;
-            temp.localPosition = Vector3.zero;
-            SettingItem settingItem = temp.GetComponent<SettingItem>();
+            Transform contentItem = Instantiate(contentSettingItem_).transform;
+            contentItem.SetParent(contentInformationParent_);
+            contentItem.localScale = Vector3.one;
+            contentItem.localPosition = Vector3.zero;
+            SettingItem settingItem = contentItem.GetComponent<SettingItem>();
             settingItem.ButtonText = Singleton<DataManager>.instance.GetVaule("look_at");
             settingItem.SettingItemType = (EnumClass.EnumSettingItemType)i;
             switch ((EnumClass.EnumSettingItemType)i)
@@ -206,11 +206,11 @@ public class PopupSetting : PopupNormal
                 return;
             }
 
-            Transform temp = Instantiate(contentSettingItem_).transform;
-            temp.SetParent(contentReplayParent_);
-            temp.localScale = Vector3.one;
-            temp.localPosition = Vector3.zero;
-            SettingItem settingItem = temp.GetComponent<SettingItem>();
+            Transform contentItem = Instantiate(contentSettingItem_).transform;
+            contentItem.SetParent(contentReplayParent_);
+            contentItem.localScale = Vector3.one;
+            contentItem.localPosition = Vector3.zero;
+            SettingItem settingItem = contentItem.GetComponent<SettingItem>();
             settingItem.ButtonText = Singleton<DataManager>.instance.GetVaule("look_at");
             settingItem.SettingItemType = (EnumClass.EnumSettingItemType)i;
             switch ((EnumClass.EnumSettingItemType)i)
@@ -383,9 +383,9 @@ public class PopupSetting : PopupNormal
 
     public void TouchSFXButton()
     {
-        bool flag = false;
-        Singleton<GameManager>.instance.IsSFX = flag = !Singleton<GameManager>.instance.IsSFX;
-        if (!flag)
+        bool isSFX = false;
+        Singleton<GameManager>.instance.IsSFX = isSFX = !Singleton<GameManager>.instance.IsSFX;
+        if (!isSFX)
         {
             Singleton<SoundManager>.instance.StopSound();
         }
@@ -393,7 +393,7 @@ public class PopupSetting : PopupNormal
         Singleton<SoundManager>.instance.PlaySound(EnumClass.EffectSound.ui_button, 1.0f, EnumClass.SoundChannel.System);
     }
 
-        void SetSFXImage()
+    void SetSFXImage()
     {
         if (Singleton<GameManager>.instance.IsSFX)
         {
