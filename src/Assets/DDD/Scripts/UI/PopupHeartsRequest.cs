@@ -271,10 +271,10 @@ public class PopupHeartsRequest : PopupNormal
 
         tabButtonController_.SelectTabButton(0);
 
-        LocalizeText[] blackGO = fbGameObject_.GetComponentsInChildren<LocalizeText>();
-        for (int i = 0; i < blackGO.Length; i++)
+        LocalizeText[] localizeTexts = fbGameObject_.GetComponentsInChildren<LocalizeText>();
+        for (int i = 0; i < localizeTexts.Length; i++)
         {
-            blackGO[i].ReserOutlineMaterial();
+            localizeTexts[i].ReserOutlineMaterial();
         }
 
         Singleton<SoundManager>.instance.PlaySound(EnumClass.EffectSound.ui_button, 1, EnumClass.SoundChannel.System);
@@ -291,10 +291,10 @@ public class PopupHeartsRequest : PopupNormal
 
         tabButtonController_.SelectTabButton(1);
 
-        LocalizeText[] whiteGO = dddGameObject_.GetComponentsInChildren<LocalizeText>();
-        for (int i = 0; i < whiteGO.Length; i++)
+        LocalizeText[] localizeTexts = dddGameObject_.GetComponentsInChildren<LocalizeText>();
+        for (int i = 0; i < localizeTexts.Length; i++)
         {
-            whiteGO[i].ReserOutlineMaterial();
+            localizeTexts[i].ReserOutlineMaterial();
         }
 
         Singleton<SoundManager>.instance.PlaySound(EnumClass.EffectSound.ui_button, 1, EnumClass.SoundChannel.System);
@@ -411,9 +411,9 @@ public class PopupHeartsRequest : PopupNormal
 
             if (!Singleton<AchievementManger>.instance.IsStepComplete(EnumClass.AchievementType.askHeart))
             {
-                int tempCount = 0;
-                bool tempIsTest = false;
-                if (!Singleton<AchievementManger>.instance.IsRewardable(EnumClass.AchievementType.askHeart, out tempCount, out tempIsTest))
+                int step = 0;
+                bool isChallenge = false;
+                if (!Singleton<AchievementManger>.instance.IsRewardable(EnumClass.AchievementType.askHeart, out step, out isChallenge))
                 {
                     Singleton<AchievementManger>.instance.AddCountAndSaveData(EnumClass.AchievementType.askHeart);
                 }
