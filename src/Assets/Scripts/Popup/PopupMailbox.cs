@@ -381,40 +381,40 @@ public class PopupMailbox : PopupNormal
         int offset = 0;
         while (totalMail > 0)
         {
-            int empty = 0;
+            int groupCount = 0;
             if (totalMail < 5)
             {
-                empty = totalMail;
+                groupCount = totalMail;
                 totalMail = 0;
             }
             else
             {
-                empty = 5;
-                totalMail -= empty;
+                groupCount = 5;
+                totalMail -= groupCount;
             }
 
-            AddItemHeart(request.GetRange(offset, empty), MailType.HeartRequest);
-            offset += empty;
+            AddItemHeart(request.GetRange(offset, groupCount), MailType.HeartRequest);
+            offset += groupCount;
         }
 
         totalMail = send.Count;
         offset = 0;
         while (totalMail > 0)
         {
-            int empty = 0;
+            int groupCount = 0;
             if (totalMail < 5)
             {
-                empty = totalMail;
+                groupCount = totalMail;
                 totalMail = 0;
             }
             else
             {
-                empty = 5;
-                totalMail -= empty;
+                groupCount = 5;
+                totalMail -= groupCount;
             }
 
-            AddItemHeart(send.GetRange(offset, empty), MailType.HeartRequest);
-            offset += empty;
+            AddItemHeart(send.GetRange(offset, groupCount), MailType.HeartRequest);
+            offset += groupCount;
         }
 
         // 하트 팝업 열 때 다시 업데이트
