@@ -95,8 +95,8 @@ public class UIManager : Singleton<UIManager> {
         updateNewIcon_ += updateNewIcon;
     }
 
-    public void RemoveUpdateNewIcon(Action updateDisplay) {
-        updateNewIcon_ -= updateDisplay;
+    public void RemoveUpdateNewIcon(Action updateNewIcon) {
+        updateNewIcon_ -= updateNewIcon;
     }
 
     public void UpdateNewIcon() {
