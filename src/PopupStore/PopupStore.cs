@@ -173,18 +173,18 @@ public class PopupStore : PopupNormal
 	{
 		for (int i = 0; i < 4; ++i)
 		{
-			var trHeart = Instantiate(contentItemItem_).transform;
-			trHeart.SetParent(contentItemParent_);
-			trHeart.localScale = Vector3.one;
-			trHeart.localPosition = Vector3.zero;
-			var item = trHeart.GetComponent<StoreItemItem>();
+			var trItem = Instantiate(contentItemItem_).transform;
+			trItem.SetParent(contentItemParent_);
+			trItem.localScale = Vector3.one;
+			trItem.localPosition = Vector3.zero;
+			var item = trItem.GetComponent<StoreItemItem>();
 			switch ((EnumClass.EnumStoreItemList)i)
 			{
 				case EnumClass.EnumStoreItemList.heartAdd:
 					int heartCountUp = (int)(GameManager.instance.HEART_COUNT_MAX - GameManager.instance.HeartCount);
 					if (heartCountUp < 1)
 					{
-						Destroy(trHeart.gameObject);
+						Destroy(trItem.gameObject);
 						continue;
 					}
                     item.Title = DataManager.instance.GetVaule("heart_charging");
@@ -254,9 +254,9 @@ public class PopupStore : PopupNormal
 					package.Price = GetPriceOfItem(EnumClass.PurchaseItemRequest.item_starter_pkg);
 					break;
 				case EnumClass.EnumStorePackage.package03:
-					DataShopItem function = GetItem(EnumClass.PurchaseItemRequest.item_halloffame_pkg);
+					DataShopItem hallOfFameItem = GetItem(EnumClass.PurchaseItemRequest.item_halloffame_pkg);
 					package.Title = DataManager.instance.GetVaule("name_shop_item_0006");
-					package.Message = string.Format(DataManager.instance.GetVaule("desc_shop_item_0008"), DataManager.instance.GetVaule("name_shop_item_0005"), 96, DataManager.instance.GetVaule("name_shop_item_0004"), function.countRevive, DataManager.instance.GetVaule("name_shop_item_0003"), function.countTime)
+					package.Message = string.Format(DataManager.instance.GetVaule("desc_shop_item_0008"), DataManager.instance.GetVaule("name_shop_item_0005"), 96, DataManager.instance.GetVaule("name_shop_item_0004"), hallOfFameItem.countRevive, DataManager.instance.GetVaule("name_shop_item_0003"), hallOfFameItem.countTime)
 					+ "\n" + DataManager.instance.GetVaule("desc_shop_item_0009");
 					package.Price = GetPriceOfItem(EnumClass.PurchaseItemRequest.item_halloffame_pkg);
 					break;
