@@ -165,13 +165,11 @@ public class CutSceneManager : Singleton<CutSceneManager>
 
     public static bool IsCutScenePlayed(EnumClass.EnumCutScene cutScene)
     {
-        bool ret = false;
         if (!PlayerPrefs.HasKey(CUTSCENE_PLAYED_KEY + (int)cutScene))
         {
             return false;
         }
 
-        ret = Convert.ToBoolean(PlayerPrefs.GetInt(CUTSCENE_PLAYED_KEY + (int)cutScene));
-        return ret;
+        return Convert.ToBoolean(PlayerPrefs.GetInt(CUTSCENE_PLAYED_KEY + (int)cutScene));
     }
 }
