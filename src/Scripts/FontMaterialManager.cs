@@ -7,27 +7,27 @@ public static class FontMaterialManager
 
     public static bool ExistMaterial(TMPro.TMP_FontAsset font, Color color)
     {
-        string strTemp = color.r.ToString("0.0000") + color.g.ToString("0.0000") + color.b.ToString("0.0000") + color.a.ToString("0.0000");
-        string strKey = font.name + strTemp;
+        string colorKey = color.r.ToString("0.0000") + color.g.ToString("0.0000") + color.b.ToString("0.0000") + color.a.ToString("0.0000");
+        string strKey = font.name + colorKey;
         return colorMaterialList.ContainsKey(strKey);
     }
 
     public static Material GetColorMaterial(TMPro.TMP_FontAsset font, Color color)
     {
-        string strTemp = color.r.ToString("0.0000") + color.g.ToString("0.0000") + color.b.ToString("0.0000") + color.a.ToString("0.0000");
-        string strKey = font.name + strTemp;
-        Material tempMat = null;
+        string colorKey = color.r.ToString("0.0000") + color.g.ToString("0.0000") + color.b.ToString("0.0000") + color.a.ToString("0.0000");
+        string strKey = font.name + colorKey;
+        Material material = null;
         if (ExistMaterial(font, color))
         {
-            tempMat = colorMaterialList[strKey];
+            material = colorMaterialList[strKey];
         }
         else
         {
-            tempMat = new Material(font.material);
-            tempMat.SetColor("_UnderlayColor", color);
-            colorMaterialList.Add(strKey, tempMat);
+            material = new Material(font.material);
+            material.SetColor("_UnderlayColor", color);
+            colorMaterialList.Add(strKey, material);
         }
 
-        return tempMat;
+        return material;
     }
 }
