@@ -148,7 +148,7 @@ public class PopupSetting : PopupNormal
 
     public void AddItemLanguage()
     {
-        for (int i = 0; i < 15; i++)
+        for (int i = 0; i < (int)EnumClass.EnumLanguage.max; i++)
         {
             Transform contentItem = Instantiate(contentLanguageItem_).transform;
             contentItem.SetParent(contentLanguageParent_);
@@ -172,7 +172,7 @@ public class PopupSetting : PopupNormal
 
     public void AddItemInformation()
     {
-        for (int i = 0; i <= 1; i++)
+        for (int i = 0; i <= (int)EnumClass.EnumSettingItemType.staffRoll; i++)
         {
             Transform contentItem = Instantiate(contentSettingItem_).transform;
             contentItem.SetParent(contentInformationParent_);
@@ -199,7 +199,7 @@ public class PopupSetting : PopupNormal
         string chapterStart = Singleton<DataManager>.instance.GetVaule("setting_info5");
         string chapterEnd = Singleton<DataManager>.instance.GetVaule("setting_info7");
         // イベントムービーフラグ
-        for (int i = 2; i < 23; i++)
+        for (int i = (int)EnumClass.EnumSettingItemType.openingReplay; i < (int)EnumClass.EnumSettingItemType.max; i++)
         {
             if (CutSceneManager.IsCutScenePlayed((EnumClass.EnumCutScene)(i - 2)) == false)
             {

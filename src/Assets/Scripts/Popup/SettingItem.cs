@@ -35,7 +35,7 @@ public class SettingItem : MonoBehaviour
         else
         {
             // openingReplay(2) ~ endingReplay(22) → opening(0) ~ ending(21)
-            CutSceneManager.ShowCutScene((EnumClass.EnumCutScene)((int)SettingItemType - 2), null);
+            CutSceneManager.ShowCutScene((EnumClass.EnumCutScene)((int)SettingItemType - (int)EnumClass.EnumSettingItemType.openingReplay), null);
         }
     }
 }
