@@ -171,7 +171,7 @@ public class PopupStore : PopupNormal
 	#region Heart Display
 	public void AddItem()
 	{
-		for (int i = 0; i < 4; ++i)
+		for (int i = 0; i < (int)EnumClass.EnumStoreItemList.max; ++i)
 		{
 			var trItem = Instantiate(contentItemItem_).transform;
 			trItem.SetParent(contentItemParent_);
@@ -238,7 +238,7 @@ public class PopupStore : PopupNormal
 	{
 		itemPackageList.Clear();
 
-		for (int i = 0; i < 4; ++i)
+		for (int i = 0; i < (int)EnumClass.EnumStorePackage.max; ++i)
 		{
 			var trPackage = Instantiate(contentPackageItem_).transform;
 			trPackage.SetParent(contentPackageParent_);
