@@ -718,7 +718,7 @@ public class Effector : MonoBehaviour
         {
             foreach (EffectTimer et in effectTimerList)
             {
-                if (et.cancelable && (int)et.effectType < 16)
+                if (et.cancelable && et.effectType < EffectTimer.EffectType.CancelBuff)
                 {
                     et.TimeOver();
                 }
@@ -728,7 +728,7 @@ public class Effector : MonoBehaviour
         {
             foreach (EffectTimer et in effectTimerList)
             {
-                if (et.cancelable && 18 < (int)et.effectType)
+                if (et.cancelable && EffectTimer.EffectType.CancelDebuff < et.effectType)
                 {
                     et.TimeOver();
                 }
