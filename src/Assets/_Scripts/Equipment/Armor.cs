@@ -29,10 +29,10 @@ public class Armor : Equipment
             {
                 spirit.Summon();
 
-                if (effect.targetParticle != 0)
+                if (effect.targetParticle != Particle.ParticleType.None)
                     Singleton<ParticleManager>.instance.ShowParticle(owner, effect.targetParticle, 0f, 0f);
 
-                if (effect.targetEffectSound != 0)
+                if (effect.targetEffectSound != EnumClass.EffectSound.None)
                     Singleton<SoundManager>.instance.PlaySound(effect.targetEffectSound, 1f, EnumClass.SoundChannel.Nomal);
             }
         }

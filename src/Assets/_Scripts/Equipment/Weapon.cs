@@ -57,10 +57,10 @@ public class Weapon : Equipment
                 target.cEffector.ActivateEquipEffect(effect);
             }
             
-            if (effect.targetParticle != 0)
+            if (effect.targetParticle != Particle.ParticleType.None)
                 Singleton<ParticleManager>.instance.ShowParticle(target, effect.targetParticle, 0f, 0f);
 
-            if (effect.targetEffectSound != 0)
+            if (effect.targetEffectSound != EnumClass.EffectSound.None)
                 Singleton<SoundManager>.instance.PlaySound(effect.targetEffectSound, 1f, EnumClass.SoundChannel.Nomal);
         }
     }

@@ -203,11 +203,11 @@ public class Projectile : MonoBehaviour
                     hit = GameCharacter.HitType.Hit;
                 }
 
-                if (explosionParticle != 0)
+                if (explosionParticle != Particle.ParticleType.None)
                 {
                     Singleton<ParticleManager>.instance.ShowParticle(enemy, explosionParticle, 0f, 0f);
                 }
-                if (explosionSound != 0)
+                if (explosionSound != EnumClass.EffectSound.None)
                 {
                     Singleton<SoundManager>.instance.PlaySound(explosionSound, 1f, EnumClass.SoundChannel.Nomal);
                 }
