@@ -215,13 +215,11 @@ public class Projectile : MonoBehaviour
 
             if (!throughable)
             {
+                if (hit != GameCharacter.HitType.Avoid)
                 {
-                    if (hit != GameCharacter.HitType.Avoid)
-                    {
-                        effective = false;
-                        if (!stopReserved)
-                            StartCoroutine(StopMoving());
-                    }
+                    effective = false;
+                    if (!stopReserved)
+                        StartCoroutine(StopMoving());
                 }
             }
         }
