@@ -22,10 +22,10 @@ public class GameScorePanel : MonoBehaviour {
 
     void Start()
     {
-        StartCoroutine(test());
+        StartCoroutine(DelayStartUpdateScore());
     }
     
-    IEnumerator test()
+    IEnumerator DelayStartUpdateScore()
     {
         yield return new WaitForSeconds(1.0f);
 
