@@ -78,8 +78,8 @@ public class GameScorePanel : MonoBehaviour {
     }
     public void RefreshStarPosition()
     {
-        float x = ((Graphic)scoreGage).rectTransform.localPosition.x;
-        float W = ((Graphic)scoreGage).rectTransform.sizeDelta.x;
+        float x = scoreGage.rectTransform.localPosition.x;
+        float W = scoreGage.rectTransform.sizeDelta.x;
         RectTransform r = starOff1.transform as RectTransform;
         r.anchoredPosition = new Vector2(x + W * firstScore / MaxScore, r.anchoredPosition.y);
         r = starOff2.transform as RectTransform;
