@@ -171,7 +171,7 @@ public class MonsterStatePanelGroup : MonoBehaviour
 
         for( int i =0; i < monsterStatePanelList.Count; ++i)
         {
-            MonsterStatePanel panel = monsterStatePanelList[i] as MonsterStatePanel;
+            MonsterStatePanel panel = monsterStatePanelList[i];
             
             if( panel.GetMonsterCount () == 0 )
             {
@@ -190,7 +190,7 @@ public class MonsterStatePanelGroup : MonoBehaviour
 
         for (int i = 0; i < monsterStatePanelList.Count; ++i)
         {
-            MonsterStatePanel panel = monsterStatePanelList[i] as MonsterStatePanel;
+            MonsterStatePanel panel = monsterStatePanelList[i];
             hp += panel.GetRemainMonstersHp();
         }
         return hp;
