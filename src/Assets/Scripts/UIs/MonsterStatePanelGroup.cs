@@ -35,9 +35,9 @@ public class MonsterStatePanelGroup : MonoBehaviour
 
     public void SetAllSelectable(bool usable)
     {
-        foreach (var info in monsterStatePanelList)
+        foreach (var panel in monsterStatePanelList)
         {
-            info.SetSelectable(usable);
+            panel.SetSelectable(usable);
         }
     }
 
@@ -48,9 +48,9 @@ public class MonsterStatePanelGroup : MonoBehaviour
 
     public void RefreshAllItemColor()
     {
-        foreach (var info in monsterStatePanelList)
+        foreach (var panel in monsterStatePanelList)
         {
-            info.RefreshItemColor();
+            panel.RefreshItemColor();
         }
     }
 
@@ -93,10 +93,10 @@ public class MonsterStatePanelGroup : MonoBehaviour
 
     public void MobilizeAllMonsterList()
     {
-        foreach(var list in monsterStatePanelList)
+        foreach(var panel in monsterStatePanelList)
         {
-            list.UnSelect();
-            list.MobilizeAllMonster();
+            panel.UnSelect();
+            panel.MobilizeAllMonster();
         }
     }
 
