@@ -292,12 +292,10 @@ public class MonsterStatePanel : MonoBehaviour, IDragHandler, IPointerUpHandler,
             return;
         }
 
-        int line = lineIndex;
-
         GameMonster monster = monsterList[0];
         monster.Initialize();
         monster.gameObject.SetActive(true);
-        monster.cLineIndex = line;
+        monster.cLineIndex = lineIndex;
 
         monsterList.RemoveAt(0);
         countText.text = string.Format("x{0}", monsterList.Count);
