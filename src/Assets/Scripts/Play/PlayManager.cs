@@ -551,9 +551,7 @@ public class PlayManager : MonoBehaviour {
         bool returnVal = false;
 
         for (int i = 0; i < projectiles.childCount; i++) {
-            GameObject temp = projectiles.GetChild(i).gameObject;
-            bool activity = temp.activeInHierarchy;
-            if (activity) {
+            if (projectiles.GetChild(i).gameObject.activeInHierarchy) {
                 returnVal = true;
                 break;
             }
