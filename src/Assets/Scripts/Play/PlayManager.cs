@@ -619,15 +619,15 @@ public class PlayManager : MonoBehaviour {
 	}
 
 	void SetAllCharactersMoveableInList(List<GameCharacter> list, bool moveable, bool finished = false) {
-		foreach (GameCharacter monster in list) {
-			monster.SetMoveable(moveable);
+		foreach (GameCharacter character in list) {
+			character.SetMoveable(moveable);
 			if (finished) {
-                monster.SetAnimationInteager(0);
-                if (monster.cModel.cEgoType == Character.EgoType.Hero) {
-                    monster.PlayAnimation("Win");
-                    monster.ChangeFace(FaceSlot.FaceType.Clear, true);
+                character.SetAnimationInteager(0);
+                if (character.cModel.cEgoType == Character.EgoType.Hero) {
+                    character.PlayAnimation("Win");
+                    character.ChangeFace(FaceSlot.FaceType.Clear, true);
                 } else {
-                    monster.PlayAnimation("Idle");
+                    character.PlayAnimation("Idle");
                 }
 			}
 		}
@@ -643,8 +643,8 @@ public class PlayManager : MonoBehaviour {
 	}
 
 	void SetAllCharactersAnimatorSpeedInList(List<GameCharacter> list, float speed) {
-		foreach (GameCharacter monster in list) {
-			monster.SetAnimationSpeed(speed);
+		foreach (GameCharacter character in list) {
+			character.SetAnimationSpeed(speed);
 		}
 	}
 
