@@ -783,14 +783,14 @@ public class PlayManager : MonoBehaviour {
 
 
     GameCharacter GetSideEndOfList(List<GameCharacter> list, SideOpt opt) {
-        GameCharacter newMonster = null;
+        GameCharacter sideEnd = null;
 
         if (list == null) {
-            return newMonster;
+            return sideEnd;
         }
 
         if (list.Count == 0) {
-            return newMonster;
+            return sideEnd;
         }
         
         foreach (GameCharacter character in list) {
@@ -802,20 +802,20 @@ public class PlayManager : MonoBehaviour {
                 continue;
             }
 
-            if (newMonster == null) {
-                newMonster = character;
+            if (sideEnd == null) {
+                sideEnd = character;
             } else if (opt == SideOpt.left) {
-                if (character.transform.position.x < newMonster.transform.position.x) {
-                    newMonster = character;
+                if (character.transform.position.x < sideEnd.transform.position.x) {
+                    sideEnd = character;
                 }
             } else if (opt == SideOpt.right) {
-                if (character.transform.position.x > newMonster.transform.position.x) {
-                    newMonster = character;
+                if (character.transform.position.x > sideEnd.transform.position.x) {
+                    sideEnd = character;
                 }
             }
         }
 
-        return newMonster;
+        return sideEnd;
     }
 
 
