@@ -72,27 +72,27 @@ public class Character
 
 		float realRate = rate * 0.01f;
 
-		stet.SetValue(Stet.StetType.Vit			, (float)(stetFactor.getVit(level) * realRate));
-		stet.SetValue(Stet.StetType.Str			, (float)(stetFactor.getStr(level) * realRate));
-		stet.SetValue(Stet.StetType.Dex			, (float)(stetFactor.getDex(level) * realRate));
-		stet.SetValue(Stet.StetType.Int			, (float)(stetFactor.getInt(level) * realRate));
-		stet.SetValue(Stet.StetType.MaxHP		, (float)(stetFactor.getMaxHP(level) * realRate));
-		stet.SetValue(Stet.StetType.HPRegen		, (float)(stetFactor.getHPRegen(level) * realRate));
-		stet.SetValue(Stet.StetType.PhysAtk		, (float)(stetFactor.getPhysAtk(level) * realRate));
-		stet.SetValue(Stet.StetType.PhysDef		, (float)(stetFactor.getPhysDef(level) * realRate));
-		stet.SetValue(Stet.StetType.MagAtk		, (float)(stetFactor.getMagAtk(level) * realRate));
-		stet.SetValue(Stet.StetType.MagDef		, (float)(stetFactor.getMagDef(level) * realRate));
-		stet.SetValue(Stet.StetType.PhysMiss	, (float)(stetFactor.getPhysMiss(level) * realRate));
-		stet.SetValue(Stet.StetType.PhysCrt		, (float)(stetFactor.getPhysCrt(level) * realRate));
-		stet.SetValue(Stet.StetType.PhysHitRate	, (float)(stetFactor.getPhysHitRate(level) * realRate));
-		stet.SetValue(Stet.StetType.MagMiss		, (float)(stetFactor.getMagMiss(level) * realRate));
-		stet.SetValue(Stet.StetType.MagCrt		, (float)(stetFactor.getMagCrt(level) * realRate));
-		stet.SetValue(Stet.StetType.MagHitRate	, (float)(stetFactor.getMagHitRate(level) * realRate));
+		stet.SetValue(Stet.StetType.Vit			, stetFactor.getVit(level) * realRate);
+		stet.SetValue(Stet.StetType.Str			, stetFactor.getStr(level) * realRate);
+		stet.SetValue(Stet.StetType.Dex			, stetFactor.getDex(level) * realRate);
+		stet.SetValue(Stet.StetType.Int			, stetFactor.getInt(level) * realRate);
+		stet.SetValue(Stet.StetType.MaxHP		, stetFactor.getMaxHP(level) * realRate);
+		stet.SetValue(Stet.StetType.HPRegen		, stetFactor.getHPRegen(level) * realRate);
+		stet.SetValue(Stet.StetType.PhysAtk		, stetFactor.getPhysAtk(level) * realRate);
+		stet.SetValue(Stet.StetType.PhysDef		, stetFactor.getPhysDef(level) * realRate);
+		stet.SetValue(Stet.StetType.MagAtk		, stetFactor.getMagAtk(level) * realRate);
+		stet.SetValue(Stet.StetType.MagDef		, stetFactor.getMagDef(level) * realRate);
+		stet.SetValue(Stet.StetType.PhysMiss	, stetFactor.getPhysMiss(level) * realRate);
+		stet.SetValue(Stet.StetType.PhysCrt		, stetFactor.getPhysCrt(level) * realRate);
+		stet.SetValue(Stet.StetType.PhysHitRate	, stetFactor.getPhysHitRate(level) * realRate);
+		stet.SetValue(Stet.StetType.MagMiss		, stetFactor.getMagMiss(level) * realRate);
+		stet.SetValue(Stet.StetType.MagCrt		, stetFactor.getMagCrt(level) * realRate);
+		stet.SetValue(Stet.StetType.MagHitRate	, stetFactor.getMagHitRate(level) * realRate);
 
-		stet.SetValue(Stet.StetType.Endure		, (float)(0.0f));
-		stet.SetValue(Stet.StetType.Block		, (float)(0.0f));
-		stet.SetValue(Stet.StetType.PhysPen		, (float)(0.0f));
-		stet.SetValue(Stet.StetType.MagPen		, (float)(0.0f));
+		stet.SetValue(Stet.StetType.Endure		, 0.0f);
+		stet.SetValue(Stet.StetType.Block		, 0.0f);
+		stet.SetValue(Stet.StetType.PhysPen		, 0.0f);
+		stet.SetValue(Stet.StetType.MagPen		, 0.0f);
 	}
 
 	public void MakeStetFromOrigin(Character origin, float rate) {
