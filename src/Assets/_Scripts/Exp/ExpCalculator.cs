@@ -72,13 +72,13 @@ public static class ExpCalculator
 
 	// 직업 통일
 	public static double GetMaxExpForNextLevel(int level) {
-		double tmpMaxEXP = levelStartExp;
+		double maxExp = levelStartExp;
 		// 1부터 시작.
 		for (int i=1; i<level; i++) {
-			tmpMaxEXP *= levelExpRate;
+			maxExp *= levelExpRate;
 		}
 
-		return tmpMaxEXP;
+		return maxExp;
 	}
 	
 }
