@@ -48,9 +48,7 @@ public class DropItemSpawner : MonoBehaviour
 
 	public static int GetDropItemTotalCount()
 	{
-		int dropItemTotalCount = dropItemCount[0] + dropItemCount[1] + dropItemCount[2] + dropItemCount[3] + dropItemCount[4]; 
-
-		return dropItemTotalCount;
+		return dropItemCount[0] + dropItemCount[1] + dropItemCount[2] + dropItemCount[3] + dropItemCount[4];
 	}
 
 	// 아이템 감소
