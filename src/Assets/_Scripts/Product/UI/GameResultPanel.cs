@@ -349,11 +349,11 @@ public class GameResultPanel : MonoBehaviour
     private static int heroExpUpCount = 0;
     private void RefreshHeroImages()
     {
-        List<GameCharacter> heroList = PlayManager.SP.GetLiveHeroList(true);
-        List<GameCharacter> deadList = PlayManager.SP.GetLiveHeroList(false);
+        List<GameCharacter> deadList = PlayManager.SP.GetLiveHeroList(true);
+        List<GameCharacter> liveList = PlayManager.SP.GetLiveHeroList(false);
         List<GameCharacter> allList = new List<GameCharacter>();
-        allList.AddRange(heroList);
         allList.AddRange(deadList);
+        allList.AddRange(liveList);
 
         // 현재 살아있는 영웅 실제 이미지만 그레이스케일아웃
         for (int i = 0; i < allList.Count; ++i)
@@ -364,7 +364,7 @@ public class GameResultPanel : MonoBehaviour
 
             int tempIndex = heroIndexHash[(int)heroClass];
 
-            if (heroList.Contains(allList[i]))
+            if (deadList.Contains(allList[i]))
                 heroFaceImageList[tempIndex].material.SetFloat("_GrayscaleAmount", 1f);
             else
                 heroFaceImageList[tempIndex].material.SetFloat("_GrayscaleAmount", 0f);
@@ -453,11 +453,11 @@ public class GameResultPanel : MonoBehaviour
 
     private void StartBubbleExp()
     {
-        List<GameCharacter> heroList = PlayManager.SP.GetLiveHeroList(true);
-        List<GameCharacter> deadList = PlayManager.SP.GetLiveHeroList(false);
+        List<GameCharacter> deadList = PlayManager.SP.GetLiveHeroList(true);
+        List<GameCharacter> liveList = PlayManager.SP.GetLiveHeroList(false);
         List<GameCharacter> allList = new List<GameCharacter>();
-        allList.AddRange(heroList);
         allList.AddRange(deadList);
+        allList.AddRange(liveList);
 
         liveHeroCount = allList.Count;
         heroExpUpCount = 0;
