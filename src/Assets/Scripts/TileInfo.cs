@@ -23,9 +23,9 @@ public class TileInfo
 		prefab = tileInfo.prefab;
 
 		tileEffectList = new List<TileEffect>();
-		foreach( TileEffect se in tileInfo.tileEffectList )
+		foreach( TileEffect te in tileInfo.tileEffectList )
 		{
-			tileEffectList.Add( new TileEffect(se) );
+			tileEffectList.Add( new TileEffect(te) );
 		}
 		
 	}
