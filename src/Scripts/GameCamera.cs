@@ -31,7 +31,7 @@ public class GameCamera : MonoBehaviour
     {
         SP = this;
         
-        mainCamera.orthographicSize = 30f * (float)(Screen.height / ((float)Screen.width / 16f)) / 9f;
+        mainCamera.orthographicSize = 30f * (Screen.height / ((float)Screen.width / 16f)) / 9f;
         originSize = mainCamera.orthographicSize;
         originPosition = mainCamera.transform.localPosition;
 	}
