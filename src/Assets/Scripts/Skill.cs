@@ -523,11 +523,11 @@ public class Skill : Item
 			
 			foreach( GameCharacter gc1 in targetList )
 			{
-				float temp = gc1.cModel.cStet.GetValue(se.specipicStetType);
-				if( value < temp )
+				float stetValue = gc1.cModel.cStet.GetValue(se.specipicStetType);
+				if( value < stetValue )
 				{
 					gc = gc1;
-					value = temp;
+					value = stetValue;
 				}
 			}
 			
@@ -543,11 +543,11 @@ public class Skill : Item
 			
 			foreach( GameCharacter gc1 in targetList )
 			{
-				float temp = gc1.cModel.cStet.GetValue(se.specipicStetType);
-				if( value > temp )
+				float stetValue = gc1.cModel.cStet.GetValue(se.specipicStetType);
+				if( value > stetValue )
 				{
 					gc = gc1;
-					value = temp;
+					value = stetValue;
 				}
 			}
 			
