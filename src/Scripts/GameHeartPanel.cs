@@ -220,13 +220,13 @@ public class GameHeartPanel : MonoBehaviour
                 // 하트 게이지가 0이 되면
                 if (heart.fillAmount <= 0f)
                 {
-                    float some = heart.fillAmount;
+                    float leftover = heart.fillAmount;
                     heart.fillAmount = 0f;
                     
                     if (0 < consumeRemain)
                     {
                         heart = heartImageArray_[index - 1];
-                        heart.fillAmount += some;
+                        heart.fillAmount += leftover;
                     }
                 }
                 
