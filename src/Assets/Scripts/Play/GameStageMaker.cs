@@ -209,8 +209,7 @@ public class GameStageMaker : MonoBehaviour {
         if (count < 1) count = 1;
 
         Object prefab = stageMonsterInfo.cMonsterInfo.prefab;
-        int itemSetIndex;
-        itemSetIndex = UnityEngine.Random.Range((1 < count) ? 1 : 0, count - 1);
+        int itemSetIndex = UnityEngine.Random.Range((1 < count) ? 1 : 0, count - 1);
         if (prefab != null)
         {
             for (int i = 0; i < count; i++)
