@@ -551,9 +551,7 @@ public class PlayManager : MonoBehaviour {
         bool returnVal = false;
 
         for (int i = 0; i < projectiles.childCount; i++) {
-            GameObject temp = projectiles.GetChild(i).gameObject;
-            bool activity = temp.activeInHierarchy;
-            if (activity) {
+            if (projectiles.GetChild(i).gameObject.activeInHierarchy) {
                 returnVal = true;
                 break;
             }
@@ -621,15 +619,15 @@ public class PlayManager : MonoBehaviour {
 	}
 
 	void SetAllCharactersMoveableInList(List<GameCharacter> list, bool moveable, bool finished = false) {
-		foreach (GameCharacter monster in list) {
-			monster.SetMoveable(moveable);
+		foreach (GameCharacter character in list) {
+			character.SetMoveable(moveable);
 			if (finished) {
-                monster.SetAnimationInteager(0);
-                if (monster.cModel.cEgoType == Character.EgoType.Hero) {
-                    monster.PlayAnimation("Win");
-                    monster.ChangeFace(FaceSlot.FaceType.Clear, true);
+                character.SetAnimationInteager(0);
+                if (character.cModel.cEgoType == Character.EgoType.Hero) {
+                    character.PlayAnimation("Win");
+                    character.ChangeFace(FaceSlot.FaceType.Clear, true);
                 } else {
-                    monster.PlayAnimation("Idle");
+                    character.PlayAnimation("Idle");
                 }
 			}
 		}
@@ -645,8 +643,8 @@ public class PlayManager : MonoBehaviour {
 	}
 
 	void SetAllCharactersAnimatorSpeedInList(List<GameCharacter> list, float speed) {
-		foreach (GameCharacter monster in list) {
-			monster.SetAnimationSpeed(speed);
+		foreach (GameCharacter character in list) {
+			character.SetAnimationSpeed(speed);
 		}
 	}
 
@@ -785,14 +783,14 @@ public class PlayManager : MonoBehaviour {
 
 
     GameCharacter GetSideEndOfList(List<GameCharacter> list, SideOpt opt) {
-        GameCharacter newMonster = null;
+        GameCharacter sideEnd = null;
 
         if (list == null) {
-            return newMonster;
+            return sideEnd;
         }
 
         if (list.Count == 0) {
-            return newMonster;
+            return sideEnd;
         }
         
         foreach (GameCharacter character in list) {
@@ -804,20 +802,20 @@ public class PlayManager : MonoBehaviour {
                 continue;
             }
 
-            if (newMonster == null) {
-                newMonster = character;
+            if (sideEnd == null) {
+                sideEnd = character;
             } else if (opt == SideOpt.left) {
-                if (character.transform.position.x < newMonster.transform.position.x) {
-                    newMonster = character;
+                if (character.transform.position.x < sideEnd.transform.position.x) {
+                    sideEnd = character;
                 }
             } else if (opt == SideOpt.right) {
-                if (character.transform.position.x > newMonster.transform.position.x) {
-                    newMonster = character;
+                if (character.transform.position.x > sideEnd.transform.position.x) {
+                    sideEnd = character;
                 }
             }
         }
 
-        return newMonster;
+        return sideEnd;
     }
 
 
