@@ -48,9 +48,11 @@ public static class TestGame
 
 	public const string StartPanel = "Game/Canvas/StartPanel", StartPopup = "Game/Canvas/PopupRoot/PopupGameStart/Popup/";
 
-	// From the lobby, the player touches an open stage and waits for its start popup.
+	// From the lobby, the player touches an open stage and waits for its start popup; the battle's random draws start from a
+	// fixed seed, so a play takes the same course each run.
 	public static void ToStage(int stage)
 	{
+		UnityEngine.Random.InitState(stage);
 		Click(string.Format("Lobby/Canvas/Content/Buttons/Stage{0:00}", stage));
 		Wait(() => Singleton<PopupManager>.instance.FindPopup("PopupGameStart") != null);
 	}
