@@ -201,7 +201,7 @@ public class PopupSetting : PopupNormal
         // イベントムービーフラグ
         for (int i = (int)EnumClass.EnumSettingItemType.openingReplay; i < (int)EnumClass.EnumSettingItemType.max; i++)
         {
-            if (CutSceneManager.IsCutScenePlayed((EnumClass.EnumCutScene)(i - 2)) == false)
+            if (CutSceneManager.IsCutScenePlayed((EnumClass.EnumCutScene)(i - (int)EnumClass.EnumSettingItemType.openingReplay)) == false)
             {
                 return;
             }
