@@ -148,13 +148,13 @@ namespace Parse
 				int count = Math.Max(1, I(p, "count")), price = I(p, "price") > 0 ? I(p, "price") : I(item, "price") * count;
 				if (I(me, "money") < price) return Ret("MoneyNotEnough");
 				me["money"] = I(me, "money") - price;
+				me["itemRevive"] = I(me, "itemRevive") + I(item, "countRevive") * count;
+				me["itemTime"] = I(me, "itemTime") + I(item, "countTime") * count;
 				if (name == "purchaseFunction")
 				{	// func_<result>, where every func_heart_<n> fills hearts
 					var function = id.StartsWith("func_") ? id.Substring(5) : id;
 					return Ret("ok", "function", Regex.IsMatch(function, @"^heart_\d+$") ? "heart_fill" : function, "count", count);
 				}
-				me["itemRevive"] = I(me, "itemRevive") + I(item, "countRevive") * count;
-				me["itemTime"] = I(me, "itemTime") + I(item, "countTime") * count;
 				return Ret("ok");
 			}
 			case "useItem":

@@ -97,6 +97,12 @@ public class JobsBTests
 		Assert.Equal(800, Convert.ToInt32(Me["money"]));
 		Assert.Equal("800", Text("PopupStore/Popup/Status/GemCount"));
 		Assert.InRange(long.Parse(PlayerPrefs.GetString("FIXEDTERM")), long.Parse(Ticks(59)), long.Parse(Ticks(60)));
+
+		Click("PopupStore/Popup/Packages/Content", 2);
+		Click("PopupStoreItemConfirm/Popup/OneButton");
+		Wait(() => Text("PopupStore/Popup/Status/RevivalCount") == "2");
+		Assert.Equal(new[] { 550, 2, 2 }, new[] { "money", "itemRevive", "itemTime" }.Select(key => Convert.ToInt32(Me[key])));
+		Assert.Equal("2", Text("PopupStore/Popup/Status/TimerCount"));
 		Assert.Empty(exceptions);
 	}
 
