@@ -68,7 +68,7 @@ public class JobsBTests
 		Assert.Empty(exceptions);
 	}
 
-	// J15: buying without gems leads to the gem tab; gems bought through billing (paid only by the test) reach the server; a package is bought with them
+	// J15: buying without gems leads to the gem tab; gems bought through billing (paid only by the test) reach the server; a package, then a fever with its two potions, is bought with them
 	[Fact]
 	public void StoreBuysGemsThroughBillingThenAPackageWithGems()
 	{
